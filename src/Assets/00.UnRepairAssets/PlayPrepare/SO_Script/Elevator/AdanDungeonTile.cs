@@ -1,0 +1,61 @@
+using UnityEngine;
+
+public class AdanDungeonTile : MonoBehaviour
+{
+    private RaycastHit[] hits;
+    private LayerMask layerMask;
+    [HideInInspector] public bool isPress;
+    [HideInInspector] public bool isDoorOpen;
+
+    public SpriteRenderer spriteRenderer;
+    public Sprite sprite1;
+    public Sprite sprite2;
+    void Start()
+    {
+        hits = new RaycastHit[4];
+        layerMask = layerMask + (1 << LayerMask.NameToLayer("PlayerBlock"));
+        layerMask = layerMask + (1 << LayerMask.NameToLayer("Default"));
+
+        spriteRenderer = GetComponent<SpriteRenderer>();
+    }
+
+    void Update()
+    {
+        if(isDoorOpen)
+        {
+            spriteRenderer.sprite = sprite2;
+            enabled = false;
+            return;
+        }
+        RaycastHit tmp;
+
+        Physics.Linecast(transform.position + Vector3.forward,transform.position,out tmp ,layerMask);
+        Debug.DrawLine(transform.position + Vector3.forward,transform.position,Color.cyan,1);
+
+        if(tmp.collider) 
+        {
+            if(tmp.collider.tag == "Player" || tmp.collider.tag == "FO")
+            {
+                if(tmp.collider.transform.position == transform.position)
+                {
+                    if(!isPress)
+                    {
+                        spriteRenderer.sprite = sprite2;
+
+                        isPress = true;
+                        SoundManager.instance.PlaySound("SFX-SwitchOn",transform.position );
+                    }
+                    return;
+                }
+            }
+        }
+
+        if(isPress)
+        {
+            spriteRenderer.sprite = sprite1;
+        }
+
+        isPress = false; 
+
+    }
+}

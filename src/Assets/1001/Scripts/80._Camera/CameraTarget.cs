@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CameraTarget : MonoBehaviour
+{
+    public GameObject target;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public enum ItemType
+{
+    Basic,
+    Box,
+    Door,
+    Stair,
+    MainRailTower,
+    Vent,
+    VentOut,
+}

@@ -1,0 +1,12 @@
+public enum WalkSoundEnum
+{
+    NONE,
+    GROUND,
+    GRASS,
+    WOOD,
+    CEMENT,
+    IRON,
+    SNOW,
+    WATER,
+    ICE
+}

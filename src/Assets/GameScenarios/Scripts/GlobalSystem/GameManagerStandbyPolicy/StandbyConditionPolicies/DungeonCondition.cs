@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum MoveDirect
+{
+    left, right, up, down
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public enum InputBtnType
+{
+    down = 1, up = 2
+}

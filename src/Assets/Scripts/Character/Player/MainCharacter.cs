@@ -1,0 +1,57 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class MainCharacter : PlayerCharacter
+{
+    public ItemInfo item;
+    public bool isPlunger;
+
+    protected override IEnumerator SpecialAbility1()
+    {
+        yield break;
+    }
+    
+    protected IEnumerator SpecialAbility()
+    {
+        yield break;
+    }
+    
+    public IEnumerator UseItemCor()
+    {
+        isAbility2 = true;
+        yield return StartCoroutine(SpecialAbility());
+        isAbility2 = false;
+    }
+    
+    public IEnumerator UseItem(string id)
+    {
+        Debug.Log("Use " + id);
+        switch(id)
+        {
+            case "노래1":
+                yield return new WaitForSeconds(1f);
+                break;
+            case "아이템1":
+                if (PlayControllManager.instance.Hill())
+                {
+                    SoundManager.instance.PlaySound("Positive Sound", this.transform.position);
+                    InventoryManager.instance.RemoveItem(item.id);
+                } else
+                {
+                    SoundManager.instance.PlaySound("Negative Sound", this.transform.position);
+                }
+                break;
+            case "중요아이템1":
+                CharacterObject obj = GameManager.instance.CharacterCache["Goma Voice"];
+                if (obj)
+                {
+                    NonPlayerCharacter go = obj as NonPlayerCharacter;
+                    go.AttempTalk(this);
+                }
+                break;
+            default:
+                break;
+        }
+    }
+}

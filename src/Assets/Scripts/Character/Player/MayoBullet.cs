@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MayoBullet : MonoBehaviour
+{
+    public virtual void DestroyThisGameObject()
+    {
+        Destroy(this.gameObject);
+    }
+}

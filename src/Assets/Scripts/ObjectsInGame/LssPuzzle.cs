@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class LssPuzzle : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

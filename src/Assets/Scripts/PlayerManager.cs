@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class PlayerManager : MonoBehaviour
+{
+    public static PlayerManager instance;
+
+    [SerializeField]
+    private StringFriendObjDic firendObjInfo;
+
+    private void Awake()
+    {
+        if (instance != null)
+            Destroy(this);
+
+        instance = this;
+    }
+}
