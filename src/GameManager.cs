@@ -272,10 +272,10 @@ public class GameManager : MonoBehaviour
         string evnetName,
         GameObject itrObj,
         InteractionObject interactionObject,
-        CharacterObject talkChar,
-        bool isCrtlBlock,
-        bool isRay,
-        int startIndex)
+        CharacterObject talkChar = null,
+        bool isCrtlBlock = false,
+        bool isRay = false,
+        int startIndex = 0)
     {
         List<string> forDelete = new List<string>();
         bool manualBreak = false;

@@ -907,7 +907,7 @@ public class PlayControllManager : MonoBehaviour
         }
     }
 
-    public void SetMyGroupPositionForDoor(PlayerCharacter player ,Vector2 pos, Vector2 direct, bool isStack)
+    public void SetMyGroupPositionForDoor(PlayerCharacter player ,Vector2 pos, Vector2 direct, bool isStack = false)
     {
         List<PlayerCharacter> players = GetMyGroup(player);
 

@@ -114,7 +114,7 @@ public class InteractionObject : MonoBehaviour
 		}
 	}
 
-	public IEnumerator EventOccur(bool isByRay, CharacterObject talkChar)
+	public IEnumerator EventOccur(bool isByRay = false, CharacterObject talkChar = null)
 	{
 		if (satisfiedEventsWithRayChecker != null && satisfiedEventsWithRayChecker.Count > 0 && isByRay)
 		{

@@ -14,7 +14,7 @@ public class StairInfo : MonoBehaviour
         _mask = _mask | (1 << LayerMask.NameToLayer("Block"));
         _mask = _mask | (1 << LayerMask.NameToLayer("Stair"));
 
-        Vector2 maskVec = Vector2.one * plusMinusScale;
+        Vector3 maskVec = Vector2.one * plusMinusScale;
         Queue<KeyValuePair<Vector3, Vector3>> routeInfo = new Queue<KeyValuePair<Vector3, Vector3>>();
 
         Vector2[] dir = new Vector2[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right };
@@ -43,7 +43,7 @@ public class StairInfo : MonoBehaviour
                 Vector3 prev = _temp.Value;
                 for (int _dir = 0; _dir < 4; _dir++)
                 {
-                    nextP = now + dir[_dir];
+                    nextP = now + (Vector3)dir[_dir];
                     if (prev == nextP) continue;
                     Vector3 mapN = nextP - startPos + maskVec;
                     Vector3 mapC = now - startPos + maskVec;

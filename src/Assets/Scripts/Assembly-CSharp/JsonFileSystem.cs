@@ -5,6 +5,8 @@ using System.Text;
 using UnityEngine;
 using Newtonsoft.Json;
 
+namespace Fenvaria.JsonFileDataSystem
+{
 public class JsonFileSystem : MonoBehaviour
 {
     private static string StringSet(string jsonString)
@@ -268,4 +270,5 @@ public class JsonFileSystem : MonoBehaviour
         return loadDic;
     }
 
+}
 }

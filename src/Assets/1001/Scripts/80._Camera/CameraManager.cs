@@ -80,7 +80,7 @@ public class CameraManager : MonoBehaviour
         }
     }
 
-    public void SetCamTarget(GameObject _targetObj, bool isMove)
+    public void SetCamTarget(GameObject _targetObj, bool isMove = false)
     {
         if (_targetObj == null)
         {

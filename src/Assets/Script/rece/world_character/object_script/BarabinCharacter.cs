@@ -32,7 +32,7 @@ public class BarabinCharacter : PlayerCharacter
                 yield return new WaitForSeconds(1f);
                 Debug.Log("Dig Event");
                 yield return new WaitForSeconds(0.5f);
-                StartCoroutine(digEvent.EventOccur(isContinue: false, this));
+                StartCoroutine(digEvent.EventOccur(isByRay: false, this));
             }
         }
         else

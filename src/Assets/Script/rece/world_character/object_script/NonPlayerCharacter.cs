@@ -143,7 +143,7 @@ public class NonPlayerCharacter : CharacterObject
     {
         if ((bool)interaction)
         {
-            StartCoroutine(interaction.EventOccur(isContinue: false, player));
+            StartCoroutine(interaction.EventOccur(isByRay: false, player));
         }
     }
 

@@ -1,0 +1,234 @@
+// The host's part: what Unity does at start. It builds the objects that the title scene and its prefabs
+// hold (the scenes themselves are not written), registers the builder of the game scene that "New game"
+// enters, and runs frames. Art is a blank placeholder.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Host
+{
+	public static readonly string[] Party = { "Main cha!", "Barabin", "Baramil", "Mayo" };
+	public static DemoLobby Lobby;
+
+	// Resets the stand-in, registers the prefabs and scenes and loads the title scene.
+	public static void Boot()
+	{
+		StandIn.Reset();
+		StandIn.RegisterScene("DemoLobbyScene", BuildTitle);
+		StandIn.RegisterScene("DemoFactoryScene", BuildDemoFactory);
+		StandIn.RegisterScene("EmptyScene", () => { });
+		StandIn.LoadFirstScene("DemoLobbyScene");
+		StandIn.Frame(2);
+	}
+
+	public static GameObject Obj(string name, Transform parent = null, string layer = null)
+	{
+		var g = new GameObject(name);
+		if (parent) g.transform.SetParent(parent, false);
+		if (layer != null) g.layer = LayerMask.NameToLayer(layer);
+		return g;
+	}
+
+	static T Ui<T>(string name, Transform parent) where T : Component
+	{
+		var g = Obj(name, parent);
+		g.AddComponent<RectTransform>();
+		return g.AddComponent<T>();
+	}
+
+	static Button Btn(string name, Transform parent, UnityEngine.Events.UnityAction click)
+	{
+		var b = Ui<Button>(name, parent);
+		if (click != null) b.onClick.AddListener(click);
+		return b;
+	}
+
+	public static BoxCollider Box(GameObject g, bool trigger = false)
+	{
+		var c = g.AddComponent<BoxCollider>();
+		c.isTrigger = trigger;
+		return c;
+	}
+
+	// A character the way its prefab holds it: sprite, shadow, animator, base collider, a ray-hit child
+	// on PlayerBlock and a Canvas with the four balloon anchors.
+	public static T Character<T>(string name, Transform parent = null) where T : CharacterObject
+	{
+		var g = Obj(name, parent, "PlayerBlock");
+		g.AddComponent<Animator>();
+		g.AddComponent<SpriteRenderer>();
+		Obj("Shadow", g.transform).AddComponent<SpriteRenderer>();
+		Box(g);
+		Box(Obj("RayHit", g.transform, "PlayerBlock"));
+		var canvas = Obj("Canvas", g.transform);
+		canvas.AddComponent<Canvas>();
+		foreach (string a in new[] { "BalloonLeftUp", "BalloonRightUp", "BalloonLeftDown", "BalloonRightDown" })
+			Obj(a, canvas.transform).transform.localPosition = new Vector3(a.Contains("Left") ? -1 : 1, a.Contains("Up") ? 1 : -1, 0);
+		return g.AddComponent<T>();
+	}
+
+	// A balloon prefab: four balloons, each with a name and a dialogue text, three images and a button.
+	static GameObject Balloon<T>(string name) where T : DialogueBallon
+	{
+		var g = StandIn.NewPrefab(name);
+		g.AddComponent<RectTransform>();
+		var d = g.AddComponent<T>();
+		BallonObjs Part(string n)
+		{
+			var p = Obj(n, g.transform);
+			p.AddComponent<RectTransform>();
+			p.AddComponent<Animator>();
+			Ui<Text>("Name", p.transform);
+			Ui<Text>("Dialogue", p.transform);
+			foreach (string i in new[] { "OnePixel", "DownFrame", "UpFrame" }) Ui<Image>(i, p.transform);
+			Ui<Button>("Next", p.transform);
+			return new BallonObjs { obj = p };
+		}
+		d.RightUpBallon = Part("RightUp");
+		d.LeftUpBallon = Part("LeftUp");
+		d.RightDownBallon = Part("RightDown");
+		d.LeftDownBallon = Part("LeftDown");
+		return g;
+	}
+
+	static void BuildTitle()
+	{
+		var gm = Obj("GameManager").AddComponent<GameManager>();
+		Transform root = gm.transform;
+		var canvas = Ui<CanvasScaler>("Canvas", root);
+		gm.canvasScaler = new[] { canvas };
+		gm.DialogueBallonPrefab = gm.ThinkDialogueBallonPrefab = gm.ShoutDialogueBallonPrefab = gm.TeleDialogueBallonPrefab = Balloon<DialogueBallon>("Balloon");
+		gm.LongDialogueBallonPrefab = gm.ThinkLongDialogueBallonPrefab = gm.ShoutLongDialogueBallonPrefab = gm.TeleLongDialogueBallonPrefab = Balloon<DialogueBallon>("LongBalloon");
+		gm.SelectBallonPrefab = gm.SelectLongBallonPrefab = Balloon<SelectionBallon>("SelectBalloon");
+
+		var pcm = Obj("PlayControllManager", root).AddComponent<PlayControllManager>();
+		pcm.formATeam = Party;
+		var frames = new List<PartyFrame>();
+		var flags = new List<Image>();
+		foreach (string n in Party)
+		{
+			var prefab = n == "Main cha!" ? Prefab<MainCharacter>(n) : n == "Barabin" ? Prefab<BarabinCharacter>(n) : n == "Baramil" ? Prefab<BaramilCharacter>(n) : Prefab<MayoCharacter>(n);
+			pcm.firendObjInfo.Add(n, new FriendObjInfo { prefab = prefab, sprite = new Sprite() });
+			var f = Ui<PartyFrame>("Frame " + n, canvas.transform);
+			f.gameObject.AddComponent<Animator>();
+			f.LinkerObj = Obj("Linker", f.transform);
+			f.myFrame = Ui<Image>("Frame", f.transform);
+			f.myImg = Ui<Image>("Img", f.transform);
+			f.key = Ui<Image>("Key", f.transform);
+			f.bossKey = Ui<Image>("BossKey", f.transform);
+			f.waring = Ui<Image>("Warning", f.transform);
+			frames.Add(f);
+			flags.Add(Ui<Image>("Flag " + n, canvas.transform));
+		}
+		pcm.pf = frames.ToArray();
+		pcm.flag = flags.ToArray();
+		for (int i = 0; i < 12; i++)
+		{
+			var heart = Ui<Image>("Heart " + i, canvas.transform);
+			pcm.HeartImgs.Add(heart);
+			pcm.HeartAni.Add(heart.gameObject.AddComponent<Animator>());
+		}
+
+		var ui = Obj("UIManager", root).AddComponent<UIManager>();
+		ui.ingameObj = Obj("InGame UI Panel", canvas.transform);
+		ui.ingameObj.AddComponent<Animator>();
+		ui.inventoryObj = Obj("Inventory", canvas.transform);
+		ui.SystemObj = Obj("System", canvas.transform);
+		ui.lodingPanelObj = Obj("Loading", canvas.transform);
+		ui.noteObj = Obj("Note", canvas.transform);
+		ui.DemoInfoObj = Obj("DemoInfo", canvas.transform);
+		ui.DemoSystemObj = Obj("DemoSystem", canvas.transform);
+		ui.DemoInfoObj.SetActive(false);
+		ui.DemoSystemObj.SetActive(false);
+		ui.saveBtn = Btn("Save", ui.SystemObj.transform, null);
+		ui.firstItemBtn = Btn("FirstItem", ui.inventoryObj.transform, null);
+		ui.nullBtn = Btn("Null", canvas.transform, null);
+		foreach (string t in new[] { "NextLeft", "NextRight", "CurrLeft", "CurrRight" }) Obj(t, ui.noteObj.transform);
+		ui.nextLeftPageTR = ui.noteObj.transform.Find("NextLeft");
+		ui.nextRightPageTR = ui.noteObj.transform.Find("NextRight");
+		ui.currLeftPageTR = ui.noteObj.transform.Find("CurrLeft");
+		ui.currRightPageTR = ui.noteObj.transform.Find("CurrRight");
+		ui.sysMsgIndicter = Obj("SystemMessage", canvas.transform).AddComponent<SystemMessageIndicater>();
+		ui.sysMsgIndicter.tr = ui.sysMsgIndicter.transform;
+
+		var inv = Obj("InventoryManager", root).AddComponent<InventoryManager>();
+		inv.currItemName = Ui<Text>("ItemName", ui.inventoryObj.transform);
+		inv.currItemExplanation = Ui<Text>("ItemExplanation", ui.inventoryObj.transform);
+		inv.ClickItemWindow = Obj("ClickItemWindow", ui.inventoryObj.transform);
+		inv.useBtn = Btn("Use", inv.ClickItemWindow.transform, inv.UseItem);
+		inv.nullBtn = Btn("NullItem", inv.ClickItemWindow.transform, null);
+		inv.ClickItemWindow.SetActive(false);
+		inv.HandImg = Ui<Image>("Hand", canvas.transform);
+		inv.HandCount = Ui<Text>("HandCount", canvas.transform);
+		for (int i = 0; i < 6; i++)
+		{
+			var slot = Ui<InventorySlot>("Slot " + i, ui.inventoryObj.transform);
+			slot.img = slot.gameObject.AddComponent<Image>();
+			slot.myBtn = slot.gameObject.AddComponent<Button>();
+			slot.myText = Ui<Text>("Count", slot.transform);
+			slot.myName = Ui<Text>("Name", slot.transform);
+			inv.everySlots.Add(slot);
+			inv.consumableItemSlots.Add(slot);
+		}
+
+		Obj("SoundManager", root).AddComponent<SoundManager>();
+		Obj("SaveManager", root).AddComponent<SaveManager>();
+		Obj("PlayerWalkSoundManager", root).AddComponent<PlayerWalkSoundManager>();
+
+		var cam = Obj("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		cam.AddComponent<AudioListener>();
+		var cm = cam.AddComponent<CameraManager>();
+		cm.myCam = cam.GetComponent<Camera>();
+		Obj("Fade", cam.transform).AddComponent<Animator>();
+
+		var lobby = Lobby = Obj("DemoLobby").AddComponent<DemoLobby>();
+		lobby.canvasScaler = Ui<CanvasScaler>("Lobby Canvas", lobby.transform);
+		lobby.baseObj = Obj("Base", lobby.canvasScaler.transform);
+		var warning = Obj("Overwrite Warning", lobby.canvasScaler.transform);
+		lobby.exception = new[] { warning };
+		lobby.buttons = new[]
+		{
+			Btn("New game", lobby.baseObj.transform, lobby.NewGame),
+			Btn("Load game", lobby.baseObj.transform, lobby.LoadGame),
+			Btn("Close game", lobby.baseObj.transform, lobby.CloseGame),
+			Btn("Overwrite", warning.transform, lobby.StartGame),
+		};
+		Btn("Back", warning.transform, lobby.closeException1);
+		warning.SetActive(false);
+	}
+
+	static GameObject Prefab<T>(string name) where T : PlayerCharacter
+	{
+		var c = Character<T>(name);
+		StandIn.RegisterPrefab("Characters/" + name, c.gameObject);
+		return c.gameObject;
+	}
+
+	// DemoFactoryScene: StartTR, a Grid, a wall row above the start, a box to its right and an NPC
+	// whose event file is Resources/EventData/DemoFactoryScene/Worker.json.
+	public static void BuildDemoFactory()
+	{
+		Obj("Grid").AddComponent<Grid>();
+		Obj("StartTR").transform.position = new Vector3(0, 0, 0);
+		for (int x = -2; x <= 6; x++)
+			Box(Obj("Wall", null, "Block")).transform.position = new Vector3(x, 2, 0);
+		var box = Obj("Box", null, "Block");
+		box.tag = "FO";
+		box.transform.position = new Vector3(6, 0, 0);
+		Box(box);
+		box.AddComponent<BoxObject>();
+		var npc = Character<NonPlayerCharacter>("Worker");
+		npc.gameObject.AddComponent<InteractionObject>();
+		npc.transform.position = new Vector3(0, -2, 0);
+	}
+
+	// The EventSystem's part: Submit clicks the selected button.
+	public static void Click()
+	{
+		var b = Selectable.StandInSelected as Button;
+		if (b) b.onClick.Invoke();
+	}
+}

@@ -1,0 +1,9 @@
+public enum MoveError
+{
+    SUCCESS,
+    FAR,
+    BLOCK,
+    DONTUSE,
+    DEFFENTHEIGHT,
+    NOPATH
+}

@@ -1,0 +1,81 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The stand-in is one world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class StartTests
+{
+	static string[] Scenes() { return SceneManager.GetAllScenes().Select(s => s.name).ToArray(); }
+
+	[Fact]
+	public void BootWakesTheManagersAndLoadsTheCharacterInfos()
+	{
+		Host.Boot();
+		Assert.NotNull(GameManager.instance);
+		Assert.NotNull(PlayControllManager.instance);
+		Assert.NotNull(CameraManager.instance);
+		Assert.NotNull(UIManager.instance);
+		Assert.NotNull(InventoryManager.instance);
+		Assert.Equal("바라빈", GameManager.instance.CharacterInfos["Barabin"].name);
+		Assert.Equal(new[] { "DemoLobbyScene" }, Scenes());
+	}
+
+	[Fact]
+	public void NewGameEntersTheSceneWithThePartyAtStartTR()
+	{
+		Host.Boot();
+		Host.Lobby.NewGame();
+		StandIn.Frame(30);
+		Assert.Equal(new[] { "DemoFactoryScene" }, Scenes());
+		var party = Object.FindObjectsOfType<PlayerCharacter>().OrderBy(p => p.MyPlayerNumber).ToArray();
+		Assert.Equal(Host.Party, party.Select(p => p.name));
+		Vector3 start = GameObject.Find("StartTR").transform.position;
+		for (int i = 0; i < party.Length; i++)
+			Assert.Equal(start + new Vector3(i, 0, 0), party[i].transform.position);
+		Assert.Same(party[0], PlayControllManager.instance.currentPlayer);
+		Assert.Equal(10, PlayControllManager.instance.GetLife());
+	}
+
+	[Fact]
+	public void SceneHelpersLoadAndRemoveScenes()
+	{
+		Host.Boot();
+		Host.Lobby.NewGame();
+		StandIn.Frame(30);
+		StandIn.RegisterScene("Extra", () => new GameObject("ExtraThing"));
+		GameManager.instance.EnterScene("Extra", true);
+		StandIn.Frame(30);
+		Assert.Equal(new[] { "DemoFactoryScene", "Extra" }, Scenes());
+		GameManager.instance.RemoveScene("Extra");
+		StandIn.Frame(2);
+		Assert.Null(GameObject.Find("ExtraThing"));
+		GameManager.instance.RemoveSceneAllScene();
+		StandIn.Frame(2);
+		Assert.Equal(new[] { "EmptyScene" }, Scenes());
+	}
+
+	[Fact]
+	public void DemoEnddingReturnsToTheTitleAfterFiveSeconds()
+	{
+		Host.Boot();
+		Host.Lobby.NewGame();
+		StandIn.Frame(30);
+		StandIn.RegisterScene("End", () => new GameObject("End").AddComponent<DemoEndding>());
+		SceneManager.LoadScene("End");
+		StandIn.Frame(60 * 4);
+		Assert.Equal(new[] { "End" }, Scenes());
+		StandIn.Frame(60 * 2);
+		Assert.Equal(new[] { "DemoLobbyScene" }, Scenes());
+	}
+
+	[Fact]
+	public void CloseGameQuits()
+	{
+		Host.Boot();
+		Host.Lobby.buttons[2].onClick.Invoke();
+		Assert.True(StandIn.QuitRequested);
+	}
+}
