@@ -111,7 +111,7 @@ public static class Host
 			var prefab = n == "Main cha!" ? Prefab<MainCharacter>(n) : n == "Barabin" ? Prefab<BarabinCharacter>(n) : n == "Baramil" ? Prefab<BaramilCharacter>(n) : Prefab<MayoCharacter>(n);
 			pcm.firendObjInfo.Add(n, new FriendObjInfo { prefab = prefab, sprite = new Sprite() });
 			var f = Ui<PartyFrame>("Frame " + n, canvas.transform);
-			f.gameObject.AddComponent<Animator>();
+			f.ani = f.gameObject.AddComponent<Animator>();
 			f.LinkerObj = Obj("Linker", f.transform);
 			f.myFrame = Ui<Image>("Frame", f.transform);
 			f.myImg = Ui<Image>("Img", f.transform);
@@ -172,8 +172,8 @@ public static class Host
 			inv.consumableItemSlots.Add(slot);
 		}
 
-		Obj("SoundManager", root).AddComponent<SoundManager>();
-		Obj("SaveManager", root).AddComponent<SaveManager>();
+		Obj("SoundManager").AddComponent<SoundManager>();
+		Obj("SaveManager").AddComponent<SaveManager>();
 		Obj("PlayerWalkSoundManager", root).AddComponent<PlayerWalkSoundManager>();
 
 		var cam = Obj("Main Camera");
