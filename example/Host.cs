@@ -3,6 +3,7 @@
 // enters, and runs frames. Art is a blank placeholder.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -42,6 +43,12 @@ public static class Host
 		var b = Ui<Button>(name, parent);
 		if (click != null) b.onClick.AddListener(click);
 		return b;
+	}
+
+	// What the scene file sets in a private [SerializeField] field.
+	public static void Serialized(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	public static BoxCollider Box(GameObject g, bool trigger = false)
@@ -141,8 +148,13 @@ public static class Host
 		ui.DemoSystemObj = Obj("DemoSystem", canvas.transform);
 		ui.DemoInfoObj.SetActive(false);
 		ui.DemoSystemObj.SetActive(false);
+		string[] pause = { "Resume", "Manual", "Quit" };
+		for (int i = 0; i < pause.Length; i++)
+		{
+			int n = i;
+			Btn(pause[i], ui.DemoSystemObj.transform, () => ui.SetDemoSystemActive(n)).transform.position = new Vector3(960, 700 - 200 * i, 0);
+		}
 		ui.saveBtn = Btn("Save", ui.SystemObj.transform, null);
-		ui.firstItemBtn = Btn("FirstItem", ui.inventoryObj.transform, null);
 		ui.nullBtn = Btn("Null", canvas.transform, null);
 		foreach (string t in new[] { "NextLeft", "NextRight", "CurrLeft", "CurrRight" }) Obj(t, ui.noteObj.transform);
 		ui.nextLeftPageTR = ui.noteObj.transform.Find("NextLeft");
@@ -151,6 +163,25 @@ public static class Host
 		ui.currRightPageTR = ui.noteObj.transform.Find("CurrRight");
 		ui.sysMsgIndicter = Obj("SystemMessage", canvas.transform).AddComponent<SystemMessageIndicater>();
 		ui.sysMsgIndicter.tr = ui.sysMsgIndicter.transform;
+		foreach (SystemMessages m in Enum.GetValues(typeof(SystemMessages)))
+		{
+			var msg = StandIn.NewPrefab("Msg " + m);
+			msg.AddComponent<Animator>();
+			ui.sysMsgIndicter.systemMessagePrfabs.Add(m, msg);
+		}
+		// the notebook: two pages, each with its halves and one memory note
+		foreach (string memory in new[] { "공장 기억", "창고 기억" })
+		{
+			var page = Obj("Page " + memory, ui.noteObj.transform).AddComponent<UIPage>();
+			page.myPageTR = page.transform;
+			page.leftPageTR = Ui<Image>("Page Left", page.transform).transform;
+			page.rightPageTR = Ui<Image>("Page Right", page.transform).transform;
+			page.leftPageTR.gameObject.AddComponent<Animator>();
+			page.rightPageTR.gameObject.AddComponent<Animator>();
+			page.NoteInfos.Add(memory, Obj(memory, page.leftPageTR));
+			Btn("Note " + memory, page.rightPageTR, null);
+			ui.Pages.Add(page);
+		}
 
 		var inv = Obj("InventoryManager", root).AddComponent<InventoryManager>();
 		inv.currItemName = Ui<Text>("ItemName", ui.inventoryObj.transform);
@@ -158,6 +189,7 @@ public static class Host
 		inv.ClickItemWindow = Obj("ClickItemWindow", ui.inventoryObj.transform);
 		inv.useBtn = Btn("Use", inv.ClickItemWindow.transform, inv.UseItem);
 		inv.nullBtn = Btn("NullItem", inv.ClickItemWindow.transform, null);
+		Btn("HandOn", inv.ClickItemWindow.transform, inv.HandOnItem);
 		inv.ClickItemWindow.SetActive(false);
 		inv.HandImg = Ui<Image>("Hand", canvas.transform);
 		inv.HandCount = Ui<Text>("HandCount", canvas.transform);
@@ -168,13 +200,19 @@ public static class Host
 			slot.myBtn = slot.gameObject.AddComponent<Button>();
 			slot.myText = Ui<Text>("Count", slot.transform);
 			slot.myName = Ui<Text>("Name", slot.transform);
+			slot.myBtn.onClick.AddListener(inv.OpenItemSelectWindow);
 			inv.everySlots.Add(slot);
-			inv.consumableItemSlots.Add(slot);
+			if (i < 5) inv.consumableItemSlots.Add(slot);
 		}
+		ui.firstItemBtn = inv.everySlots[0].myBtn;
+		// 아이템1 heals, 노래1 is sung at what Main faces, 중요아이템1 (kept in the last slot) calls Goma Voice
+		inv.itemInfos.Add("아이템1", new ItemInfo { name = "회복약", explanation = "하트 하나를 채운다", maxCount = 9, sprite = new Sprite(), isConsumable = true });
+		inv.itemInfos.Add("노래1", new ItemInfo { name = "노래", explanation = "앞에 있는 것에게 노래한다", sprite = new Sprite(), isConsumable = true, isInteractable = true });
+		inv.itemInfos.Add("중요아이템1", new ItemInfo { name = "고마 목소리", explanation = "고마를 부른다", maxCount = 1, sprite = new Sprite() });
+		Serialized(inv.itemInfos["중요아이템1"], "slot", inv.everySlots[5]);
 
 		Obj("SoundManager").AddComponent<SoundManager>();
 		Obj("SaveManager").AddComponent<SaveManager>();
-		Obj("PlayerWalkSoundManager", root).AddComponent<PlayerWalkSoundManager>();
 
 		var cam = Obj("Main Camera");
 		cam.tag = "MainCamera";
@@ -182,6 +220,7 @@ public static class Host
 		cam.AddComponent<AudioListener>();
 		var cm = cam.AddComponent<CameraManager>();
 		cm.myCam = cam.GetComponent<Camera>();
+		Serialized(cm, "camMoveSpeed", 0.1f);
 		Obj("Fade", cam.transform).AddComponent<Animator>();
 
 		var lobby = Lobby = Obj("DemoLobby").AddComponent<DemoLobby>();
@@ -212,6 +251,7 @@ public static class Host
 	public static void BuildDemoFactory()
 	{
 		Obj("Grid").AddComponent<Grid>();
+		Obj("PlayerWalkSoundManager").AddComponent<PlayerWalkSoundManager>();
 		Obj("StartTR").transform.position = new Vector3(0, 0, 0);
 		for (int x = -2; x <= 6; x++)
 			Box(Obj("Wall", null, "Block")).transform.position = new Vector3(x, 2, 0);

@@ -188,6 +188,9 @@ public class SaveManager : MonoBehaviour
         yield return StartCoroutine(gm.GetInteractionDataBySLM());
         yield return StartCoroutine(pcm.LoadPlayer(data.playerDatas, data.playedCharNum));
 
+        // 체크포인트 뒤에 얻은 아이템은 없애고 저장된 것만 채운다
+        foreach (var pair in InventoryManager.instance.itemInfos)
+            pair.Value.DestroyItem();
         InventoryManager.instance.Set(data.itemSaveDatas);
 
         // 같은 이름의 오브젝트는 저장된 순서대로 짝짓는다

@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// J2 title New/Load game, J22 checkpoints written to slot 66, J23 loading, J13 restart and game over.
+public class SaveTests
+{
+	// The title with no save in slot 66 (the save folder lives as long as the test process).
+	static void Boot()
+	{
+		File.Delete(Path.Combine(Application.persistentDataPath, "SaveData66.es3"));
+		Reboot();
+	}
+
+	// The title again, as at the next start of the game; the game scene also holds DemoSave and a box
+	// kept by SaveFieldObject.
+	static void Reboot()
+	{
+		Host.Boot();
+		StandIn.RegisterScene("DemoFactoryScene", () =>
+		{
+			Host.BuildDemoFactory();
+			GameObject.Find("Box").AddComponent<SaveFieldObject>();
+			new GameObject("DemoSave").AddComponent<DemoSave>();
+		});
+	}
+
+	static void Press(int button, int frames)
+	{
+		Host.Lobby.buttons[button].onClick.Invoke();
+		StandIn.Frame(frames);
+	}
+
+	static string[] Scenes() { return SceneManager.GetAllScenes().Select(s => s.name).ToArray(); }
+	static PlayerCharacter Player(string name) { return Object.FindObjectsOfType<PlayerCharacter>().Single(p => p.name == name); }
+	static Vector3 Start() { return GameObject.Find("StartTR").transform.position; }
+
+	[Fact]
+	public void NewGameStartsWithoutASaveAndWarnsBeforeOverwritingOne()
+	{
+		Boot();
+		Press(0, 30);
+		Assert.Equal(new[] { "DemoFactoryScene" }, Scenes());
+		SaveManager.instance.SaveCheckPoint();
+		Assert.True(SaveManager.instance.CheckExistOfSaveData(66));
+
+		Reboot();
+		Press(0, 2);
+		Assert.True(Host.Lobby.exception[0].activeSelf);
+		Assert.False(Host.Lobby.baseObj.activeSelf);
+		Assert.Equal(new[] { "DemoLobbyScene" }, Scenes());
+		Host.Lobby.closeException1();
+		Assert.False(Host.Lobby.exception[0].activeSelf);
+		Assert.True(Host.Lobby.baseObj.activeSelf);
+	}
+
+	[Fact]
+	public void LoadGameWithoutASaveStartsANewGame()
+	{
+		Boot();
+		Assert.Equal(LoadFlag.NODATA, SaveManager.instance.Load(66));
+		Press(1, 30);
+		Assert.Equal(new[] { "DemoFactoryScene" }, Scenes());
+		Assert.Equal(Start(), Player("Main cha!").transform.position);
+		Assert.Same(Player("Main cha!"), PlayControllManager.instance.currentPlayer);
+	}
+
+	[Fact]
+	public void ACheckpointWrittenToSlot66IsRestoredByLoadGame()
+	{
+		Boot();
+		Press(0, 30);
+		PlayControllManager.instance.SelectPlayer(2);
+		Player("Barabin").transform.position = new Vector3(3, -1, 0);
+		GameObject.Find("Box").transform.position = new Vector3(5, -1, 0);
+		GameManager.instance.AddCondition("BoxMoved");
+		InventoryManager.instance.AddItem("아이템1");
+		PlayControllManager.instance.SetLife(7);
+		SaveManager.instance.SaveCheckPoint();
+
+		Reboot();
+		Press(1, 60);
+		Assert.Equal(new[] { "DemoFactoryScene" }, Scenes());
+		Assert.Equal(new Vector3(3, -1, 0), Player("Barabin").transform.position);
+		Assert.Same(Player("Barabin"), PlayControllManager.instance.currentPlayer);
+		Assert.Equal(new Vector3(5, -1, 0), GameObject.Find("Box").transform.position);
+		Assert.True(GameManager.instance.completedEvnets.ContainsKey("BoxMoved"));
+		Assert.Equal(1, InventoryManager.instance.itemSaveDatas.Single(i => i.name == "아이템1").cnt);
+		Assert.Equal(7, PlayControllManager.instance.GetLife());
+		Assert.False(SaveManager.instance.isLoaded);
+	}
+
+	[Fact]
+	public void LosingAHeartRestartsAtTheCheckpointAndGameOverWaitsForSubmit()
+	{
+		Boot();
+		Press(0, 30);
+		SaveManager.instance.SaveCheckPoint();
+		Player("Main cha!").transform.position = new Vector3(4, -1, 0);
+		GameManager.instance.AddCondition("AfterCheckpoint");
+		InventoryManager.instance.AddItem("아이템1");
+
+		PlayControllManager.instance.HitAndRestart("");
+		StandIn.Frame(120);
+		Assert.Equal(9, PlayControllManager.instance.GetLife());
+		Assert.Equal(Start(), Player("Main cha!").transform.position);
+		Assert.False(GameManager.instance.completedEvnets.ContainsKey("AfterCheckpoint"));
+		Assert.Empty(InventoryManager.instance.itemSaveDatas);
+
+		PlayControllManager.instance.SetLife(1);
+		Player("Main cha!").transform.position = new Vector3(4, -1, 0);
+		PlayControllManager.instance.HitAndRestart("");
+		StandIn.Frame(300);
+		Assert.Equal(new Vector3(4, -1, 0), Player("Main cha!").transform.position);
+		StandIn.SetButton("Submit", true);
+		StandIn.Frame(1);
+		StandIn.ReleaseAll();
+		StandIn.Frame(120);
+		Assert.Equal(5, PlayControllManager.instance.GetLife());
+		Assert.Equal(Start(), Player("Main cha!").transform.position);
+	}
+
+	[Fact]
+	public void ACheckpointAskedForDuringAnEventIsTakenWhenTheEventEnds()
+	{
+		Boot();
+		Press(0, 30);
+		GameObject worker = GameObject.Find("Worker");
+		GameManager.instance.StartCoroutine(GameManager.instance.EventHandler(new List<string> { "WAIT_1" }, "Wait", worker, worker.GetComponent<InteractionObject>(), null, true));
+		SaveManager.instance.SaveCheckPointByEventHandler();
+		StandIn.Frame(30);
+		Assert.False(SaveManager.instance.CheckExistOfSaveData(66));
+		StandIn.Frame(60);
+		Assert.True(SaveManager.instance.CheckExistOfSaveData(66));
+	}
+}

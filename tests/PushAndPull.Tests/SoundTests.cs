@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Audio;
+using Xunit;
+
+// J24 sounds, music and walk sounds through SoundManager and the Eazy Sound Manager replacement; J17 MUSIC_/SOUND_ lines.
+public class SoundTests
+{
+	static SoundManager Sm { get { return SoundManager.instance; } }
+
+	static AudioClip Add(StringSoundInfoDic dictionary, string name, float length, float soundSize = 0)
+	{
+		var clip = new AudioClip(name, length);
+		dictionary.Add(name, new SoundInfo { audioClip = clip, soundSize = soundSize });
+		return clip;
+	}
+
+	static void NewGame()
+	{
+		Host.Boot();
+		Host.Lobby.NewGame();
+		StandIn.Frame(30);
+	}
+
+	static void Run(params string[] lines)
+	{
+		GameObject worker = GameObject.Find("Worker");
+		GameManager.instance.StartCoroutine(GameManager.instance.EventHandler(new List<string>(lines), "Sound", worker, worker.GetComponent<InteractionObject>()));
+	}
+
+	[Fact]
+	public void SoundTileSoundsPlayOnceAtATimeAndOnlyPlayersReachTheSeeker()
+	{
+		NewGame();
+		AudioClip creak = Add(Sm.soundDictionary, "Creak", 0.5f, 6);
+		new GameObject("EnemyManager").AddComponent<EnemyManager>();
+		var seeker = Host.Character<EnemyCharacter>("Seeker");
+		seeker.transform.position = new Vector3(1, -2, 0);
+		var tile = new GameObject("SoundTile").AddComponent<SoundTile>();
+		tile.transform.position = new Vector3(1, 0, 0);
+		Host.Box(tile.gameObject, true);
+		tile.enterSound.name = "Creak";
+		tile.exitSound.name = tile.arrivalSound.name = tile.passSound.name = "";
+		GameObject enemy = Host.Character<NonPlayerCharacter>("Guard").gameObject;
+		StandIn.Frame(5);
+		enemy.tag = "ENEMY";
+
+		GameObject player = Player("Main cha!");
+
+		tile.Sound(enemy, Vector3.right);
+		Assert.Same(creak, tile.enterSound.sound.AudioSource.clip);
+		Assert.True(tile.enterSound.sound.IsPlaying);
+		Assert.Equal(0, seeker.lastSoundSize);
+		tile.Sound(enemy, Vector3.left);
+
+		tile.Sound(player, Vector3.right);
+		Assert.Equal(0, seeker.lastSoundSize);
+		tile.Sound(player, Vector3.left);
+		StandIn.Frame(40);
+		Assert.False(tile.enterSound.sound.IsPlaying);
+		tile.Sound(player, Vector3.right);
+		Assert.Equal(4, seeker.lastSoundSize);
+		Assert.Null(Sm.PlaySound("Nothing", Vector3.zero, true));
+	}
+
+	static GameObject Player(string name) { return GameObject.Find(name); }
+
+	[Fact]
+	public void MusicFadesInCrossFadesChangesVolumeMixerAndStops()
+	{
+		NewGame();
+		Add(Sm.musicDictionary, "Theme", 100);
+		Add(Sm.musicDictionary, "Boss", 100);
+		Assert.Null(Sm.PlayMusic("None", 1));
+
+		AudioSource theme = Sm.PlayMusic("Theme", 1);
+		Assert.True(theme.isPlaying && theme.loop);
+		Assert.Equal(0f, theme.volume);
+		StandIn.Frame(61);
+		Assert.Equal(1f, theme.volume);
+
+		var vent = new AudioMixerGroup();
+		Sm.ChangeMusicMixer(vent);
+		AudioSource boss = Sm.PlayMusic("Boss", 1);
+		Assert.Same(vent, boss.outputAudioMixerGroup);
+		StandIn.Frame(30);
+		Assert.True(theme.isPlaying && theme.volume < 1f && boss.volume > 0f);
+		StandIn.Frame(31);
+		Assert.False(theme.isPlaying);
+		Assert.Equal(1f, boss.volume);
+		Sm.ResetMusicMixer();
+		Assert.Null(boss.outputAudioMixerGroup);
+
+		Sm.AudioVolumeChanged(0.5f, 1);
+		StandIn.Frame(61);
+		Assert.Equal(0.5f, boss.volume);
+		Sm.StopNoFadeOut();
+		Assert.False(boss.isPlaying);
+	}
+
+	[Fact]
+	public void MusicAndSoundScriptLinesDriveTheSoundManager()
+	{
+		NewGame();
+		Add(Sm.musicDictionary, "Theme", 100);
+		Add(Sm.musicDictionary, "Boss", 100);
+		AudioClip bang = Add(Sm.soundDictionary, "Bang", 0.5f);
+
+		Run("MUSIC_Theme_1_WAIT", "SOUND_Bang_0.5_OBJ_Worker");
+		StandIn.Frame(90);
+		AudioSource theme = Sm.CurrentMusic.AudioSource;
+		Assert.Equal("Theme", theme.clip.name);
+		Assert.Equal(1f, theme.volume);
+		Assert.Equal(0.5f, Sm.soundDictionary["Bang"].audio.AudioSource.volume);
+
+		Run("MUSIC_VOLUME_0.3_1_WAIT", "MUSIC_Boss_0");
+		StandIn.Frame(90);
+		Assert.Equal(0.3f, theme.volume, 3);
+		Assert.False(theme.isPlaying);
+		Assert.Equal("Boss", Sm.CurrentMusic.AudioSource.clip.name);
+		Assert.True(Sm.CurrentMusic.IsPlaying);
+
+		Run("MUSIC_TURNOFF");
+		StandIn.Frame(90);
+		Assert.False(Sm.CurrentMusic.IsPlaying);
+	}
+
+	// CharacterObject asks PlayerWalkSoundManager for the sound of the tile it steps onto, with its step count.
+	[Fact]
+	public void AStepPlaysTheWalkSoundOfTheFirstSoundTileThere()
+	{
+		NewGame();
+		var wood = new GameObject("Wood").AddComponent<SoundTileInfo>();
+		wood.walkSound = WalkSoundEnum.WOOD;
+		wood.priority = 1;
+		wood.tiles.AddRange(new[] { new Vector3Int(1, 0, 0), new Vector3Int(2, 0, 0) });
+		var grass = new GameObject("Grass").AddComponent<SoundTileInfo>();
+		grass.walkSound = WalkSoundEnum.GRASS;
+		grass.tiles.Add(new Vector3Int(1, 0, 0));
+		Sm.walkSoundDictionary.Add(WalkSoundEnum.GRASS, new List<SoundInfo> { new SoundInfo { audioClip = new AudioClip("Grass L", 0.2f) }, new SoundInfo { audioClip = new AudioClip("Grass R", 0.2f) } });
+		Sm.walkSoundDictionary.Add(WalkSoundEnum.WOOD, new List<SoundInfo> { new SoundInfo { audioClip = new AudioClip("Wood", 0.2f) } });
+		var walkSounds = new GameObject("PlayerWalkSoundManager").AddComponent<PlayerWalkSoundManager>();
+		StandIn.Frame(1);
+		var main = Player("Main cha!").GetComponent<PlayerCharacter>();
+
+		Assert.Equal("Grass L", walkSounds.WalkSound(new Vector3(1, 0.1f, 0), main, 0).audio.AudioSource.clip.name);
+		Assert.Equal("Grass R", walkSounds.WalkSound(new Vector3(1, 0, 0), main, 1).audio.AudioSource.clip.name);
+		Assert.Equal("Wood", walkSounds.WalkSound(new Vector3(2, 0, 0), main, 2).audio.AudioSource.clip.name);
+		Assert.Null(walkSounds.WalkSound(new Vector3(5, 5, 0), main, 3));
+	}
+}
