@@ -210,6 +210,12 @@ public static class Host
 		inv.itemInfos.Add("노래1", new ItemInfo { name = "노래", explanation = "앞에 있는 것에게 노래한다", sprite = new Sprite(), isConsumable = true, isInteractable = true });
 		inv.itemInfos.Add("중요아이템1", new ItemInfo { name = "고마 목소리", explanation = "고마를 부른다", maxCount = 1, sprite = new Sprite() });
 		Serialized(inv.itemInfos["중요아이템1"], "slot", inv.everySlots[5]);
+		// the hint a field object with AddInfomer shows beside itself: a trigger over its four neighbours
+		var informer = StandIn.NewPrefab("InteractionInformer");
+		informer.AddComponent<Animator>();
+		Box(informer, true).size = new Vector3(3, 3, 1);
+		informer.AddComponent<InteractionInformer>();
+		StandIn.RegisterPrefab("InteractionInformer", informer);
 
 		Obj("SoundManager").AddComponent<SoundManager>();
 		Obj("SaveManager").AddComponent<SaveManager>();

@@ -9,9 +9,14 @@ namespace UnityEngine
 		Dictionary<string, int> ints = new Dictionary<string, int>();
 		Dictionary<string, bool> bools = new Dictionary<string, bool>(), triggers = new Dictionary<string, bool>();
 		string state;
+		RuntimeAnimatorController controller;
 
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public float speed { get; set; } = 1f;
+		// A new controller brings its own parameters: the values start again from their defaults.
+		public RuntimeAnimatorController runtimeAnimatorController
+		{
+			get { return controller; }
+			set { if (value != controller) Rebind(); controller = value; }
+		}
 		public AnimatorControllerParameter[] parameters
 		{
 			get { return runtimeAnimatorController == null ? new AnimatorControllerParameter[0] : runtimeAnimatorController.parameters.ToArray(); }
@@ -22,17 +27,14 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { floats[name] = value; }
 		public float GetFloat(string name) { float v; floats.TryGetValue(name, out v); return v; }
 		public void SetInteger(string name, int value) { ints[name] = value; }
-		public int GetInteger(string name) { int v; ints.TryGetValue(name, out v); return v; }
-		// A trigger stays set until ResetTrigger or until the host takes it (StandInTakeTrigger).
+		// A trigger stays set until the host takes it (StandInTakeTrigger) or Rebind.
 		public void SetTrigger(string name) { triggers[name] = true; }
-		public void ResetTrigger(string name) { triggers.Remove(name); }
 		// Not Unity's: what the engine would do when a transition consumes the trigger.
 		public bool StandInTakeTrigger(string name) { return triggers.Remove(name); }
 
 		// Rebind resets the parameters to their defaults and the state to the start.
 		public void Rebind() { floats.Clear(); ints.Clear(); bools.Clear(); triggers.Clear(); state = null; }
 		public void Play(string stateName) { state = stateName; }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(state); }
 		// The clip of the controller named like the state last played, if any.
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
 		{
@@ -58,13 +60,7 @@ namespace UnityEngine
 		public AnimatorControllerParameterType type;
 	}
 
-	public struct AnimatorStateInfo
-	{
-		string state;
-		public AnimatorStateInfo(string state) { this.state = state; }
-		public bool IsName(string name) { return state == name; }
-		public float normalizedTime { get { return 1f; } }
-	}
+	public struct AnimatorStateInfo { }
 
 	public struct AnimatorClipInfo
 	{

@@ -8,28 +8,22 @@ namespace UnityEngine
 		float startedAt, offset;
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public AudioMixerGroup outputAudioMixerGroup { get; set; }
-		// Not Unity's: the last clip given to PlayOneShot.
-		public AudioClip StandInLastOneShot { get; private set; }
-		// True after Play until Stop or Pause (Play after Pause goes on from there): nothing ends by itself.
+		// True after Play until Stop: nothing ends by itself.
 		public bool isPlaying { get; private set; }
 		// The play position runs with the game's time while playing (and wraps when looping).
 		public float time
 		{
 			get
 			{
-				float t = isPlaying ? offset + (Time.time - startedAt) * pitch : offset;
+				float t = isPlaying ? offset + (Time.time - startedAt) : offset;
 				return loop && clip != null && clip.length > 0 ? t % clip.length : t;
 			}
 			set { offset = value; startedAt = Time.time; }
 		}
 		public void Play() { if (isPlaying) offset = 0; startedAt = Time.time; isPlaying = true; }
-		public void Pause() { offset = time; isPlaying = false; }
 		public void Stop() { isPlaying = false; offset = 0; }
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { StandInLastOneShot = clip; }
 	}
 
 	// A blank clip a host can make: new AudioClip("name", lengthInSeconds).

@@ -1,6 +1,4 @@
 // Stand-in for Unity's renderers, sprites, meshes and 2D URP lights (only what the game calls): records, nothing draws.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
 	public class Renderer : Component

@@ -32,10 +32,11 @@ namespace UnityEngine
 		// set by Application.Quit
 		public static bool QuitRequested { get; internal set; }
 
-		// Destroys everything (no messages) and clears scenes, registries, input, coroutines and time.
+		// Destroys everything as quitting does (OnDisable/OnDestroy, so static events lose their listeners)
+		// and clears scenes, registries, input, coroutines and time.
 		public static void Reset()
 		{
-			foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.comps) c.destroyed = true; }
+			foreach (GameObject g in objects.ToArray()) if (g && g.transform.par == null) DestroyNow(g);
 			objects.Clear(); components.Clear(); coroutines.Clear(); pendingDestroy.Clear(); pendingLoads.Clear();
 			scenes.Clear(); prefabs.Clear(); builders.Clear(); Resources.texts.Clear();
 			activeScene = buildingScene = null;

@@ -110,7 +110,7 @@ public class UIManager : MonoBehaviour {
             }
             lodingPanelObj.SetActive(false);
             SystemObj.SetActive(false);
-            if (Time.timeScale == 1) continue;
+            if (Time.timeScale == 0) continue;
             GameManager.instance.isOpenUI = false;
             yield return new WaitForSeconds(time_close_ui_panel);
         }

@@ -14,7 +14,13 @@ public class MainCharacter : PlayerCharacter
     
     protected IEnumerator SpecialAbility()
     {
-        yield break;
+        RaycastHit hit = CheckCollider(transform.position, GetCurretDirect() * 0.5f, lmAll);
+        if (item.isInteractable && hit.collider && hit.collider.tag == "NPC")
+            hit.collider.GetComponentInParent<NonPlayerCharacter>().AttempUseItem(this);
+        else if (item.isInteractable && hit.collider && hit.collider.tag == "FO")
+            hit.collider.GetComponent<FieldObject>().UseItem(this);
+        else
+            yield return StartCoroutine(UseItem(item.id));
     }
     
     public IEnumerator UseItemCor()

@@ -163,7 +163,7 @@ public class ItemInfo
 
                         InventoryManager.instance.consumableItemSlots[i].count = 0;
 
-                        i++;
+                        i = InventoryManager.instance.consumableItemSlots.Count;
                     }
                 } //슬롯 다시 정렬
             }
