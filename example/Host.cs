@@ -90,6 +90,7 @@ public static class Host
 			Ui<Text>("Dialogue", p.transform);
 			foreach (string i in new[] { "OnePixel", "DownFrame", "UpFrame" }) Ui<Image>(i, p.transform);
 			Ui<Button>("Next", p.transform);
+			for (int o = 1; typeof(T) == typeof(SelectionBallon) && o < 4; o++) Ui<Button>("Option " + o, p.transform);
 			return new BallonObjs { obj = p };
 		}
 		d.RightUpBallon = Part("RightUp");
@@ -268,7 +269,8 @@ public static class Host
 		box.AddComponent<BoxObject>();
 		var npc = Character<NonPlayerCharacter>("Worker");
 		npc.gameObject.AddComponent<InteractionObject>();
-		npc.transform.position = new Vector3(0, -2, 0);
+		npc.transform.Find("RayHit").tag = "NPC";
+		npc.transform.position = new Vector3(-1, 0, 0);
 	}
 
 	// The EventSystem's part: Submit clicks the selected button.

@@ -38,5 +38,8 @@ public static class Program
 		Console.WriteLine("== " + step + " (scenes: " + string.Join(", ", UnityEngine.SceneManagement.SceneManager.GetAllScenes().Select(s => s.name)) + ")");
 		foreach (PlayerCharacter p in UnityEngine.Object.FindObjectsOfType<PlayerCharacter>().OrderBy(p => p.MyPlayerNumber))
 			Console.WriteLine("   " + p.name + " at " + p.transform.position + (PlayControllManager.instance.currentPlayer == p ? " (playing)" : ""));
+		foreach (DialogueBallon b in UnityEngine.Object.FindObjectsOfType<DialogueBallon>())
+			if (b.currentBallonObj != null && b.currentBallonObj.DialogueText)
+				Console.WriteLine("   says: " + b.currentBallonObj.NameText.text + ": " + b.currentBallonObj.DialogueText.text.Split("<color")[0]);
 	}
 }

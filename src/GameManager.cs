@@ -482,11 +482,11 @@ public class GameManager : MonoBehaviour
                             }
                         }
 
-                        moveChar.newPathFlag = true;
+                        if (moveChar) moveChar.newPathFlag = true;
 
                         yield return null;
 
-                        yield return new WaitUntil(()=>!moveChar.isWalk);
+                        yield return new WaitUntil(()=>!moveChar || !moveChar.isWalk);
 
                         if (moveChar)
                         {
@@ -642,7 +642,7 @@ public class GameManager : MonoBehaviour
                                         forSplitInteractionFunc[3] = forSplitInteractionFunc[3].Replace(")", "");
                                         forSplitInteractionFunc[3] = forSplitInteractionFunc[3].Replace(" ", "");
                                         string[] spMovePos = forSplitInteractionFunc[3].Split(',');
-                                        moveObj.transform.position = new Vector3(int.Parse(spMovePos[0]), int.Parse(spMovePos[1]));
+                                        moveObj.transform.position += new Vector3(int.Parse(spMovePos[0]), int.Parse(spMovePos[1]));
                                         break;
                                     }
                                 case "WORLDPOS":
@@ -888,7 +888,7 @@ public class GameManager : MonoBehaviour
 
                             foreach (string evnt in interactionObject.eventResult[forSplitInteractionFunc[1]].ResultDestroyFo)
                             {
-                                GameObject forDestroy = GameObject.Find("d");
+                                GameObject forDestroy = GameObject.Find(evnt);
                                 if (forDestroy)
                                 {
                                     Destroy(forDestroy);
@@ -1411,7 +1411,7 @@ public class GameManager : MonoBehaviour
 
                                 Debug.Log("call " + currDial.currentNumberString + "//BRANCH_" + currCaller);
 
-                                for (int forDialJump = 0; forDialJump < itr.Count; forDialJump++)
+                                for (int forDialJump = 0; currCaller != "" && forDialJump < itr.Count; forDialJump++)
                                 {
                                     if (itr[forDialJump].Contains("BRANCH_" + currCaller))
                                     {
