@@ -10,7 +10,7 @@ public class DarimoonEmergencyStair : MonoBehaviour
 
     public List<string> playerOrder;
 
-    private void OnTriggerEnter(Collider other)
+    private void OnTriggerStay(Collider other)
     {
         if (other.gameObject.layer == LayerMask.NameToLayer("PlayerBlock") && other.gameObject.tag == "Player")
         {
@@ -21,9 +21,9 @@ public class DarimoonEmergencyStair : MonoBehaviour
                     if (!playerOrder.Contains(player.name))
                     {
                         playerOrder.Add(player.name);
+                        i++;
                     }
                     Destroy(player.gameObject);
-                    i++;
                     if (goal == i)
                     {
                         PlayControllManager.instance.formATeam = playerOrder.ToArray();

@@ -67,9 +67,9 @@ public class BoxObject : FieldObject
         if(character == null)
             return false;
    
+        lastPushChar = character;
         if (AttemptPush(character.GetMoveDirect()))
         {
-            lastPushChar = character;
             return true;
         }
             
