@@ -76,7 +76,7 @@ public static class Host
 	}
 
 	// A balloon prefab: four balloons, each with a name and a dialogue text, three images and a button.
-	static GameObject Balloon<T>(string name) where T : DialogueBallon
+	public static GameObject Balloon<T>(string name) where T : DialogueBallon
 	{
 		var g = StandIn.NewPrefab(name);
 		g.AddComponent<RectTransform>();

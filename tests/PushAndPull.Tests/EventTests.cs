@@ -74,34 +74,6 @@ public class EventTests
 		return d == null ? 0 : d.cnt;
 	}
 
-	// A balloon prefab: four balloons (name, dialogue, three images, `buttons` buttons)
-	static GameObject BalloonPrefab<T>(string name, int buttons) where T : DialogueBallon
-	{
-		var g = StandIn.NewPrefab(name);
-		g.AddComponent<RectTransform>();
-		var d = g.AddComponent<T>();
-		BallonObjs Part(string n)
-		{
-			var p = Host.Obj(n, g.transform);
-			p.AddComponent<RectTransform>();
-			p.AddComponent<Animator>();
-			foreach (string t in new[] { "Name", "Dialogue" }) Host.Obj(t, p.transform).AddComponent<Text>();
-			foreach (string i in new[] { "OnePixel", "DownFrame", "UpFrame" })
-			{
-				var o = Host.Obj(i, p.transform);
-				o.AddComponent<RectTransform>();
-				o.AddComponent<Image>();
-			}
-			for (int b = 0; b < buttons; b++) Host.Obj("Button" + b, p.transform).AddComponent<Button>();
-			return new BallonObjs { obj = p };
-		}
-		d.RightUpBallon = Part("RightUp");
-		d.LeftUpBallon = Part("LeftUp");
-		d.RightDownBallon = Part("RightDown");
-		d.LeftDownBallon = Part("LeftDown");
-		return g;
-	}
-
 	// J14
 	[Fact]
 	public void EventFilesAttachToTheirObjectsAndConditionsSortTheEvents()
@@ -189,8 +161,8 @@ public class EventTests
 	public void TalkTypesPickTheirBalloons()
 	{
 		AtWorker("{'list':{'hi':{'interactionData':['TALK_Worker_THINK_0.1_Hmm_WAIT','TALK_Worker_SHOUT_0.1_Hey_1']}}}");
-		GM.ThinkDialogueBallonPrefab = BalloonPrefab<DialogueBallon>("Think", 1);
-		GM.ShoutDialogueBallonPrefab = BalloonPrefab<DialogueBallon>("Shout", 1);
+		GM.ThinkDialogueBallonPrefab = Host.Balloon<DialogueBallon>("Think");
+		GM.ShoutDialogueBallonPrefab = Host.Balloon<DialogueBallon>("Shout");
 		Press("A Button");
 		DialogueBallon b = null;
 		Until(() => (b = GameObject.Find("Worker").GetComponentInChildren<DialogueBallon>()) && b.isTalk && b.currentBallonObj.nextButton.gameObject.activeSelf);
@@ -207,7 +179,6 @@ public class EventTests
 	{
 		AtWorker("{'list':{'ask':{'isCrtlBlock':true,'interactionData':['CHOICE_Worker_Pick one_Yes_yes_No_no','BRANCH_yes','RESULT_yes','BREAK','BRANCH_no','RESULT_no']}}," +
 			"'eventResult':{'yes':{'ResultCompleteEvent':['yes']},'no':{'ResultCompleteEvent':['no']}}}");
-		GM.SelectBallonPrefab = BalloonPrefab<SelectionBallon>("Select", 2);
 		Press("A Button");
 		SelectionBallon s = null;
 		Until(() => (s = GameObject.Find("Worker").GetComponentInChildren<SelectionBallon>()) && s.currentBallonObj.selectionButton[0].gameObject.activeSelf);
