@@ -87,8 +87,8 @@ public class DarimoonWarningChecker : MonoBehaviour
         if (targetScreenPoint.x <= 0.1f || targetScreenPoint.x >= 0.9f || targetScreenPoint.y <= 0.1f || targetScreenPoint.y >= 0.9f)
         {
             // 현재 눈에 보이는 공간으로 예상이 됨.
-            if (Mathf.Abs(Mathf.Abs(target.position.x) - Mathf.Abs(myPlayer.transform.position.x)) < 10f
-                && Mathf.Abs(Mathf.Abs(target.position.y) - Mathf.Abs(myPlayer.transform.position.y)) < 8f)
+            if (Mathf.Abs(target.position.x - myPlayer.transform.position.x) < 10f
+                && Mathf.Abs(target.position.y - myPlayer.transform.position.y) < 8f)
             {
                 Vector3 dir = (target.position - myPlayer.transform.position);
                 float wayOfPoint = Vector3.Distance(myPlayer.transform.position, target.position);

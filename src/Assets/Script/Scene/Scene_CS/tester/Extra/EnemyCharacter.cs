@@ -101,6 +101,7 @@ public class EnemyCharacter : CharacterObject
     public void StartTrace()
     {
         CatchCor = StartCoroutine(CatchCoroutine());
+        CheckInCameraCor = StartCoroutine(CheckInCamera());
         TraceMoveCor = StartCoroutine(EnemyMoveCoroutine(TraceRoute, 0, "TRACE"));
     }
 
@@ -534,9 +535,10 @@ public class EnemyCharacter : CharacterObject
         List<Vector3> res = new List<Vector3>();
         for (int i = 0; i < count; i++)
         {
-            if (CheckCollider(StartPos, lmBlock).collider == null)
+            Vector3 pos = StartPos + ranmdomPos[UnityEngine.Random.Range(0, 16)];
+            if (CheckCollider(pos, lmBlock).collider == null)
             {
-                res.Add(StartPos + ranmdomPos[UnityEngine.Random.Range(0, 16)]);
+                res.Add(pos);
             }
         }
         return res;
