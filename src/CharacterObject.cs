@@ -459,7 +459,9 @@ public class CharacterObject : MonoBehaviour
                         }
                         else
                         {
-                            CantMovePos.Add(next);
+                            // 캐릭터는 비켜날 수 있으니 다시 시도, 그 외에는 못 가는 타일로 기억
+                            if (!hit.collider.GetComponentInParent<CharacterObject>())
+                                CantMovePos.Add(next);
                             mvResult = MoveError.BLOCK;
                         }
                         break;

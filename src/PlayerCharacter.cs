@@ -1045,6 +1045,7 @@ public class PlayerCharacter : CharacterObject
     // 플레이어가 아닐 때 따라가기 옛 버전
     private IEnumerator FallowCoroutine()
     {
+        yield return null;
         while (true)
         {
             if (PlayControllManager.instance.PlayerNumber != MyPlayerNumber) // 플레이어 나의 차례가 아님

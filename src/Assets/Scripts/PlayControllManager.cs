@@ -557,7 +557,6 @@ public class PlayControllManager : MonoBehaviour
         {
             return;
         }
-        LastNewPlayerNumber--;
         // reset frame
         for (int i = 0; i < pf.Length; i++)
         {
@@ -577,6 +576,7 @@ public class PlayControllManager : MonoBehaviour
         {
             if (group.Contains(player))
             {
+                LastNewPlayerNumber--;
                 // remove group
                 if(group.Count == 1)
                 {

@@ -73,6 +73,7 @@ public class SadaryGame : FieldObject
 
         isFinished = false;
         yield return new WaitUntil(delegate () { return isFinished; });
+        CanvasObj.SetActive(false);
     }
 
     public void Link(String ft)

@@ -121,6 +121,7 @@ public class RhythmGame : MonoBehaviour
 
     public void StartRhytmeStage() {
         if(isStartStage) return;
+        Load();
         foreach (var bomb in BombBeats)
         {
             bomb.Init();

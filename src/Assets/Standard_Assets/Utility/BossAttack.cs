@@ -35,8 +35,6 @@ public class BossAttack : MonoBehaviour {
                 PlayerCharacter player = other.GetComponentInParent<PlayerCharacter>();
                 if (player)
                 {
-                    isAttack = true;
-
                     if (KnockBack)
                     {
                         enabled = false;
@@ -44,6 +42,7 @@ public class BossAttack : MonoBehaviour {
                         player.Init();
                         StartCoroutine(player.MoveCoroutine(true, KnockBackVec));
                     }
+                    isAttack = true;
 
                     PlayControllManager.instance.HitByBoss();
                     Invoke("ResetAttack", resetTime);

@@ -56,7 +56,7 @@ public class BossStageSetting : MonoBehaviour
 
         foreach (var PlayPattern in PlayBossPatterns)
         {
-            if (PlayPattern.Beat >= t)
+            if (PlayPattern.Beat > t)
                 break;
 
             indexS++;
@@ -64,7 +64,7 @@ public class BossStageSetting : MonoBehaviour
 
         foreach (var StopPattern in StopBossPatterns)
         {
-            if (StopPattern.Beat >= t)
+            if (StopPattern.Beat > t)
                 break;
 
             indexE++;

@@ -41,7 +41,7 @@ public class FishingGM : MonoBehaviour
 
         playTime = (int)musicTime;
 
-        while (playTime-- >= 0)
+        while (playTime-- > 0)
         {
             timer1.SetInteger("Number", playTime % 10);
             timer2.SetInteger("Number", (playTime / 10) % 10);
@@ -50,7 +50,7 @@ public class FishingGM : MonoBehaviour
             yield return new WaitForSeconds(1f);
         }
 
-        CameraManager.instance.ReadyMiniGame();
+        CameraManager.instance.FinishMiniGame();
     }
 
     public void InMagnet(int number)

@@ -2,12 +2,13 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-// 낚싯대 : 자석에 걸리면 클릭을 clickCount 만큼 해서 끌어올린다
+// 낚싯대 : 자석에 걸리면 자석이 돌아가기 전에 클릭을 clickCount 만큼 해서 끌어올린다
 public class FishingRod : MonoBehaviour
 {
     public IEnumerator Magnet(FishingMagnet magnet)
     {
-        while (magnet.currClick >= 0 && magnet.currClick < magnet.clickCount)
+        Vector3 pos = magnet.transform.position;
+        while (magnet.currClick >= 0 && magnet.currClick < magnet.clickCount && magnet.transform.position == pos)
         {
             if (Input.GetMouseButtonDown(0))
             {

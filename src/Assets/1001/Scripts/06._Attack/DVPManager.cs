@@ -15,18 +15,18 @@ public class DVPManager : MonoBehaviour
 
         if (dvm)
         {
-            if (Input.GetKeyDown(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.K))
+            if (Input.GetKey(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.K))
             {
                 SoundManager.instance.PlaySound("1", Camera.main.transform.position, false);
                 FindObjectOfType<PixelPerfectCamera>().pixelSnapping = true;
             }
-            if (Input.GetKeyDown(KeyCode.LeftShift) && Input.GetKeyDown(KeyCode.K))
+            if (Input.GetKey(KeyCode.LeftShift) && Input.GetKeyDown(KeyCode.K))
             {
                 SoundManager.instance.PlaySound("1", Camera.main.transform.position, false);
                 SoundManager.instance.PlaySound("1", Camera.main.transform.position, false);
                 FindObjectOfType<PixelPerfectCamera>().pixelSnapping = false;
             }
-            if (Input.GetKeyDown(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.L))
+            if (Input.GetKey(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.L))
             {
                 SoundManager.instance.PlaySound("1", Camera.main.transform.position, false);
                 SoundManager.instance.PlaySound("1", Camera.main.transform.position, false);
@@ -34,7 +34,7 @@ public class DVPManager : MonoBehaviour
                 QualitySettings.vSyncCount = 0;
                 Application.targetFrameRate = 60;
             }
-            if (Input.GetKeyDown(KeyCode.LeftShift) && Input.GetKeyDown(KeyCode.L))
+            if (Input.GetKey(KeyCode.LeftShift) && Input.GetKeyDown(KeyCode.L))
             {
                 SoundManager.instance.PlaySound("1", Camera.main.transform.position, false);
                 SoundManager.instance.PlaySound("1", Camera.main.transform.position, false);

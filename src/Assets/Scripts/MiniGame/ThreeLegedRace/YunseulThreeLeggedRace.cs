@@ -313,7 +313,7 @@ public class YunseulThreeLeggedRace : MonoBehaviour
 
     public void Arrive()
     {
-        interaction.EventOccur(false, null);
+        StartCoroutine(interaction.EventOccur(false, null));
     }
 
     public void StartSink()
