@@ -366,6 +366,7 @@ public class CharacterObject : MonoBehaviour
             blockCollider.center -= step;
             currentWalkCount += addCnt;
             CheckTileWhenMove(direct, _speed);
+            CheckGrassAndSoundTile(direct);
 
             if (!half && currentWalkCount * 2 >= goalWalkCnt)
             {
@@ -379,6 +380,18 @@ public class CharacterObject : MonoBehaviour
 
         CheckTileWhenArrive(direct);
         yield return StartCoroutine(WhenEndOfMoveCor());
+    }
+
+    // 밟고 지나가는 풀숲(HideTile)과 소리 타일(SoundTile)에 한 걸음마다 알림
+    private void CheckGrassAndSoundTile(Vector3 direct)
+    {
+        foreach (RaycastHit tile in Physics.RaycastAll(transform.position + Vector3.forward, Vector3.back, 2f, (1 << LayerMask.NameToLayer("HideTile")) | (1 << LayerMask.NameToLayer("SoundTile"))))
+        {
+            if (tile.collider.GetComponent<GrassTile>())
+                tile.collider.GetComponent<GrassTile>().Hide(rayHitCollider.gameObject, direct);
+            if (tile.collider.GetComponent<SoundTile>())
+                tile.collider.GetComponent<SoundTile>().Sound(gameObject, direct);
+        }
     }
 
     private void EndOfMove()

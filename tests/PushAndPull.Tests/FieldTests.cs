@@ -737,12 +737,12 @@ public class FieldTests
 	public void GrassHidesACharacterWhileItIsIn()
 	{
 		GrassTile grass = null;
-		var main = Enter(() => (grass = Host.Obj("Grass").AddComponent<GrassTile>()).transform.position = new Vector3(-1, 0, 0));
+		var main = Enter(() => Host.Box((grass = Host.Obj("Grass", null, "HideTile").AddComponent<GrassTile>()).gameObject, true).transform.position = new Vector3(-1, 0, 0));
 		var ray = main.rayHitCollider.gameObject;
 		void Walk()
 		{
 			StandIn.SetAxis("Horizontal", -1);
-			for (int i = 0; i < 40; i++) { StandIn.Frame(1); grass.Hide(ray, Vector3.left); }
+			StandIn.Frame(40);
 			StandIn.ReleaseAll();
 			StandIn.Frame(20);
 		}

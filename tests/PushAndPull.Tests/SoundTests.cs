@@ -35,13 +35,14 @@ public class SoundTests
 		AudioClip creak = Add(Sm.soundDictionary, "Creak", 0.5f, 6);
 		new GameObject("EnemyManager").AddComponent<EnemyManager>();
 		var seeker = Host.Character<EnemyCharacter>("Seeker");
-		seeker.transform.position = new Vector3(1, -2, 0);
-		var tile = new GameObject("SoundTile").AddComponent<SoundTile>();
-		tile.transform.position = new Vector3(1, 0, 0);
+		seeker.transform.position = new Vector3(0, -3, 0);
+		var tile = Host.Obj("SoundTile", null, "SoundTile").AddComponent<SoundTile>();
+		tile.transform.position = new Vector3(0, -1, 0);
 		Host.Box(tile.gameObject, true);
 		tile.enterSound.name = "Creak";
 		tile.exitSound.name = tile.arrivalSound.name = tile.passSound.name = "";
 		GameObject enemy = Host.Character<NonPlayerCharacter>("Guard").gameObject;
+		enemy.transform.position = new Vector3(-1, -1, 0);
 		StandIn.Frame(5);
 		enemy.tag = "ENEMY";
 
@@ -53,12 +54,15 @@ public class SoundTests
 		Assert.Equal(0, seeker.lastSoundSize);
 		tile.Sound(enemy, Vector3.left);
 
-		tile.Sound(player, Vector3.right);
+		tile.Sound(player, Vector3.down);
 		Assert.Equal(0, seeker.lastSoundSize);
-		tile.Sound(player, Vector3.left);
+		tile.Sound(player, Vector3.up);
 		StandIn.Frame(40);
 		Assert.False(tile.enterSound.sound.IsPlaying);
-		tile.Sound(player, Vector3.right);
+		// Main steps onto the tile: its creak reaches the seeker
+		StandIn.SetAxis("Vertical", -1);
+		StandIn.Frame(50);
+		StandIn.ReleaseAll();
 		Assert.Equal(4, seeker.lastSoundSize);
 		Assert.Null(Sm.PlaySound("Nothing", Vector3.zero, true));
 	}
