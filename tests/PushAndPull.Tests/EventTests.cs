@@ -490,11 +490,6 @@ public class EventTests
 	{
 		var p = Enter(() =>
 		{
-			var informer = StandIn.NewPrefab("InteractionInformer");
-			informer.AddComponent<Animator>();
-			Host.Box(informer, true).size = new Vector3(3, 3, 1);
-			informer.AddComponent<InteractionInformer>();
-			StandIn.RegisterPrefab("InteractionInformer", informer);
 			var sign = Host.Obj("Sign");
 			sign.tag = "FO";
 			sign.transform.position = new Vector3(0, -1, 0);

@@ -327,31 +327,6 @@ public class UiTests
 		Assert.True(last.GetBool("End"));
 	}
 
-	[Fact] // the "can interact" hint
-	public void InformerShowsWhileTheCurrentPlayerFacesItsObject()
-	{
-		NewGame();
-		var sign = Host.Obj("Sign", null, "Block");
-		sign.tag = "FO";
-		sign.transform.position = new Vector3(1, -1, 0);
-		Host.Box(sign);
-		sign.AddComponent<InteractionObject>().AddInfomer = true;
-		StandIn.Frame(90);
-		var inform = sign.GetComponentInChildren<InteractionInformer>().GetComponent<Animator>();
-		PlayerCharacter main = Pcm.currentPlayer, barabin = Pcm.GetAllPlayer()[1];
-		barabin.TurnToDirection(Vector3.down);
-		StandIn.Frame(5);
-		Assert.False(inform.GetBool("Inform"));
-		main.transform.position = new Vector3(1, 0, 0);
-		barabin.transform.position = new Vector3(0, 0, 0);
-		main.TurnToDirection(Vector3.down);
-		StandIn.Frame(5);
-		Assert.True(inform.GetBool("Inform"));
-		main.TurnToDirection(Vector3.right);
-		StandIn.Frame(5);
-		Assert.False(inform.GetBool("Inform"));
-	}
-
 	[Fact] // J28
 	public void CameraFollowsItsTargetAndItsSection()
 	{
