@@ -16,10 +16,11 @@ public static class Host
 	public static void Boot()
 	{
 		StandIn.Reset();
+		StandIn.RegisterScene("Lobby", () => { BuildManagers(); BuildTitle(); });
 		StandIn.RegisterScene("DemoLobbyScene", BuildTitle);
 		StandIn.RegisterScene("DemoFactoryScene", BuildDemoFactory);
 		StandIn.RegisterScene("EmptyScene", () => { });
-		StandIn.LoadFirstScene("DemoLobbyScene");
+		StandIn.LoadFirstScene("Lobby");
 		StandIn.Frame(2);
 	}
 
@@ -100,7 +101,8 @@ public static class Host
 		return g;
 	}
 
-	static void BuildTitle()
+	// The first scene, "Lobby", holds the managers (kept across scenes) and the title.
+	static void BuildManagers()
 	{
 		var gm = Obj("GameManager").AddComponent<GameManager>();
 		Transform root = gm.transform;
@@ -229,7 +231,11 @@ public static class Host
 		cm.myCam = cam.GetComponent<Camera>();
 		Serialized(cm, "camMoveSpeed", 0.1f);
 		Obj("Fade", cam.transform).AddComponent<Animator>();
+	}
 
+	// The title: New game, Load game, Close game and the overwrite warning.
+	static void BuildTitle()
+	{
 		var lobby = Lobby = Obj("DemoLobby").AddComponent<DemoLobby>();
 		lobby.canvasScaler = Ui<CanvasScaler>("Lobby Canvas", lobby.transform);
 		lobby.baseObj = Obj("Base", lobby.canvasScaler.transform);

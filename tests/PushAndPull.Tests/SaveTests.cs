@@ -51,7 +51,7 @@ public class SaveTests
 		Press(0, 2);
 		Assert.True(Host.Lobby.exception[0].activeSelf);
 		Assert.False(Host.Lobby.baseObj.activeSelf);
-		Assert.Equal(new[] { "DemoLobbyScene" }, Scenes());
+		Assert.Equal(new[] { "Lobby" }, Scenes());
 		Host.Lobby.closeException1();
 		Assert.False(Host.Lobby.exception[0].activeSelf);
 		Assert.True(Host.Lobby.baseObj.activeSelf);

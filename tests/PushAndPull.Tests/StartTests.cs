@@ -20,7 +20,8 @@ public class StartTests
 		Assert.NotNull(UIManager.instance);
 		Assert.NotNull(InventoryManager.instance);
 		Assert.Equal("바라빈", GameManager.instance.CharacterInfos["Barabin"].name);
-		Assert.Equal(new[] { "DemoLobbyScene" }, Scenes());
+		Assert.Equal(new[] { "Lobby" }, Scenes());
+		Assert.Empty(Object.FindObjectsOfType<PlayerCharacter>());
 	}
 
 	[Fact]
