@@ -926,7 +926,7 @@ public class GameManager : MonoBehaviour
                                         movePos = new Vector2((int)float.Parse(spMovePos[0]), (int)float.Parse(spMovePos[1]));
 
                                         CameraManager.instance.targetPos = movePos;
-                                        CameraManager.instance.SetCamTarget(null, false);
+                                        CameraManager.instance.SetCamTargetJustMove(null);
                                         if(float.Parse(forSplitInteractionFunc[3]) == 0)
                                         {
                                             CameraManager.instance.transform.position = movePos;

@@ -233,6 +233,20 @@ public class EventTests
 		Assert.Equal(new Vector3(5, -1, 0), GameObject.Find("Barrel").transform.position);
 	}
 
+	// J17: CAM_MOVE to a point waits until the camera is there, to an object with 0 it snaps, and the camera
+	// goes back to the player when the event ends
+	[Fact]
+	public void CameraLinesMoveTheCameraWhichReturnsToThePlayerAtTheEnd()
+	{
+		var p = AtWorker("{'list':{'cam':{'isCrtlBlock':true,'interactionData':['CAM_MOVE_(5,3)_1_WAIT','RESULT_far','WAIT_0.5','CAM_MOVE_Worker_0','WAIT_0.5']}}," +
+			"'eventResult':{'far':{'ResultCompleteEvent':['far']}}}");
+		Press("A Button");
+		Until(() => Done("far"));
+		Assert.True(Vector2.Distance(Camera.main.transform.position, new Vector2(5, 3)) <= 1);
+		Until(() => CameraManager.instance.GetCamTarget() == GameObject.Find("Worker"));
+		Until(() => CameraManager.instance.GetCamTarget() == p.gameObject);
+	}
+
 	// J18: conditions, items, memory, destroyed field objects, checkpoint
 	[Fact]
 	public void ResultsChangeConditionsItemsMemoryFieldObjectsAndSaveACheckpoint()
