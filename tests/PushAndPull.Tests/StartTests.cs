@@ -47,9 +47,15 @@ public class StartTests
 		Host.Lobby.NewGame();
 		StandIn.Frame(30);
 		StandIn.RegisterScene("Extra", () => new GameObject("ExtraThing"));
+		bool saved = false;
+		SaveManager.SaveEventFunc onSave = () => saved = true;
+		SaveManager.SaveCheckPointEvent += onSave;
+		GameManager.instance.StartCoroutine(GameManager.instance.WaitEnterScene("Extra", false));
 		GameManager.instance.EnterScene("Extra", true);
 		StandIn.Frame(30);
+		SaveManager.SaveCheckPointEvent -= onSave;
 		Assert.Equal(new[] { "DemoFactoryScene", "Extra" }, Scenes());
+		Assert.True(saved);
 		GameManager.instance.RemoveScene("Extra");
 		StandIn.Frame(2);
 		Assert.Null(GameObject.Find("ExtraThing"));
@@ -70,6 +76,20 @@ public class StartTests
 		Assert.Equal(new[] { "End" }, Scenes());
 		StandIn.Frame(60 * 2);
 		Assert.Equal(new[] { "DemoLobbyScene" }, Scenes());
+	}
+
+	[Fact]
+	public void TheOpeningGoesToItsNextSceneAndTheEndingLetsGoOfTheGame()
+	{
+		Host.Boot();
+		var opening = new GameObject("Opening").AddComponent<SampleOpening>();
+		opening.nextSc = "DemoFactoryScene";
+		opening.NextSc();
+		StandIn.Frame(2);
+		Assert.Equal(new[] { "DemoFactoryScene" }, Scenes());
+		new GameObject("Ending").AddComponent<SampleEndingScene>();
+		StandIn.Frame(2);
+		Assert.True(GameManager.instance == null);
 	}
 
 	[Fact]
