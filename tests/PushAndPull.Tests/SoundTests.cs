@@ -129,27 +129,38 @@ public class SoundTests
 		Assert.False(Sm.CurrentMusic.IsPlaying);
 	}
 
-	// CharacterObject asks PlayerWalkSoundManager for the sound of the tile it steps onto, with its step count.
+	// Each step of the player asks PlayerWalkSoundManager for the walk sound of the tile it steps onto (the step
+	// count picks the clip); where tile infos overlap, the lower priority wins; off them there is none.
 	[Fact]
 	public void AStepPlaysTheWalkSoundOfTheFirstSoundTileThere()
 	{
-		NewGame();
-		var wood = new GameObject("Wood").AddComponent<SoundTileInfo>();
-		wood.walkSound = WalkSoundEnum.WOOD;
-		wood.priority = 1;
-		wood.tiles.AddRange(new[] { new Vector3Int(1, 0, 0), new Vector3Int(2, 0, 0) });
-		var grass = new GameObject("Grass").AddComponent<SoundTileInfo>();
-		grass.walkSound = WalkSoundEnum.GRASS;
-		grass.tiles.Add(new Vector3Int(1, 0, 0));
+		Host.Boot();
 		Sm.walkSoundDictionary.Add(WalkSoundEnum.GRASS, new List<SoundInfo> { new SoundInfo { audioClip = new AudioClip("Grass L", 0.2f) }, new SoundInfo { audioClip = new AudioClip("Grass R", 0.2f) } });
 		Sm.walkSoundDictionary.Add(WalkSoundEnum.WOOD, new List<SoundInfo> { new SoundInfo { audioClip = new AudioClip("Wood", 0.2f) } });
-		var walkSounds = new GameObject("PlayerWalkSoundManager").AddComponent<PlayerWalkSoundManager>();
-		StandIn.Frame(1);
-		var main = Player("Main cha!").GetComponent<PlayerCharacter>();
-
-		Assert.Equal("Grass L", walkSounds.WalkSound(new Vector3(1, 0.1f, 0), main, 0).audio.AudioSource.clip.name);
-		Assert.Equal("Grass R", walkSounds.WalkSound(new Vector3(1, 0, 0), main, 1).audio.AudioSource.clip.name);
-		Assert.Equal("Wood", walkSounds.WalkSound(new Vector3(2, 0, 0), main, 2).audio.AudioSource.clip.name);
-		Assert.Null(walkSounds.WalkSound(new Vector3(5, 5, 0), main, 3));
+		StandIn.RegisterScene("Walk", () =>
+		{
+			Host.Obj("Grid").AddComponent<Grid>();
+			Host.Obj("StartTR");
+			Host.Obj("PlayerWalkSoundManager").AddComponent<PlayerWalkSoundManager>();
+			var wood = Host.Obj("Wood").AddComponent<SoundTileInfo>();
+			wood.walkSound = WalkSoundEnum.WOOD;
+			wood.priority = 1;
+			wood.tiles.AddRange(new[] { new Vector3Int(0, -1, 0), new Vector3Int(0, -2, 0) });
+			var grass = Host.Obj("Grass").AddComponent<SoundTileInfo>();
+			grass.walkSound = WalkSoundEnum.GRASS;
+			grass.tiles.Add(new Vector3Int(0, -1, 0));
+		});
+		GameManager.instance.EnterScene("Walk", false);
+		StandIn.Frame(30);
+		var main = PlayControllManager.instance.currentPlayer;
+		var heard = new List<string>();
+		StandIn.SetAxis("Vertical", -1);
+		for (int i = 0; i < 300 && main.transform.position != new Vector3(0, -3, 0); i++)
+		{
+			StandIn.Frame();
+			string clip = main.walkSound == null ? "-" : main.walkSound.audio.AudioSource.clip.name;
+			if (heard.Count == 0 || heard[heard.Count - 1] != clip) heard.Add(clip);
+		}
+		Assert.Equal(new[] { "-", "Grass L", "Wood", "-" }, heard);
 	}
 }
