@@ -755,6 +755,19 @@ public class FieldTests
 		Assert.Equal(LayerMask.NameToLayer("PlayerBlock"), ray.layer);
 	}
 
+	// J34: walking into a damage object bounces the walker back to its tile, and the object's event runs
+	[Fact]
+	public void ADamageObjectBouncesTheWalkerBackAndRunsItsEvent()
+	{
+		var main = Enter(() => Put("Spikes", "Default", "FO", 0, -1).AddComponent<DamageObject>(),
+			"Spikes:{'list':{'ouch':{'interactionData':['RESULT_hit']}},'eventResult':{'hit':{'ResultCompleteEvent':['hit']}}}");
+		Hold("Vertical", -1, 14);
+		Hold("Vertical", -1, 10);
+		StandIn.Frame(60);
+		Assert.Equal(Vector3.zero, main.transform.position);
+		Assert.True(GameManager.instance.completedEvnets.ContainsKey("hit"));
+	}
+
 	// J29: the ball key's cut scene: Barabin steps beside Main, turns into the ball Main carries, and Main
 	// walks around the key before its event
 	[Fact]

@@ -7,6 +7,10 @@ public class DamageObject : FieldObject
     public bool isAttack = true;
     public int damage = -1;
 
+    public override bool AttemptPush(CharacterObject character)
+    {
+        return true;
+    }
     public override bool Push(PlayerCharacter character)
     {
         Debug.Log("Push ");
