@@ -375,7 +375,7 @@ public class CharacterObject : MonoBehaviour
             }
         }
 
-        transform.position = RoundPos(transform.position);
+        transform.position = Constants.RoundVector3(transform.position);
         EndOfMove();
 
         CheckTileWhenArrive(direct);
@@ -421,8 +421,8 @@ public class CharacterObject : MonoBehaviour
         yield return null;
         newPathFlag = false;
         mvResult = MoveError.SUCCESS;
-        destination = RoundPos(destination);
-        Vector3 pos = RoundPos(transform.position);
+        destination = Constants.RoundVector3(destination);
+        Vector3 pos = Constants.RoundVector3(transform.position);
 
         if (destination.z != pos.z)
         {
@@ -495,8 +495,8 @@ public class CharacterObject : MonoBehaviour
     // 4방향 BFS. 목적지 타일은 막혀 있어도 도착 가능(계단, 캐릭터). 못 가면 null
     public List<Vector3> FindShortestPath(Vector3 startPos, Vector3 endPos, int maxLength = 30)
     {
-        Vector3 start = RoundPos(startPos);
-        Vector3 end = RoundPos(endPos);
+        Vector3 start = Constants.RoundVector3(startPos);
+        Vector3 end = Constants.RoundVector3(endPos);
         if (start.z != end.z)
             return null;
 
@@ -538,11 +538,6 @@ public class CharacterObject : MonoBehaviour
     {
         List<Vector3> path = FindShortestPath(startPos, endPos, LengthLongestPath);
         return path == null ? int.MaxValue : path.Count;
-    }
-
-    private Vector3 RoundPos(Vector3 v)
-    {
-        return new Vector3(Mathf.Round(v.x) + 0f, Mathf.Round(v.y) + 0f, Mathf.Round(v.z) + 0f);
     }
     #endregion
 
