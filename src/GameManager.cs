@@ -1054,7 +1054,7 @@ public class GameManager : MonoBehaviour
                         }
                         else if (forSplitInteractionFunc.Length == 5 && forSplitInteractionFunc[3] == "POS" && forSplitInteractionFunc[4].Split(',').Length == 2)
                         {
-                            string[] spMovePos = forSplitInteractionFunc[4].Split(',');
+                            string[] spMovePos = forSplitInteractionFunc[4].Replace("(", "").Replace(")", "").Split(',');
                             SoundManager.instance.PlaySound(forSplitInteractionFunc[1], float.Parse(forSplitInteractionFunc[2]), new Vector2(float.Parse(spMovePos[0]), float.Parse(spMovePos[1])), false);
                         }
                         else

@@ -124,8 +124,9 @@ public class SoundTests
 		Assert.Equal("Boss", Sm.CurrentMusic.AudioSource.clip.name);
 		Assert.True(Sm.CurrentMusic.IsPlaying);
 
-		Run("MUSIC_TURNOFF");
+		Run("SOUND_Bang_0.2_POS_(1,1)", "MUSIC_TURNOFF");
 		StandIn.Frame(90);
+		Assert.Equal(0.2f, Sm.soundDictionary["Bang"].audio.AudioSource.volume);
 		Assert.False(Sm.CurrentMusic.IsPlaying);
 	}
 
