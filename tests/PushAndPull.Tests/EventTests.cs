@@ -378,8 +378,8 @@ public class EventTests
 		},
 		("Safe", "{'list':{'open':{'useItem':'열쇠','interactionData':['RESULT_open']},'talk':{'interactionData':['RESULT_talk']}}," +
 			"'eventResult':{'open':{'ResultCompleteEvent':['opened'],'ResultRemoveItem':['열쇠']},'talk':{'ResultCompleteEvent':['talk']}}}"),
-		("Worker", "{'list':{'gift':{'useItem':'열쇠','interactionData':['RESULT_gift']},'other':{'useItem':'돌','interactionData':['RESULT_other']}}," +
-			"'eventResult':{'gift':{'ResultCompleteEvent':['gift']},'other':{'ResultCompleteEvent':['other']}}}"));
+		("Worker", "{'list':{'gift':{'useItem':'열쇠','unEvent':['gift'],'interactionData':['RESULT_gift']},'other':{'useItem':'돌','interactionData':['RESULT_other']}," +
+			"'more':{'useItem':'열쇠','interactionData':['RESULT_more']}},'eventResult':{'gift':{'ResultCompleteEvent':['gift']},'other':{'ResultCompleteEvent':['other']},'more':{'ResultCompleteEvent':['more']}}}"));
 		AddKeyItem();
 		InventoryManager.instance.AddItem("열쇠");
 		InventoryManager.instance.AddItem("열쇠");
@@ -392,8 +392,9 @@ public class EventTests
 		Assert.Equal(1, Count("열쇠"));
 
 		GameObject.Find("Worker").GetComponent<NonPlayerCharacter>().AttempUseItem(main);
-		Until(() => Done("gift"));
-		StandIn.Frame(30);
+		// gift, used up by its own result, leaves the loop going on to the next event of the same item
+		Until(() => Done("more"));
+		Assert.True(Done("gift"));
 		Assert.False(Done("other"));
 	}
 

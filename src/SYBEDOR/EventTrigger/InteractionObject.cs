@@ -96,7 +96,7 @@ public class InteractionObject : MonoBehaviour
 		if (satisfiedEventsByItem != null && satisfiedEventsByItem.Count > 0)
 		{
 			
-			foreach (var e in satisfiedEventsByItem)
+			foreach (var e in new List<KeyValuePair<string, EventData>>(satisfiedEventsByItem))
 			{
 				if (e.Value.useItem == itemId)
 				{
