@@ -401,6 +401,7 @@ public class UiTests
 		{
 			JsonFileSystem.SaveJsonFile("EventData/UiTestScene", "Door", new Note { title = "문", lines = new List<string> { "열기", "닫기" } });
 			JsonFileSystem.SaveJsonFile("EventData/UiTestScene", "Sign", "{\"title\":\"열기 표지\"}");
+			JsonFileSystem.SaveJsonFile("EventData/UiTestScene/Inner", "Lamp", "{\"title\":\"등\"}");
 			Assert.True(File.Exists(Path.Combine(folder, "Door.json")));
 			Assert.Contains(Directory.GetFiles(Application.persistentDataPath), f => Path.GetFileName(f).StartsWith("Door_"));
 			Note door = JsonFileSystem.LoadJsonFile<Note>("EventData/UiTestScene", "Door");
@@ -414,13 +415,15 @@ public class UiTests
 			List<string> all = JsonFileSystem.GetAllDirectory("EventData");
 			Assert.Contains("EventData/UiTestScene", all);
 			Assert.Contains("Worker", all);
-			Assert.Equal(new[] { "Door", "Sign" }, JsonFileSystem.CheckDirectory("EventData/UiTestScene").OrderBy(n => n));
-			Assert.Equal(2, JsonFileSystem.CheckDirectory<Note>("EventData/UiTestScene").Count);
+			// a nested folder's files are listed too
+			Assert.Equal(new[] { "Door", "Lamp", "Sign" }, JsonFileSystem.CheckDirectory("EventData/UiTestScene").OrderBy(n => n));
+			Assert.Equal(3, JsonFileSystem.CheckDirectory<Note>("EventData/UiTestScene").Count);
+			Assert.Equal(new[] { "Door", "Lamp", "Sign" }, JsonFileSystem.LoadAllJsonFile<Note>("EventData/UiTestScene").Keys.OrderBy(n => n));
 		}
 		finally
 		{
 			Directory.Delete(folder, true);
-			foreach (string name in new[] { "Door_*", "Sign_*" })
+			foreach (string name in new[] { "Door_*", "Sign_*", "Lamp_*" })
 				foreach (string copy in Directory.GetFiles(Application.persistentDataPath, name)) File.Delete(copy);
 		}
 	}

@@ -195,7 +195,7 @@ public class JsonFileSystem : MonoBehaviour
             {
                 if ((item.Attributes & FileAttributes.Directory) == FileAttributes.Directory)
                 {
-                    allFile.AddRange(CheckDirectory("EventData/" + item.Name));
+                    allFile.AddRange(CheckDirectory(_loadPath + "/" + item.Name));
                 }
                 else if (item.Extension == ".json")
                 {
@@ -226,7 +226,7 @@ public class JsonFileSystem : MonoBehaviour
             {
                 if ((item.Attributes & FileAttributes.Directory) == FileAttributes.Directory)
                 {
-                    allFile.AddRange(CheckDirectory<T>("EventData/" + item.Name));
+                    allFile.AddRange(CheckDirectory<T>(_loadPath + "/" + item.Name));
                 }
                 else if (item.Extension == ".json")
                 {
@@ -254,7 +254,7 @@ public class JsonFileSystem : MonoBehaviour
         Dictionary<string, T> loadDic = new Dictionary<string, T>();
 
 
-        TextAsset[] loadData = (TextAsset[])Resources.LoadAll(string.Format("{0}/", loadPath), typeof(TextAsset));
+        TextAsset[] loadData = (TextAsset[])Resources.LoadAll(string.Format("{0}/", _loadPath), typeof(TextAsset));
 
         DirectoryInfo dir = new DirectoryInfo(loadPath);
 
