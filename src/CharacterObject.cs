@@ -419,6 +419,7 @@ public class CharacterObject : MonoBehaviour
     public IEnumerator GoToDestination(Vector3 destination, bool isGuide = false)
     {
         yield return null;
+        bool newPath = !isGuide && newPathFlag; // 기다리는 동안 새 목적지가 들어왔음
         newPathFlag = false;
         mvResult = MoveError.SUCCESS;
         destination = Constants.RoundVector3(destination);
@@ -434,7 +435,8 @@ public class CharacterObject : MonoBehaviour
         }
         else if (CantMovePos.Contains(destination))
         {
-            mvResult = MoveError.DONTUSE;
+            newPathFlag = newPath; // 못 가는 타일 대신 새 목적지로 가도록 넘겨줌
+            mvResult = newPath ? MoveError.SUCCESS : MoveError.DONTUSE;
         }
         else
         {

@@ -110,6 +110,20 @@ public class CharacterTests
 		Assert.Equal(new[] { V(5, 0), V(4, 0), V(3, 0), V(2, 0) }, party.Select(p => p.transform.position));
 	}
 
+	// J5: a tile only the leader may cross (layer InaccessibleBlockWhenFollow) holds no follower for good: once
+	// the leader has moved on, they go round it and close up behind him
+	[Fact]
+	public void FollowersGoRoundATileOnlyTheLeaderMayCross()
+	{
+		var party = Game();
+		Put("NoFollow", "InaccessibleBlockWhenFollow", "Untagged", V(-2, 0));
+		Hold(12, "Horizontal=-1");
+		Hold(3, "Horizontal=-1");
+		Hold(150, "Horizontal=-1");
+		StandIn.Frame(300);
+		Assert.Equal(new[] { V(-6, 0), V(-5, 0), V(-4, 0), V(-3, 0) }, party.Select(p => p.transform.position));
+	}
+
 	static MoveError Go(CharacterObject c, Vector3 dest, int frames = 150)
 	{
 		c.gtdCor = c.StartCoroutine(c.GoToDestination(dest));
