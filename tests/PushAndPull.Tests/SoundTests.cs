@@ -69,6 +69,35 @@ public class SoundTests
 
 	static GameObject Player(string name) { return GameObject.Find(name); }
 
+	// A box the player pushes across a sound tile sounds it on entering and leaving, heard by enemies
+	[Fact]
+	public void APushedBoxSoundsTheSoundTilesItCrosses()
+	{
+		SoundTile tile = null;
+		EnemyCharacter seeker = null;
+		BoxObject box = null;
+		Fld.Enter(() =>
+		{
+			box = Fld.Crate(0, -1);
+			tile = Fld.Put("SoundTile", "SoundTile", "Untagged", 0, -2, true).AddComponent<SoundTile>();
+			new GameObject("EnemyManager").AddComponent<EnemyManager>();
+			(seeker = Host.Character<EnemyCharacter>("Seeker")).transform.position = new Vector3(3, -2, 0);
+		});
+		AudioClip creak = Add(Sm.soundDictionary, "Creak", 0.2f, 6), clack = Add(Sm.soundDictionary, "Clack", 0.2f);
+		tile.enterSound.name = "Creak";
+		tile.exitSound.name = "Clack";
+		tile.arrivalSound.name = tile.passSound.name = "";
+		Fld.Hold("Vertical", -1, 40);
+		Assert.Equal(new Vector3(0, -2, 0), box.transform.position);
+		Assert.Same(creak, tile.enterSound.sound.AudioSource.clip);
+		Assert.Equal(3, seeker.lastSoundSize);
+		Assert.Null(tile.exitSound.sound);
+		Fld.Hold("Vertical", -1, 30);
+		StandIn.Frame(30);
+		Assert.Equal(new Vector3(0, -3, 0), box.transform.position);
+		Assert.Same(clack, tile.exitSound.sound.AudioSource.clip);
+	}
+
 	[Fact]
 	public void MusicFadesInCrossFadesChangesVolumeMixerAndStops()
 	{

@@ -343,6 +343,12 @@ public class BoxObject : FieldObject
             {
                 isIntoWater = false;
             }
+
+            RaycastHit SoundHit = CheckCollider(transform.position + Vector3.forward, Vector3.back, 1 << LayerMask.NameToLayer("SoundTile"));
+            if (SoundHit.collider != null && SoundHit.collider.GetComponent<SoundTile>())
+            {
+                SoundHit.collider.GetComponent<SoundTile>().Sound(gameObject, direct);
+            }
         }
 
         //이동 블록용 콜라이더 센터로 되돌리기
