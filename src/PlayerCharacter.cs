@@ -1334,7 +1334,8 @@ public class PlayerCharacter : CharacterObject
     #region 교육용 코드
     public void BeAttack(int i)
     {
-
+        for (; i < 0; i++)
+            PlayControllManager.instance.Hit();
     }
 
     public void SetKey(bool set)

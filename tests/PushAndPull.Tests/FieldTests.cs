@@ -755,9 +755,10 @@ public class FieldTests
 		Assert.Equal(LayerMask.NameToLayer("PlayerBlock"), ray.layer);
 	}
 
-	// J34: walking into a damage object bounces the walker back to its tile, and the object's event runs
+	// J34: walking into a damage object bounces the walker back to its tile, costs a heart (invincible after, as
+	// for the other hits), and the object's event runs
 	[Fact]
-	public void ADamageObjectBouncesTheWalkerBackAndRunsItsEvent()
+	public void ADamageObjectBouncesTheWalkerBackCostsAHeartAndRunsItsEvent()
 	{
 		var main = Enter(() => Put("Spikes", "Default", "FO", 0, -1).AddComponent<DamageObject>(),
 			"Spikes:{'list':{'ouch':{'interactionData':['RESULT_hit']}},'eventResult':{'hit':{'ResultCompleteEvent':['hit']}}}");
@@ -765,6 +766,9 @@ public class FieldTests
 		Hold("Vertical", -1, 10);
 		StandIn.Frame(60);
 		Assert.Equal(Vector3.zero, main.transform.position);
+		Assert.Equal(2, PlayControllManager.instance.GetLife());
+		Assert.False(PlayControllManager.instance.HeartAni[2].GetBool("On"));
+		Assert.True(PlayControllManager.instance.GetInvincibility());
 		Assert.True(GameManager.instance.completedEvnets.ContainsKey("hit"));
 	}
 
