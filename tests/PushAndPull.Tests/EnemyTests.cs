@@ -266,6 +266,8 @@ public class EnemyTests
 		Assert.Equal(V(-3, 0), chaser.transform.position);
 		StandIn.Frame(30);
 		Assert.Equal(life - 1, PlayControllManager.instance.GetLife());
+		// the restart rebuilds the scene: its chaser sets off again and catches Main once more
+		Until(() => PlayControllManager.instance.GetLife() == life - 2, 1800);
 	}
 
 	static EnemyCharacter Seeker(float x, float y, params Vector3[] route)

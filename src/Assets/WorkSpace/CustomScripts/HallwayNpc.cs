@@ -34,6 +34,11 @@ public class HallwayNpc : NonPlayerCharacter
 
     public override void SetFollowTarget(GameObject target)
     {
+        if (target == null)
+        {
+            base.SetFollowTarget(target);
+            return;
+        }
         followTarget = target;
 
         if (followTarget)
