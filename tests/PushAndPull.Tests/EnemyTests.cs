@@ -270,6 +270,15 @@ public class EnemyTests
 		Until(() => PlayControllManager.instance.GetLife() == life - 2, 1800);
 	}
 
+	// J37: a chaser ending its step off screen jumps towards Main until it is in view, then follows and catches him
+	[Fact]
+	public void AChaserOffScreenJumpsIntoViewAndCatchesThePlayer()
+	{
+		var main = Enter(() => { Hallway(0); chaser.transform.position = V(0, -8); });
+		Until(() => main.myAnimator.GetBool("Sit Down"), 900);
+		Assert.Equal(V(0, -1), chaser.transform.position);
+	}
+
 	static EnemyCharacter Seeker(float x, float y, params Vector3[] route)
 	{
 		Host.Obj("EnemyManager").AddComponent<EnemyManager>();

@@ -175,8 +175,8 @@ public class HallwayNpc : NonPlayerCharacter
     void Jump()
     {
         var jumpPos = transform.position + (playerTarget.transform.position.y < transform.position.y ? Vector3.down : Vector3.up);
-        var jumpTestPos = Camera.main.WorldToViewportPoint(jumpPos);
-        if (jumpTestPos.x <= -0.05f || jumpTestPos.x >= 1.05f || jumpTestPos.y <= -0.05f || jumpTestPos.y >= 1.05f)
+        var jumpTestPos = Camera.main.WorldToViewportPoint(transform.position);
+        if (jumpTestPos.x < 0 || jumpTestPos.x > 1 || jumpTestPos.y < 0 || jumpTestPos.y > 1)
         {
             transform.position = jumpPos;
             sprintStart = 0;
