@@ -291,8 +291,8 @@ public class EnemyTests
 		return e;
 	}
 
-	// J38: the seeker walks its route, ransacks a box beside it, runs to a loud noise, goes back to the route and
-	// finishes it; the end of every seeker's route runs the hide-and-seek event
+	// J38: from the scene's start the seeker walks its route, ransacks a box beside it, runs to a loud noise, goes back
+	// to the route and finishes it; the end of every seeker's route runs the hide-and-seek event
 	[Fact]
 	public void TheSeekerWalksItsRouteChecksANoiseAndEndsTheGame()
 	{
@@ -305,7 +305,6 @@ public class EnemyTests
 		}, "HideAndSeek:{'list':{'end':{'interactionData':['RESULT_end']}},'eventResult':{'end':{'ResultCompleteEvent':['end']}}}");
 		SoundManager.instance.soundDictionary.Add("Clang", new SoundInfo { audioClip = new AudioClip("Clang", 1), soundSize = 9 });
 		Assert.Contains(seeker, EnemyManager.instance.AllEnemy);
-		seeker.StartTrace();
 		Until(() => seeker.transform.position == V(-6, -6));
 		SoundManager.instance.PlaySound("Clang", V(-8, -7), true);
 		Until(() => seeker.transform.position == V(-8, -7));
@@ -323,7 +322,6 @@ public class EnemyTests
 		EnemyCharacter seeker = null;
 		var main = Enter(() => seeker = Seeker(-8, 0, V(-4, 0)));
 		int life = PlayControllManager.instance.GetLife();
-		seeker.StartTrace();
 		Until(() => seeker.isCatching);
 		Assert.Equal("CHASE", seeker.aTraceType);
 		Assert.True(Vector3.Distance(seeker.transform.position, main.transform.position) < 2);
@@ -345,7 +343,6 @@ public class EnemyTests
 			for (int x = -12; x <= 0; x++) foreach (int y in new[] { -8, -7, -5, -4 }) Put("Wall", "Block", "Untagged", x, y);
 		}, "HideAndSeek:{'list':{'end':{'interactionData':['RESULT_end']}},'eventResult':{'end':{'ResultCompleteEvent':['end']}}}");
 		SoundManager.instance.soundDictionary.Add("Clang", new SoundInfo { audioClip = new AudioClip("Clang", 1), soundSize = 10 });
-		seeker.StartTrace();
 		StandIn.Frame(5);
 		SoundManager.instance.PlaySound("Clang", V(-6, -6), true);
 		Until(() => Done("end"), 1500);

@@ -22,6 +22,16 @@ public class HideAndSeekManager : MonoBehaviour
         }
     }
 
+    // 숨바꼭질 시작 : 씬을 다 불러오면 EnemyManager의 술래들이 경로를 돈다
+    IEnumerator Start()
+    {
+        yield return new WaitUntil(() => !GameManager.instance.isLoadingScene);
+        foreach (EnemyCharacter enemy in EnemyManager.instance.AllEnemy)
+        {
+            enemy.StartTrace();
+        }
+    }
+
     // 잡힘 : 하트를 잃고 체크포인트부터 다시
     public IEnumerator CatchPlayer()
     {
