@@ -1604,6 +1604,7 @@ public class GameManager : MonoBehaviour
 
         //interaction 연결
         yield return StartCoroutine(GetInteractionData());
+        yield return StartCoroutine(WaitEnterScene(sceneName, false));
         isLoadingScene = false;
     }
 

@@ -153,6 +153,13 @@ public class FieldTests
 		Assert.Equal(new Vector3(-4, -2, 0), p.transform.position);
 		Assert.True(p.isIntoWater);
 		Assert.Equal(life - 1, PlayControllManager.instance.GetLife());
+		// the restart returns the party to the scene's entry, free to walk
+		StandIn.Frame(120);
+		p = PlayControllManager.instance.currentPlayer;
+		Assert.Equal(Vector3.zero, p.transform.position);
+		Hold("Vertical", 1, 20);
+		StandIn.Frame(30);
+		Assert.Equal(Vector3.up, p.transform.position);
 	}
 
 	// J8, J10: a box crossing cracked ice breaks it behind; a box pushed into water sinks and fills it

@@ -6,14 +6,19 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // J2 title New/Load game, J22 checkpoints written to slot 66, J23 loading, J13 restart and game over.
-public class SaveTests
+public class SaveTests : System.IDisposable
 {
 	// The title with no save in slot 66 (the save folder lives as long as the test process).
 	static void Boot()
 	{
-		File.Delete(Path.Combine(Application.persistentDataPath, "SaveData66.es3"));
+		Wipe();
 		Reboot();
 	}
+
+	static void Wipe() { File.Delete(Path.Combine(Application.persistentDataPath, "SaveData66.es3")); }
+
+	// New game with DemoSave writes slot 66: no save outlives a test (the other files' New game would warn)
+	public void Dispose() { Wipe(); }
 
 	// The title again, as at the next start of the game; the game scene also holds DemoSave and a box
 	// kept by SaveFieldObject.
@@ -123,11 +128,40 @@ public class SaveTests
 		Assert.Equal(Start(), Player("Main cha!").transform.position);
 	}
 
+	// J13 after New game: the scene's entry is the checkpoint
+	[Fact]
+	public void AfterNewGameHitAndRestartReturnsToTheEntry()
+	{
+		Boot();
+		Press(0, 30);
+		Player("Main cha!").transform.position = new Vector3(4, -1, 0);
+		PlayControllManager.instance.HitAndRestart("");
+		StandIn.Frame(120);
+		Assert.Equal(Start(), Player("Main cha!").transform.position);
+	}
+
+	[Fact]
+	public void AfterNewGameGameOverAndSubmitReturnToTheEntry()
+	{
+		Boot();
+		Press(0, 30);
+		PlayControllManager.instance.SetLife(1);
+		Player("Main cha!").transform.position = new Vector3(4, -1, 0);
+		PlayControllManager.instance.Hit();
+		StandIn.Frame(300);
+		StandIn.SetButton("Submit", true);
+		StandIn.Frame(1);
+		StandIn.ReleaseAll();
+		StandIn.Frame(120);
+		Assert.Equal(Start(), Player("Main cha!").transform.position);
+	}
+
 	[Fact]
 	public void ACheckpointAskedForDuringAnEventIsTakenWhenTheEventEnds()
 	{
 		Boot();
 		Press(0, 30);
+		Wipe();
 		GameObject worker = GameObject.Find("Worker");
 		GameManager.instance.StartCoroutine(GameManager.instance.EventHandler(new List<string> { "WAIT_1" }, "Wait", worker, worker.GetComponent<InteractionObject>(), null, true));
 		SaveManager.instance.SaveCheckPointByEventHandler();
