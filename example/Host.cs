@@ -60,7 +60,7 @@ public static class Host
 	}
 
 	// A character the way its prefab holds it: sprite, shadow, animator, base collider, a ray-hit child
-	// on PlayerBlock and a Canvas with the four balloon anchors.
+	// on PlayerBlock, a player's "Point" animator and a Canvas with the four balloon anchors.
 	public static T Character<T>(string name, Transform parent = null) where T : CharacterObject
 	{
 		var g = Obj(name, parent, "PlayerBlock");
@@ -73,7 +73,9 @@ public static class Host
 		canvas.AddComponent<Canvas>();
 		foreach (string a in new[] { "BalloonLeftUp", "BalloonRightUp", "BalloonLeftDown", "BalloonRightDown" })
 			Obj(a, canvas.transform).transform.localPosition = new Vector3(a.Contains("Left") ? -1 : 1, a.Contains("Up") ? 1 : -1, 0);
-		return g.AddComponent<T>();
+		var c = g.AddComponent<T>();
+		if (c is PlayerCharacter p) p.PointAC = Obj("Point", g.transform).AddComponent<Animator>();
+		return c;
 	}
 
 	// A balloon prefab: four balloons, each with a name and a dialogue text, three images and a button.

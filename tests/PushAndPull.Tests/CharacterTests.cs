@@ -176,7 +176,8 @@ public class CharacterTests
 		Assert.Same(party[0], PlayControllManager.instance.currentPlayer);
 	}
 
-	// J7: in a dungeon B takes the player out of its group, A on another member merges the groups, a long B splits all
+	// J7: in a dungeon B takes the player out of its group, A on another member merges the groups (the merger's
+	// pointer, then each merged one's), a long B splits all
 	[Fact]
 	public void GroupsSplitAndMergeInADungeon()
 	{
@@ -198,6 +199,9 @@ public class CharacterTests
 		StandIn.Frame(40);
 		Hold(5, "A Button");
 		Assert.Equal(party, pcm.groups.Single());
+		StandIn.Frame(45);
+		Assert.True(party[0].PointAC.StandInTakeTrigger("MergeOther"));
+		Assert.All(party.Skip(1), p => Assert.True(p.PointAC.StandInTakeTrigger("Merged")));
 		Hold(80, "B Button");
 		Assert.Equal(4, pcm.groups.Count);
 	}
