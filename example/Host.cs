@@ -16,6 +16,9 @@ public static class Host
 	public static void Boot()
 	{
 		StandIn.Reset();
+		// the project's physics settings: a sensor light (layer SensorLight) is touched by the members' ray-hit
+		// children on PlayerBlock, not by their bodies on Default
+		Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Default"), LayerMask.NameToLayer("SensorLight"));
 		StandIn.RegisterScene("Lobby", () => { BuildManagers(); BuildTitle(); });
 		StandIn.RegisterScene("DemoLobbyScene", BuildTitle);
 		StandIn.RegisterScene("DemoFactoryScene", BuildDemoFactory);
@@ -59,11 +62,11 @@ public static class Host
 		return c;
 	}
 
-	// A character the way its prefab holds it: sprite, shadow, animator, base collider, a ray-hit child
-	// on PlayerBlock, a player's "Point" animator and a Canvas with the four balloon anchors.
+	// A character the way its prefab holds it: sprite, shadow, animator, base collider (on Default), a ray-hit
+	// child on PlayerBlock, a player's "Point" animator and a Canvas with the four balloon anchors.
 	public static T Character<T>(string name, Transform parent = null) where T : CharacterObject
 	{
-		var g = Obj(name, parent, "PlayerBlock");
+		var g = Obj(name, parent);
 		g.AddComponent<Animator>();
 		g.AddComponent<SpriteRenderer>();
 		Obj("Shadow", g.transform).AddComponent<SpriteRenderer>();

@@ -116,6 +116,10 @@ namespace UnityEngine
 			}).ToArray();
 		}
 
+		// The project's layer collision matrix (Physics settings): layer pairs that send each other no trigger messages.
+		internal static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+		public static void IgnoreLayerCollision(int layer1, int layer2) { ignoredLayers.Add((Math.Min(layer1, layer2), Math.Max(layer1, layer2))); }
+
 		// Trigger pairs touching at the last fixed step (3D and 2D alike), in collider creation order.
 		static HashSet<(Component, Component)> touching = new HashSet<(Component, Component)>();
 
@@ -132,7 +136,8 @@ namespace UnityEngine
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					var a = all[i]; var b = all[j];
-					if (a.flat != b.flat || !(a.trig || b.trig) || (a.rb == null && b.rb == null) || a.rb == b.rb) continue;
+					if (a.flat != b.flat || !(a.trig || b.trig) || (a.rb == null && b.rb == null) || a.rb == b.rb
+						|| ignoredLayers.Contains((Math.Min(a.c.gameObject.layer, b.c.gameObject.layer), Math.Max(a.c.gameObject.layer, b.c.gameObject.layer)))) continue;
 					Vector3 off = a.b.center - b.b.center, e = a.b.extents + b.b.extents;
 					if (!(Math.Abs(off.x) < e.x && Math.Abs(off.y) < e.y && (a.flat || Math.Abs(off.z) < e.z))) continue;
 					var key = (a.c, b.c);

@@ -38,7 +38,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in objects.ToArray()) if (g && g.transform.par == null) DestroyNow(g);
 			objects.Clear(); components.Clear(); coroutines.Clear(); pendingDestroy.Clear(); pendingLoads.Clear();
-			scenes.Clear(); prefabs.Clear(); builders.Clear(); Resources.texts.Clear();
+			scenes.Clear(); prefabs.Clear(); builders.Clear(); Resources.texts.Clear(); Physics.ignoredLayers.Clear();
 			activeScene = buildingScene = null;
 			building = frame = tick = 0;
 			now = fixedNow = 0;

@@ -84,7 +84,7 @@ public class EnemyTests
 			var wall = Host.Obj("Wall2D", null, "Block");
 			wall.transform.position = V(-3, -2.5f);
 			wall.AddComponent<BoxCollider2D>();
-			var s = Host.Obj("Light", g.transform, "Ignore Raycast");
+			var s = Host.Obj("Light", g.transform, "SensorLight");
 			s.AddComponent<Animator>();
 			Host.Box(s, true).size = new Vector3(3, 1, 1);
 			s.AddComponent<Rigidbody>();

@@ -109,8 +109,6 @@ public class GameModeTests
 		YunseulDungeonExitTile exit = null;
 		var main = Enter(() =>
 		{
-			// each member counts once at the goal: only the ray-hit child is on PlayerBlock
-			foreach (var f in Pcm.firendObjInfo.Values) f.prefab.layer = 0;
 			entry = At<YunseulDungeonEntryTile>("Entry", -1, 0, true);
 			entry.Blocks1 = new Collider[] { Host.Box(At<Transform>("Seal", 0, 1).gameObject) };
 			exit = At<YunseulDungeonExitTile>("Exit", -3, 0);
