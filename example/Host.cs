@@ -12,13 +12,15 @@ public static class Host
 	public static readonly string[] Party = { "Main cha!", "Barabin", "Baramil", "Mayo" };
 	public static DemoLobby Lobby;
 
-	// Resets the stand-in, registers the prefabs and scenes and loads the title scene.
-	public static void Boot()
+	// Resets the stand-in, registers the prefabs and scenes and loads the title scene. A save folder set for
+	// the run (StandIn.PersistentDataPath: the tests') is emptied unless kept, so that each boot starts with no save.
+	public static void Boot(bool keepSaves = false)
 	{
 		StandIn.Reset();
 		// the project's physics settings: a sensor light (layer SensorLight) is touched by the members' ray-hit
 		// children on PlayerBlock, not by their bodies on Default
 		Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Default"), LayerMask.NameToLayer("SensorLight"));
+		if (!keepSaves && System.IO.Directory.Exists(StandIn.PersistentDataPath)) System.IO.Directory.Delete(StandIn.PersistentDataPath, true);
 		StandIn.RegisterScene("Lobby", () => { BuildManagers(); BuildTitle(); });
 		StandIn.RegisterScene("DemoLobbyScene", BuildTitle);
 		StandIn.RegisterScene("DemoFactoryScene", BuildDemoFactory);
@@ -282,6 +284,7 @@ public static class Host
 		npc.gameObject.AddComponent<InteractionObject>();
 		npc.transform.Find("RayHit").tag = "NPC";
 		npc.transform.position = new Vector3(-1, 0, 0);
+		Obj("DemoSave").AddComponent<DemoSave>();
 	}
 
 	// The EventSystem's part: Submit clicks the selected button.
@@ -289,5 +292,15 @@ public static class Host
 	{
 		var b = Selectable.StandInSelected as Button;
 		if (b) b.onClick.Invoke();
+	}
+
+	// Its navigation: Vertical moves the selection to the next active button beside it (down) or the one before (up).
+	public static void Navigate(float vertical)
+	{
+		var b = Selectable.StandInSelected;
+		if (!b || !b.gameObject.activeInHierarchy || vertical == 0) return;
+		Button[] row = Array.FindAll(b.transform.parent.GetComponentsInChildren<Button>(), x => x.transform.parent == b.transform.parent);
+		int i = Array.IndexOf(row, b) + (vertical < 0 ? 1 : -1);
+		if (i >= 0 && i < row.Length) row[i].Select();
 	}
 }

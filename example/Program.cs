@@ -1,18 +1,21 @@
-// Starts the game on the stand-in: boots the title scene, presses New game, then reads one step a line
-// from standard input: the axes and buttons held (Horizontal=1, Run, A_Button, key:1, Submit, ...) and the
-// number of frames, e.g. "Horizontal=1 Run 30". After each step it prints where each party member stands.
+// Starts the game on the stand-in: boots the title scene, presses New game (with the argument "title" it stays
+// on the title), then reads one step a line from standard input: the axes and buttons held (Horizontal=1, Run,
+// A_Button, key:1, Submit, ...) and the number of frames, e.g. "Horizontal=1 Run 30". As the EventSystem does,
+// Vertical moves the selected button and Submit clicks it. After each step it prints where each party member stands
+// and the button selected.
 using System;
 using System.Linq;
 using UnityEngine;
 
 public static class Program
 {
-	public static void Main()
+	public static void Main(string[] args)
 	{
 		Host.Boot();
-		Host.Click(); // New game
+		bool title = args.Contains("title");
+		if (!title) Host.Click(); // New game
 		StandIn.Frame(30);
-		Print("New game");
+		Print(title ? "title" : "New game");
 		string line;
 		while ((line = Console.ReadLine()) != null && !StandIn.QuitRequested)
 		{
@@ -26,6 +29,7 @@ public static class Program
 				else if (t.StartsWith("key:")) StandIn.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), "Alpha" + t.Substring(4)), true);
 				else StandIn.SetButton(t.Replace('_', ' '), true);
 			}
+			Host.Navigate(Input.GetAxisRaw("Vertical"));
 			if (tokens.Contains("Submit")) Host.Click();
 			StandIn.Frame(frames);
 			StandIn.ReleaseAll();
@@ -38,6 +42,8 @@ public static class Program
 		Console.WriteLine("== " + step + " (scenes: " + string.Join(", ", UnityEngine.SceneManagement.SceneManager.GetAllScenes().Select(s => s.name)) + ")");
 		foreach (PlayerCharacter p in UnityEngine.Object.FindObjectsOfType<PlayerCharacter>().OrderBy(p => p.MyPlayerNumber))
 			Console.WriteLine("   " + p.name + " at " + p.transform.position + (PlayControllManager.instance.currentPlayer == p ? " (playing)" : ""));
+		var selected = UnityEngine.UI.Selectable.StandInSelected;
+		if (selected && selected.gameObject.activeInHierarchy) Console.WriteLine("   selected: " + selected.name);
 		foreach (DialogueBallon b in UnityEngine.Object.FindObjectsOfType<DialogueBallon>())
 			if (b.currentBallonObj != null && b.currentBallonObj.DialogueText)
 				Console.WriteLine("   says: " + b.currentBallonObj.NameText.text + ": " + b.currentBallonObj.DialogueText.text.Split("<color")[0]);

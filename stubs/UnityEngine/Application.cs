@@ -6,12 +6,11 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		static string persistent;
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-		// a folder under the system temp folder, made once per process
+		// the product's fixed folder under the user's local application data (StandIn.PersistentDataPath moves it)
 		public static string persistentDataPath
 		{
-			get { return persistent ?? (persistent = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "PushAndPull-" + Environment.ProcessId)).FullName); }
+			get { return Directory.CreateDirectory(StandIn.PersistentDataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PushAndPull")).FullName; }
 		}
 		public static int targetFrameRate { get; set; } = -1;
 		public static void Quit() { StandIn.QuitRequested = true; }

@@ -29,6 +29,8 @@ namespace UnityEngine
 			get { return resourcesFolder ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
 			set { resourcesFolder = value; }
 		}
+		// where Application.persistentDataPath points instead of the product's folder (kept by Reset)
+		public static string PersistentDataPath { get; set; }
 		// set by Application.Quit
 		public static bool QuitRequested { get; internal set; }
 

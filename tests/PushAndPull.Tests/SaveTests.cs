@@ -1,37 +1,26 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 // J2 title New/Load game, J22 checkpoints written to slot 66, J23 loading, J13 restart and game over.
-public class SaveTests : System.IDisposable
+public class SaveTests
 {
-	// The title with no save in slot 66 (the save folder lives as long as the test process).
-	static void Boot()
-	{
-		Wipe();
-		Reboot();
-	}
-
-	static void Wipe() { File.Delete(Path.Combine(Application.persistentDataPath, "SaveData66.es3")); }
-
-	// New game with DemoSave writes slot 66: no save outlives a test (the other files' New game would warn)
-	public void Dispose() { Wipe(); }
-
-	// The title again, as at the next start of the game; the game scene also holds DemoSave and a box
+	// The title with no save in slot 66 (Host.Boot empties the tests' save folder); the game scene's box is
 	// kept by SaveFieldObject.
-	static void Reboot()
+	static void Boot(bool keepSaves = false)
 	{
-		Host.Boot();
+		Host.Boot(keepSaves);
 		StandIn.RegisterScene("DemoFactoryScene", () =>
 		{
 			Host.BuildDemoFactory();
 			GameObject.Find("Box").AddComponent<SaveFieldObject>();
-			new GameObject("DemoSave").AddComponent<DemoSave>();
 		});
 	}
+
+	// The title again, as at the next start of the game.
+	static void Reboot() { Boot(true); }
 
 	static void Press(int button, int frames)
 	{
@@ -60,6 +49,25 @@ public class SaveTests : System.IDisposable
 		Host.Lobby.closeException1();
 		Assert.False(Host.Lobby.exception[0].activeSelf);
 		Assert.True(Host.Lobby.baseObj.activeSelf);
+	}
+
+	[Fact] // the worker's greeting takes the checkpoint that the scene's DemoSave writes to slot 66
+	public void TalkingToTheWorkerIsSavedAndLoadGameGoesOnFromThere()
+	{
+		Boot();
+		Press(0, 30);
+		StandIn.SetAxis("Horizontal", -1);
+		StandIn.Frame(14);
+		for (int i = 0; i < 3; i++)
+		{
+			StandIn.SetButton("A Button", true);
+			StandIn.Frame(2);
+			StandIn.ReleaseAll();
+			StandIn.Frame(90);
+		}
+		Reboot();
+		Press(1, 60);
+		Assert.Equal(new[] { "다시" }, GameObject.Find("Worker").GetComponent<InteractionObject>().satisfiedEvents.Select(e => e.Key));
 	}
 
 	[Fact]
@@ -161,7 +169,7 @@ public class SaveTests : System.IDisposable
 	{
 		Boot();
 		Press(0, 30);
-		Wipe();
+		System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "SaveData66.es3")); // the entry's checkpoint
 		GameObject worker = GameObject.Find("Worker");
 		GameManager.instance.StartCoroutine(GameManager.instance.EventHandler(new List<string> { "WAIT_1" }, "Wait", worker, worker.GetComponent<InteractionObject>(), null, true));
 		SaveManager.instance.SaveCheckPointByEventHandler();

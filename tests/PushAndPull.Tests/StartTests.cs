@@ -6,6 +6,13 @@ using Xunit;
 // The stand-in is one world: tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+static class TestSaves
+{
+	// The tests' saves go to a folder of their own (Host.Boot empties it), never to the product's.
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void Init() { StandIn.PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "PushAndPull-" + System.Environment.ProcessId); }
+}
+
 public class StartTests
 {
 	static string[] Scenes() { return SceneManager.GetAllScenes().Select(s => s.name).ToArray(); }
@@ -93,10 +100,13 @@ public class StartTests
 	}
 
 	[Fact]
-	public void CloseGameQuits()
+	public void VerticalSelectsCloseGameAndSubmitQuits()
 	{
 		Host.Boot();
-		Host.Lobby.buttons[2].onClick.Invoke();
+		Host.Navigate(-1);
+		Host.Navigate(-1);
+		Host.Navigate(-1);
+		Host.Click();
 		Assert.True(StandIn.QuitRequested);
 	}
 }
