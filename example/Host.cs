@@ -165,6 +165,7 @@ public static class Host
 			Btn(pause[i], ui.DemoSystemObj.transform, () => ui.SetDemoSystemActive(n)).transform.position = new Vector3(960, 700 - 200 * i, 0);
 		}
 		ui.saveBtn = Btn("Save", ui.SystemObj.transform, null);
+		Btn("Inventory", ui.SystemObj.transform, ui.OpenInventory);
 		ui.nullBtn = Btn("Null", canvas.transform, null);
 		foreach (string t in new[] { "NextLeft", "NextRight", "CurrLeft", "CurrRight" }) Obj(t, ui.noteObj.transform);
 		ui.nextLeftPageTR = ui.noteObj.transform.Find("NextLeft");
@@ -198,8 +199,8 @@ public static class Host
 		inv.currItemExplanation = Ui<Text>("ItemExplanation", ui.inventoryObj.transform);
 		inv.ClickItemWindow = Obj("ClickItemWindow", ui.inventoryObj.transform);
 		inv.useBtn = Btn("Use", inv.ClickItemWindow.transform, inv.UseItem);
-		inv.nullBtn = Btn("NullItem", inv.ClickItemWindow.transform, null);
 		Btn("HandOn", inv.ClickItemWindow.transform, inv.HandOnItem);
+		inv.nullBtn = Btn("NullItem", inv.ClickItemWindow.transform, null);
 		inv.ClickItemWindow.SetActive(false);
 		inv.HandImg = Ui<Image>("Hand", canvas.transform);
 		inv.HandCount = Ui<Text>("HandCount", canvas.transform);
@@ -287,11 +288,11 @@ public static class Host
 		Obj("DemoSave").AddComponent<DemoSave>();
 	}
 
-	// The EventSystem's part: Submit clicks the selected button.
+	// The EventSystem's part: Submit clicks the selected button if it is active and enabled.
 	public static void Click()
 	{
 		var b = Selectable.StandInSelected as Button;
-		if (b) b.onClick.Invoke();
+		if (b && b.isActiveAndEnabled) b.onClick.Invoke();
 	}
 
 	// Its navigation: Vertical moves the selection to the next active button beside it (down) or the one before (up).

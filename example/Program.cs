@@ -1,8 +1,8 @@
 // Starts the game on the stand-in: boots the title scene, presses New game (with the argument "title" it stays
 // on the title), then reads one step a line from standard input: the axes and buttons held (Horizontal=1, Run,
 // A_Button, key:1, Submit, ...) and the number of frames, e.g. "Horizontal=1 Run 30". As the EventSystem does,
-// Vertical moves the selected button and Submit clicks it. After each step it prints where each party member stands
-// and the button selected.
+// Vertical moves the selected button and Submit clicks it. After each step it prints where each party member stands,
+// the button selected and the open inventory or notebook.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -44,6 +44,9 @@ public static class Program
 			Console.WriteLine("   " + p.name + " at " + p.transform.position + (PlayControllManager.instance.currentPlayer == p ? " (playing)" : ""));
 		var selected = UnityEngine.UI.Selectable.StandInSelected;
 		if (selected && selected.gameObject.activeInHierarchy) Console.WriteLine("   selected: " + selected.name);
+		var ui = UIManager.instance;
+		if (ui.inventoryObj.activeSelf) Console.WriteLine("   inventory: " + string.Join(" | ", InventoryManager.instance.everySlots.Select(s => s.myName.text + " " + s.myText.text)) + ", hand: " + InventoryManager.instance.HandCount.text);
+		if (ui.noteObj.activeSelf) Console.WriteLine("   notebook page " + ui.currentPage + ": " + string.Join(", ", ui.Pages.SelectMany(p => p.NoteInfos).Where(n => n.Value.activeInHierarchy).Select(n => n.Key)));
 		foreach (DialogueBallon b in UnityEngine.Object.FindObjectsOfType<DialogueBallon>())
 			if (b.currentBallonObj != null && b.currentBallonObj.DialogueText)
 				Console.WriteLine("   says: " + b.currentBallonObj.NameText.text + ": " + b.currentBallonObj.DialogueText.text.Split("<color")[0]);

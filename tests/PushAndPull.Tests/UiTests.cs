@@ -51,10 +51,13 @@ public class UiTests
 		GameObject.Find("Worker").GetComponent<InteractionObject>().SetInteraction(JsonConvert.DeserializeObject<EventList>(json));
 	}
 
-	// The inventory as the player meets it: the slot is selected, A opens the item window, Submit clicks a button.
+	// The inventory as the player meets it: the system menu's Inventory button (below Save), the slot selected,
+	// A opens the item window, Submit clicks a button.
 	static void Open(int slot)
 	{
-		Inv.StartCoroutine(Inv.OpenInventory());
+		Press("System");
+		Host.Navigate(-1);
+		Host.Click();
 		StandIn.Frame(1);
 		Inv.everySlots[slot].myBtn.Select();
 	}
@@ -94,6 +97,7 @@ public class UiTests
 		Inv.RemoveItem("아이템1");
 		Assert.Equal(new[] { "노래1", "돌", null }, Inv.consumableItemSlots.Take(3).Select(s => s.info?.id));
 		Assert.Equal(new[] { 1, 1, 0 }, Inv.consumableItemSlots.Take(3).Select(s => s.count));
+		Assert.Equal(new[] { "노래 1 True", "돌 1 True", "  False" }, Inv.consumableItemSlots.Take(3).Select(s => s.myName.text + " " + s.myText.text + " " + s.img.enabled));
 		Assert.Equal(new[] { "노래1", "돌", "중요아이템1" }, Inv.itemSaveDatas.Select(d => d.name));
 		Inv.AddItem("아이템1");
 		Assert.Same(Inv.itemInfos["아이템1"], Inv.consumableItemSlots[2].info);
@@ -125,18 +129,36 @@ public class UiTests
 		Assert.False(Ui.inventoryObj.activeSelf);
 	}
 
+	[Fact] // J25, J26: the system menu's Inventory button opens it (the party holds still), Vertical picks an item, B closes it
+	public void TheSystemMenuOpensTheInventoryWhereVerticalPicksAndBCloses()
+	{
+		NewGame();
+		Inv.AddItem("아이템1");
+		Inv.AddItem("노래1");
+		Open(0);
+		Assert.True(Ui.inventoryObj.activeSelf);
+		Assert.True(GameManager.instance.isOpenUI);
+		Host.Navigate(-1);
+		Assert.Equal("노래", Inv.currItemName.text);
+		Press("B Button", 30);
+		Assert.False(Ui.inventoryObj.activeSelf);
+		Assert.False(GameManager.instance.isOpenUI);
+		Host.Click(); // Submit no longer reaches the hidden slot
+		Assert.False(Inv.ClickItemWindow.activeSelf);
+	}
+
 	[Fact] // J12: an item Main uses while facing an NPC or a field object runs their item event
 	public void HeldItemReachesWhatMainFaces()
 	{
 		NewGame();
-		Give("{list:{'노래 듣기':{useItem:'노래1',interactionData:['RESULT_듣기']}},eventResult:{'듣기':{ResultCompleteEvent:['노래 들음']}}}");
 		var main = Object.FindObjectOfType<MainCharacter>();
 		GameObject.Find("Worker").transform.position = new Vector3(0, -1, 0);
 		main.TurnToDirection(Vector3.down);
 		Inv.AddItem("노래1");
-		OpenAndClick(0, "Use");
-		StandIn.Frame(10);
-		Assert.True(GameManager.instance.completedEvnets.ContainsKey("노래 들음"));
+		OpenAndClick(0, "Use"); // the worker's shipped song event: a line, then 노래1 is used up
+		StandIn.Frame(60);
+		Press("Submit", 60);
+		Assert.Empty(Inv.itemSaveDatas);
 
 		var crate = Host.Obj("Crate", null, "Block");
 		crate.tag = "FO";
@@ -288,6 +310,32 @@ public class UiTests
 		Assert.Same(first.myPageTR, first.leftPageTR.parent);
 		Assert.DoesNotContain(first.btns, b => b.enabled);
 		Assert.True(second.btns.All(b => b.enabled));
+	}
+
+	[Fact] // J26: Map opens the notebook at its page; Horizontal turns to the next or previous page with a memory; B closes
+	public void TheNotebookShowsItsPageAndTurnsToPagesWithMemories()
+	{
+		NewGame();
+		Give("{list:{},eventResult:{'창고':{ResultAddMemory:['창고 기억']},'공장':{ResultAddMemory:['공장 기억']}}}");
+		Run("RESULT_창고");
+		UIPage first = Ui.Pages[0], second = Ui.Pages[1];
+		void Turn(float h) { StandIn.SetAxis("Horizontal", h); StandIn.Frame(3); StandIn.ReleaseAll(); StandIn.Frame(2); }
+		Press("System");
+		Press("Map");
+		Assert.True(first.leftPageTR.gameObject.activeInHierarchy);
+		Assert.True(GameManager.instance.isOpenUI);
+		Turn(1);
+		Assert.True(second.NoteInfos["창고 기억"].activeInHierarchy);
+		Assert.False(first.leftPageTR.gameObject.activeInHierarchy);
+		Turn(-1);
+		Assert.Equal(1, Ui.currentPage);
+		Run("RESULT_공장");
+		Turn(-1);
+		Assert.True(first.NoteInfos["공장 기억"].activeInHierarchy);
+		Assert.False(second.rightPageTR.gameObject.activeInHierarchy);
+		Press("B Button", 30);
+		Assert.False(Ui.noteObj.activeSelf);
+		Assert.False(GameManager.instance.isOpenUI);
 	}
 
 	[Fact] // J27

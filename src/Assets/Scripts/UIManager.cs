@@ -103,6 +103,7 @@ public class UIManager : MonoBehaviour {
                 if (Input.GetButtonUp("System")) { Time.timeScale = 1; break; }
                 yield return null;
             }
+            if (inventoryObj.activeSelf) yield return StartCoroutine(InventoryManager.instance.OpenInventory()); // 메뉴의 인벤토리 버튼
             if(SystemObj.activeSelf == false) {
                 Time.timeScale = 1;
                 GameManager.instance.isOpenUI = false;
@@ -110,6 +111,16 @@ public class UIManager : MonoBehaviour {
             }
             lodingPanelObj.SetActive(false);
             SystemObj.SetActive(false);
+            if (noteObj.activeSelf) { Pages[currentPage].leftPageTR.parent = currLeftPageTR; Pages[currentPage].rightPageTR.parent = currRightPageTR; } // 지금 페이지를 펼친다
+            while (noteObj.activeSelf) { // 노트: 좌우로 열린 기억 페이지를 넘기고 B로 닫는다
+                float h = Input.GetAxisRaw("Horizontal");
+                if (Input.GetButtonUp("B Button")) noteObj.SetActive(false);
+                else if (h != 0) {
+                    TurnPage(h > 0);
+                    yield return new WaitUntil(() => !moveNotePage && Input.GetAxisRaw("Horizontal") == 0);
+                }
+                yield return null;
+            }
             if (Time.timeScale == 0) continue;
             GameManager.instance.isOpenUI = false;
             yield return new WaitForSeconds(time_close_ui_panel);
@@ -200,6 +211,18 @@ public class UIManager : MonoBehaviour {
         Time.timeScale = 1;
     }
     
+    void TurnPage(bool isNext) {
+        if (isNext) GetNextPage(); else GetPrevPage();
+        int page = isNext ? nextPage : prevPage;
+        if (page == currentPage) return;
+        moveNotePage = true;
+        tempPage = currentPage;
+        currentPage = page;
+        Pages[page].leftPageTR.parent = isNext ? nextLeftPageTR : currLeftPageTR;
+        Pages[page].rightPageTR.parent = isNext ? nextRightPageTR : currRightPageTR;
+        StartCoroutine(isNext ? EndNext() : EndPrev()); // 넘기는 애니메이션 없이 바로 끝낸다
+    }
+
     void GetNextPage() {
         nextPage = currentPage;
         for (int i = currentPage + 1; i < Pages.Count; i++) {

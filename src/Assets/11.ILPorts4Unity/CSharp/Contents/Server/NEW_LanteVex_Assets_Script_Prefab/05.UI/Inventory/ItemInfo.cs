@@ -166,6 +166,12 @@ public class ItemInfo
                         i = InventoryManager.instance.consumableItemSlots.Count;
                     }
                 } //슬롯 다시 정렬
+                foreach (InventorySlot s in InventoryManager.instance.consumableItemSlots)
+                {
+                    s.myText.text = s.count > 0 ? s.count + "" : "";
+                    if (s.myName) s.myName.text = s.count > 0 ? s.info.name ?? "" : "";
+                    s.img.enabled = s.count > 0;
+                } //옮겨진 슬롯 표시
             }
 
             if (slot)
