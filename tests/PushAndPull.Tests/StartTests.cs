@@ -57,7 +57,6 @@ public class StartTests
 		bool saved = false;
 		SaveManager.SaveEventFunc onSave = () => saved = true;
 		SaveManager.SaveCheckPointEvent += onSave;
-		GameManager.instance.StartCoroutine(GameManager.instance.WaitEnterScene("Extra", false));
 		GameManager.instance.EnterScene("Extra", true);
 		StandIn.Frame(30);
 		SaveManager.SaveCheckPointEvent -= onSave;
