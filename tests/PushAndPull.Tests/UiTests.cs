@@ -220,6 +220,22 @@ public class UiTests
 		Assert.True(Pcm.HeartAni[max].StandInTakeTrigger("Use"));
 	}
 
+	[Fact] // J13: a hit that leaves hearts, the boss's too, makes invincible for a second only
+	public void AHitMakesInvincibleForASecond()
+	{
+		NewGame();
+		Assert.True(Pcm.Hit());
+		Assert.False(Pcm.Hit());
+		StandIn.Frame(70);
+		Assert.True(Pcm.Hit());
+		StandIn.Frame(70);
+		Assert.True(Pcm.HitByBoss());
+		Assert.False(Pcm.Hit());
+		StandIn.Frame(70);
+		Assert.True(Pcm.Hit());
+		Assert.Equal(6, Pcm.GetLife());
+	}
+
 	[Fact] // J13: hearts stop at the limits
 	public void HeartsStopAtTheirLimits()
 	{

@@ -1028,6 +1028,12 @@ public class PlayControllManager : MonoBehaviour
         isInvincibility = false;
     }
 
+    IEnumerator ResetInvincibility()
+    {
+        yield return new WaitForSeconds(1f);
+        isInvincibility = false;
+    }
+
     IEnumerator Respawn(PlayerCharacter player)
     {
         yield return new WaitForSeconds(0.5f);
@@ -1074,6 +1080,7 @@ public class PlayControllManager : MonoBehaviour
             StartCoroutine(GameOver());
             return false;
         }
+        StartCoroutine(ResetInvincibility());
         return true;
     }
 
@@ -1094,6 +1101,7 @@ public class PlayControllManager : MonoBehaviour
 
                 return false;
             }
+            StartCoroutine(ResetInvincibility());
             return true;
         }
 
