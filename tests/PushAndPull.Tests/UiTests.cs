@@ -117,8 +117,8 @@ public class UiTests
 		Press("B Button");
 		Assert.False(Inv.ClickItemWindow.activeSelf);
 		Assert.Same(Inv.everySlots[0].myBtn, Selectable.StandInSelected);
-		Press("A Button"); // the A after closing the window only clears closedCIWindowFlag
-		Assert.False(Inv.ClickItemWindow.activeSelf);
+		Press("A Button"); // the A after closing the window with B opens it again
+		Assert.True(Inv.ClickItemWindow.activeSelf);
 
 		GameObject.Find("Worker").transform.position = new Vector3(0, -1, 0);
 		Object.FindObjectOfType<MainCharacter>().TurnToDirection(Vector3.down);
@@ -127,6 +127,8 @@ public class UiTests
 		Assert.True(Pcm.HeartAni[9].GetBool("On"));
 		Assert.Equal("1", Inv.HandCount.text);
 		Assert.False(Ui.inventoryObj.activeSelf);
+		StandIn.Frame(30);
+		OpenAndClick(0, "HandOn"); // after a Use, the next A opens the window too
 	}
 
 	[Fact] // J25, J26: the system menu's Inventory button opens it (the party holds still), Vertical picks an item, B closes it
@@ -260,13 +262,23 @@ public class UiTests
 		Assert.True(Ui.SystemObj.activeSelf);
 		Assert.Same(Ui.saveBtn, Selectable.StandInSelected);
 		Assert.True(GameManager.instance.isOpenUI);
+		StandIn.Frame(5);
+		Assert.Equal(0, Time.timeScale); // the open menu pauses the game
 		Press("B Button", 10);
 		Assert.False(Ui.SystemObj.activeSelf);
 		Assert.False(GameManager.instance.isOpenUI);
+		Assert.Equal(1, Time.timeScale);
 		Press("System");
 		Press("Map");
 		Assert.False(Ui.SystemObj.activeSelf);
 		Assert.True(Ui.noteObj.activeSelf);
+		Assert.Equal(0, Time.timeScale);
+		Press("B Button", 10);
+		Assert.Equal(1, Time.timeScale);
+		Assert.False(GameManager.instance.isOpenUI);
+		Open(0);
+		StandIn.Frame(5);
+		Assert.Equal(0, Time.timeScale);
 	}
 
 	[Fact] // J26

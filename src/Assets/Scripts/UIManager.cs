@@ -80,7 +80,7 @@ public class UIManager : MonoBehaviour {
         if (DemoInfoObj.activeSelf || DemoSystemObj.activeSelf) {
             Time.timeScale = 0;
         }
-        else {
+        else if (!SystemObj.activeSelf && !inventoryObj.activeSelf && !noteObj.activeSelf) { // 시스템 메뉴, 인벤토리, 노트가 열려 있으면 멈춘 채로 둔다
             Time.timeScale = 1;
         }
     }

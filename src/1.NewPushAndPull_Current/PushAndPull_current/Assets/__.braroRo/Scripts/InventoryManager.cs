@@ -62,6 +62,7 @@ public class InventoryManager : MonoBehaviour {
             FindObjectOfType<MainCharacter>().item = openedItem.info;
             if(openedItem.info != null) Debug.Log("USe " + openedItem.info.name);
             CloseItemSelectWindow();
+            closedCIWindowFlag = false;
             openInventory = false;
 
             StartCoroutine(FindObjectOfType<MainCharacter>().UseItemCor());
@@ -164,6 +165,7 @@ public class InventoryManager : MonoBehaviour {
             } else if(Input.GetButtonDown("B Button")) {
                 if(ClickItemWindow.activeSelf) {
                     CloseItemSelectWindow();
+                    closedCIWindowFlag = false;
                     yield return null;
                 } else {
                     break;
@@ -171,6 +173,7 @@ public class InventoryManager : MonoBehaviour {
             } else if(Input.GetButtonDown("X Button")) {
                 if(ClickItemWindow.activeSelf) {
                     CloseItemSelectWindow();
+                    closedCIWindowFlag = false;
                     yield return null;
                 } else {
                     break;
