@@ -357,6 +357,7 @@ public class CharacterObject : MonoBehaviour
                 transform.position = startPos;
                 prevPath.Remove(startPos);
                 EndOfMove();
+                moveCanceled = true; // 길찾기는 떠난 타일에서 멈춤
                 yield return StartCoroutine(WhenMoveBackCor());
                 yield break;
             }

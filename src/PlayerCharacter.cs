@@ -1290,7 +1290,7 @@ public class PlayerCharacter : CharacterObject
     {
         baseCollider.center = Vector3.zero;
         blockCollider.enabled = false;
-        CheckOverlapPlayer();
+        StartCoroutine(CheckOverlapPlayer());
         StartCoroutine(LeadCor());
         yield break;
     }
@@ -1306,7 +1306,7 @@ public class PlayerCharacter : CharacterObject
     }
     protected override IEnumerator WhenMoveBackCor()
     {
-        CheckOverlapPlayer();
+        StartCoroutine(CheckOverlapPlayer());
         yield break;
     }
 
@@ -1315,7 +1315,7 @@ public class PlayerCharacter : CharacterObject
     {
         Debug.Log("Check Overlap Player");
         RaycastHit hit = CheckCollider(this.transform.position + Vector3.forward, Vector3.back, playerMoveCheckLM);
-        if (hit.collider && hit.collider.tag == "Player")
+        if (hit.collider && hit.collider.tag == "Player" && hit.collider.transform.position == transform.position) // 지나가는 중인 플레이어는 빼고
         {
             CharacterObject playerObj = GameManager.instance.CharacterCache[hit.collider.name];
             if (playerObj)

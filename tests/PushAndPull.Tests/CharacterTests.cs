@@ -154,6 +154,38 @@ public class CharacterTests
 		Assert.Equal(MoveError.DONTUSE, Go(npc, V(0, -6), 5));
 	}
 
+	// J5: pushed back during a step, a path walk ends on the tile it left instead of cutting across to the next one
+	[Fact]
+	public void APathWalkPushedBackMidStepEndsOnTheTileLeft()
+	{
+		Game();
+		var npc = GameManager.instance.CharacterCache["Worker"];
+		npc.gtdCor = npc.StartCoroutine(npc.GoToDestination(V(1, -3)));
+		StandIn.Frame(8);
+		npc.isMoveBackByAttack = true;
+		StandIn.Frame(100);
+		Assert.Null(npc.gtdCor);
+		Assert.Equal(V(0, -2), npc.transform.position);
+	}
+
+	// J5: a member found on the tile where a step ends goes to the tile the walker left
+	[Fact]
+	public void AMemberOnTheTileAStepEndsOnMovesToTheTileLeft()
+	{
+		var party = Game();
+		GameManager.instance.isDungeon = true;
+		Hold(5, "B Button");
+		Hold(12, "Horizontal=-1");
+		Hold(3, "Horizontal=-1");
+		StandIn.SetAxis("Horizontal", -1);
+		StandIn.Frame(6);
+		StandIn.ReleaseAll();
+		party[3].transform.position = V(-1, 0);
+		StandIn.Frame(90);
+		Assert.Equal(V(-1, 0), party[0].transform.position);
+		Assert.Equal(V(0, 0), party[3].transform.position);
+	}
+
 	// J6: key 2 selects Barabin, who walks with the camera on it and Main cha! following; R Button goes on to the
 	// next in the party's order (the old leader, now second)
 	[Fact]
@@ -174,6 +206,18 @@ public class CharacterTests
 		Hold(5, "R Button");
 		StandIn.Frame(5);
 		Assert.Same(party[0], PlayControllManager.instance.currentPlayer);
+	}
+
+	// J6: a member selected by itself (as a vent or a leaving member does) is found wherever a selection put it
+	[Fact]
+	public void SelectingAMemberFindsItsPlaceInTheGroup()
+	{
+		var party = Game();
+		var pcm = PlayControllManager.instance;
+		pcm.SelectPlayer(3);
+		pcm.SelectPlayer(party[0]);
+		StandIn.Frame(5);
+		Assert.Same(party[0], pcm.currentPlayer);
 	}
 
 	// J7: in a dungeon B takes the player out of its group, A on another member merges the groups (the merger's

@@ -781,7 +781,7 @@ public class PlayControllManager : MonoBehaviour
     {
         if (player)
         {
-            SelectPlayer(player.MyPlayerNumber);
+            SelectPlayer(GetAllPlayer().IndexOf(player) + 1); // 번호 키처럼 그룹 안의 자리로 고른다
         }
         else
         {
