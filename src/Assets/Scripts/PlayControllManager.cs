@@ -610,6 +610,7 @@ public class PlayControllManager : MonoBehaviour
                     // frame set
                     pf[newNumber - 1].gameObject.SetActive(true);
                     pf[newNumber - 1].myImg.sprite = firendObjInfo[p.name].sprite;
+                    if (p == currentPlayer) PlayerNumber = newNumber;
                     p.MyPlayerNumber = newNumber++;
 
                 }

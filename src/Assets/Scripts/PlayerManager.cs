@@ -10,7 +10,10 @@ public class PlayerManager : MonoBehaviour
     private void Awake()
     {
         if (instance != null)
+        {
             Destroy(this);
+            return;
+        }
 
         instance = this;
     }

@@ -178,8 +178,8 @@ public class UIManager : MonoBehaviour {
         Pages[tempPage].TurnOffBtn();
         Pages[currentPage].leftPageTR.parent = currLeftPageTR;
         Pages[currentPage].rightPageTR.parent = currRightPageTR;
-        Pages[tempPage].leftPageTR.parent = Pages[currentPage-1].myPageTR;
-        Pages[tempPage].rightPageTR.parent = Pages[currentPage-1].myPageTR;
+        Pages[tempPage].leftPageTR.parent = Pages[tempPage].myPageTR;
+        Pages[tempPage].rightPageTR.parent = Pages[tempPage].myPageTR;
         Pages[tempPage].leftPageTR.GetComponent<Animator>().Rebind();
         Pages[tempPage].rightPageTR.GetComponent<Animator>().Rebind();
         Debug.Log("End Next " + currentPage);
@@ -190,8 +190,8 @@ public class UIManager : MonoBehaviour {
         yield return null;
         Pages[currentPage].TurnONBtn();
         Pages[tempPage].TurnOffBtn();
-        Pages[tempPage].leftPageTR.parent = Pages[currentPage+1].myPageTR;
-        Pages[tempPage].rightPageTR.parent = Pages[currentPage+1].myPageTR;
+        Pages[tempPage].leftPageTR.parent = Pages[tempPage].myPageTR;
+        Pages[tempPage].rightPageTR.parent = Pages[tempPage].myPageTR;
         Pages[tempPage].leftPageTR.GetComponent<Animator>().Rebind();
         Pages[tempPage].rightPageTR.GetComponent<Animator>().Rebind();
         yield return null;

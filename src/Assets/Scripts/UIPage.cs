@@ -54,7 +54,7 @@ public class UIPage : MonoBehaviour
         {
             btn.enabled = true;
         }
-        if(btns.Length > 1)
+        if(btns.Length > 0)
         btns[0].Select();
     }
 

@@ -118,7 +118,7 @@ public class CameraManager : MonoBehaviour
             else
             {
                 Vector3 pos = transform.position;
-                Vector3 check = Camera.main.WorldToViewportPoint(_targetObj.transform.position);
+                Vector3 check = Camera.main.WorldToViewportPoint(targetObj.transform.position);
                 if (check.x <= 0f || check.x >= 1f || check.y <= 0f || check.y >= 1f)
                     transform.position = (pos + targetObj.transform.position) / 2;
             }
