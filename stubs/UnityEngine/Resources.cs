@@ -23,8 +23,9 @@ namespace UnityEngine
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance) { return LoadAll(path, systemTypeInstance, false).FirstOrDefault(); }
-		public static T[] LoadAll<T>(string path) where T : Object { return (T[])LoadAll(path, typeof(T)); }
-		public static Object[] LoadAll(string path, Type systemTypeInstance) { return LoadAll(path, systemTypeInstance, true); }
+		public static T[] LoadAll<T>(string path) where T : Object { return (T[])LoadAll(path, typeof(T), true); }
+		// as Unity's: an Object[], whatever the type asked for
+		public static Object[] LoadAll(string path, Type systemTypeInstance) { return LoadAll(path, systemTypeInstance, true).ToArray(); }
 
 		// one asset at path, or (folder) every asset under path
 		static Object[] LoadAll(string path, Type type, bool folder)

@@ -254,7 +254,7 @@ public class JsonFileSystem : MonoBehaviour
         Dictionary<string, T> loadDic = new Dictionary<string, T>();
 
 
-        TextAsset[] loadData = (TextAsset[])Resources.LoadAll(string.Format("{0}/", _loadPath), typeof(TextAsset));
+        TextAsset[] loadData = Resources.LoadAll<TextAsset>(string.Format("{0}/", _loadPath));
 
         DirectoryInfo dir = new DirectoryInfo(loadPath);
 
