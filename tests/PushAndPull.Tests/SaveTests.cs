@@ -136,6 +136,22 @@ public class SaveTests
 		Assert.Equal(Start(), Player("Main cha!").transform.position);
 	}
 
+	// J23: an item used up after the checkpoint is back in its slot, icon shown, when the checkpoint loads
+	[Fact]
+	public void AnItemUsedUpAfterTheCheckpointComesBackWithItsIcon()
+	{
+		Boot();
+		Press(0, 30);
+		InventoryManager.instance.AddItem("아이템1");
+		SaveManager.instance.SaveCheckPoint();
+		InventoryManager.instance.RemoveItem("아이템1");
+		PlayControllManager.instance.HitAndRestart("");
+		StandIn.Frame(120);
+		var slot = InventoryManager.instance.consumableItemSlots[0];
+		Assert.Equal(1, slot.count);
+		Assert.True(slot.img.enabled);
+	}
+
 	// J13 after New game: the scene's entry is the checkpoint
 	[Fact]
 	public void AfterNewGameHitAndRestartReturnsToTheEntry()

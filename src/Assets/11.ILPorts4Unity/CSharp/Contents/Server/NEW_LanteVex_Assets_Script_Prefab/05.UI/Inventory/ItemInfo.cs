@@ -54,6 +54,7 @@ public class ItemInfo
         slot.count = cnt;
         if (slot.count > 0)
         {
+            slot.img.enabled = true;
             slot.img.sprite = this.sprite;
             slot.info = this;
            
