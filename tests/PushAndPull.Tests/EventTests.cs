@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -362,6 +363,27 @@ public class EventTests
 		Until(() => !GM.GetCRTLBlockFlag());
 		Assert.Equal(1, GM.completedEvnets["wrong"]);
 		Assert.False(Done("home"));
+	}
+
+	// J19: the keypad keeps the numbers it was given, so a second call with the same list connects too
+	[Fact]
+	public void ASecondCallWithTheSameNumbersConnectsToo()
+	{
+		AtWorker(Call);
+		var dial = Telephone();
+		dial.gameObject.SetActive(true);
+		var numbers = new List<string> { "123" };
+		for (int call = 0; call < 2; call++)
+		{
+			dial.StartCoroutine(dial.MakeCall(GameObject.Find("Worker"), numbers));
+			StandIn.Frame(2);
+			dial.PressButton(1);
+			dial.PressButton(2);
+			dial.PressButton(3);
+			Assert.True(dial.isSend);
+			StandIn.Frame(40);
+			dial.Init();
+		}
 	}
 
 	// J20

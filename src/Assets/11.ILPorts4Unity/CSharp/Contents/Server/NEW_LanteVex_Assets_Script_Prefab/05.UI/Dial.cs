@@ -33,7 +33,7 @@ public class Dial : MonoBehaviour {
 
     public IEnumerator MakeCall(GameObject targetObj, List<string> _numbers) {
         numbers.Clear();
-        numbers = _numbers;
+        numbers.AddRange(_numbers);
         ani.enabled = true;
         ani.Rebind();
         isOpen = true;
@@ -51,8 +51,8 @@ public class Dial : MonoBehaviour {
         }
 
         while (!isSend) {
-            Vector3 pos = Camera.main.WorldToScreenPoint(ballonPos.position);
             if (targetObj) {
+                Vector3 pos = Camera.main.WorldToScreenPoint(ballonPos.position);
                 transform.position = new Vector3(pos.x, pos.y, -1);
             }
             yield return null;
