@@ -133,6 +133,17 @@ public class EventTests
 		Assert.False(Done("five"));
 	}
 
+	// J14: an empty talker and no group size ask for nothing, so the event runs for whoever talks
+	[Fact]
+	public void AnEventWithAnEmptyTalkerRunsForAnyone()
+	{
+		var main = Enter(() => Host.Obj("Sign").AddComponent<InteractionObject>(),
+			("Sign", "{'list':{'any':{'currentPlayer':'','interactionData':['RESULT_any']}},'eventResult':{'any':{'ResultCompleteEvent':['any']}}}"));
+		var io = Io("Sign");
+		io.StartCoroutine(io.EventOccur(false, main));
+		Until(() => Done("any"), 60);
+	}
+
 	// J15
 	[Fact]
 	public void ANpcTalksPageByPageUnderItsNameAndWaitsForA()

@@ -138,7 +138,7 @@ public class InteractionObject : MonoBehaviour
 			{
 				var b = false;
 				ed = satisfiedEvents.Index(i, out key);
-				if (ed.currentGroupLength == 0 && ed.currentPlayer == null)
+				if (ed.currentGroupLength == 0 && (ed.currentPlayer == null || ed.currentPlayer == ""))
 				{
 					break;
 				}
@@ -170,7 +170,7 @@ public class InteractionObject : MonoBehaviour
 			if(key != "")
 				yield return StartCoroutine(GameManager.instance.EventHandler(ed, key, this, talkChar));
 
-			if (ed != null && ed.returnDirect)
+			if (key != "" && ed.returnDirect)
 			{
 				var tempChar = GetComponent<CharacterObject>();
 				if(tempChar)
