@@ -185,6 +185,17 @@ public class EventTests
 		Until(() => !b, 80);
 	}
 
+	// J15: the text after a line's last closing tag types on after it, the tags kept whole
+	[Fact]
+	public void TextAfterATagTypesOnAfterIt()
+	{
+		AtWorker("{'list':{'hi':{'interactionData':['TALK_Worker_NORMAL_0.1_<color=red>A</color> bc_WAIT']}}}");
+		Press("A Button");
+		DialogueBallon b = null;
+		Until(() => (b = GameObject.Find("Worker").GetComponentInChildren<DialogueBallon>()) && b.isTalk && b.currentBallonObj.nextButton.gameObject.activeSelf);
+		Assert.Equal("<color=red>A</color> bc<color=#00000000></color>", b.currentBallonObj.DialogueText.text);
+	}
+
 	// J16
 	[Fact]
 	public void AChoiceMovesWithVerticalAndJumpsToThePickedBranch()

@@ -252,7 +252,7 @@ public class DialogueBallon : MonoBehaviour
                         
 
 
-                        if (!NoTagInside && j < letters[i].Length)
+                        if (!NoTagInside && j < letters[i].Length && tagFirstEnd != -1)
                         {
                             if (letters[i][j] == '<')
                             {
@@ -291,6 +291,11 @@ public class DialogueBallon : MonoBehaviour
                             Debug.Log("뒤에 더 있는 경우 .." + _tagFirstEnd);
                             currentBallonObj.DialogueText.text = inputText.Insert(_tagFirstEnd + 1, "<color=#22000000>") + "</color>";
 
+                        }
+                        else if (!NoTagInside && j < letters[i].Length)
+                        {
+                            // 마지막 닫는 태그 뒤의 글자는 태그 없는 줄처럼 출력
+                            currentBallonObj.DialogueText.text = letters[i].Insert(j + 1, "<color=#00000000>") + "</color>";
                         }
                         else
                         {
