@@ -543,6 +543,20 @@ public class EventTests
 		Assert.False(io.recentOccuredEventByRayFlag);
 	}
 
+	// J21: the ray fan finds the party members in its rays; its side rays do not reach past a wall beside it
+	[Fact]
+	public void TheRayFanStopsAtAWallBesideIt()
+	{
+		Enter(() =>
+		{
+			Host.Box(Host.Obj("Wall", null, "VisualBlock")).transform.position = new Vector3(2, 2, 0);
+			Host.Obj("Eye").transform.position = new Vector3(1, 2, 0);
+		});
+		var eye = GameObject.Find("Eye").AddComponent<RayChecker>();
+		eye.Set(5, 4, Vector2.down, false);
+		Assert.Equal(new[] { "Barabin", "Main cha!" }, eye.Check().Select(p => p.name));
+	}
+
 	// J21: the hint over an "FO" shows while the current player stands next to it facing it, not during events
 	[Fact]
 	public void TheInteractionHintShowsWhileThePlayerFacesTheObject()

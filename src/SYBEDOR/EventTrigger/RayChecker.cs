@@ -89,11 +89,11 @@ public class RayChecker : MonoBehaviour
 
 		if(p) hitPlayers.Add(p);
 
-		RaycastHit2D hit;
+		RaycastHit hit;
 
 		for(int i = middle - 1; i >= 0; i--){
-			hit = Physics2D.Linecast(transform.position, transform.position + (Vector3)rays[i].start, layerMask);
-			if (!hit || hit.collider.tag == "Player")
+			Physics.Linecast(transform.position, transform.position + (Vector3)rays[i].start, out hit, layerMask);
+			if (hit.collider == null || hit.collider.tag == "Player")
 			{
 				p = CheckLineCast(rays[i]);
 				if(p) hitPlayers.Add(p);
@@ -101,8 +101,8 @@ public class RayChecker : MonoBehaviour
 		}
 
 		for(int i = middle + 1; i < width; i++){
-			hit = Physics2D.Linecast(transform.position, transform.position + (Vector3)rays[i].start, layerMask);
-			if (!hit || hit.collider.tag == "Player")
+			Physics.Linecast(transform.position, transform.position + (Vector3)rays[i].start, out hit, layerMask);
+			if (hit.collider == null || hit.collider.tag == "Player")
 			{
 				p = CheckLineCast(rays[i]);
 				if(p) hitPlayers.Add(p);
