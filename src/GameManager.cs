@@ -1225,7 +1225,7 @@ public class GameManager : MonoBehaviour
                                 yield return new WaitForSeconds(GameManager.instance.ChoiceIntervalTime);
                             }
 
-                            yield return new WaitForFixedUpdate();
+                            yield return null;
                         }
 
                         Debug.LogError(forSplitInteractionFunc[(currButnNum + 1) * 2 + 2] + " // " + ((currButnNum + 1) * 2 + 2));
@@ -1433,7 +1433,7 @@ public class GameManager : MonoBehaviour
                                     }
                                 }
 
-                                for (int forDialJump = 0; forDialJump < itr.Count; forDialJump++)
+                                for (int forDialJump = 0; currCaller != "" && forDialJump < itr.Count; forDialJump++)
                                 {
                                     if (itr[forDialJump].Contains("BRANCH_" + currCaller))
                                     {
@@ -1735,7 +1735,7 @@ public class GameManager : MonoBehaviour
 
         do
         {
-            yield return new WaitForFixedUpdate();
+            yield return null;
         } while (!Input.GetButtonDown("Submit"));
         EVTCallerCodeList.Clear();
         CRTLBlockCallerCodeList.Clear();
