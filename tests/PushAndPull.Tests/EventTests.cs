@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -132,6 +133,17 @@ public class EventTests
 		Assert.False(Done("five"));
 	}
 
+	// J14: an empty talker and no group size ask for nothing, so the event runs for whoever talks
+	[Fact]
+	public void AnEventWithAnEmptyTalkerRunsForAnyone()
+	{
+		var main = Enter(() => Host.Obj("Sign").AddComponent<InteractionObject>(),
+			("Sign", "{'list':{'any':{'currentPlayer':'','interactionData':['RESULT_any']}},'eventResult':{'any':{'ResultCompleteEvent':['any']}}}"));
+		var io = Io("Sign");
+		io.StartCoroutine(io.EventOccur(false, main));
+		Until(() => Done("any"), 60);
+	}
+
 	// J15
 	[Fact]
 	public void ANpcTalksPageByPageUnderItsNameAndWaitsForA()
@@ -171,6 +183,17 @@ public class EventTests
 		Until(() => (b = GameObject.Find("Worker").GetComponentInChildren<DialogueBallon>()) && b.name.StartsWith("Shout"));
 		Until(() => b.isTalk && b.currentBallonObj.DialogueText.text.StartsWith("Hey"));
 		Until(() => !b, 80);
+	}
+
+	// J15: the text after a line's last closing tag types on after it, the tags kept whole
+	[Fact]
+	public void TextAfterATagTypesOnAfterIt()
+	{
+		AtWorker("{'list':{'hi':{'interactionData':['TALK_Worker_NORMAL_0.1_<color=red>A</color> bc_WAIT']}}}");
+		Press("A Button");
+		DialogueBallon b = null;
+		Until(() => (b = GameObject.Find("Worker").GetComponentInChildren<DialogueBallon>()) && b.isTalk && b.currentBallonObj.nextButton.gameObject.activeSelf);
+		Assert.Equal("<color=red>A</color> bc<color=#00000000></color>", b.currentBallonObj.DialogueText.text);
 	}
 
 	// J16
@@ -364,6 +387,27 @@ public class EventTests
 		Assert.False(Done("home"));
 	}
 
+	// J19: the keypad keeps the numbers it was given, so a second call with the same list connects too
+	[Fact]
+	public void ASecondCallWithTheSameNumbersConnectsToo()
+	{
+		AtWorker(Call);
+		var dial = Telephone();
+		dial.gameObject.SetActive(true);
+		var numbers = new List<string> { "123" };
+		for (int call = 0; call < 2; call++)
+		{
+			dial.StartCoroutine(dial.MakeCall(GameObject.Find("Worker"), numbers));
+			StandIn.Frame(2);
+			dial.PressButton(1);
+			dial.PressButton(2);
+			dial.PressButton(3);
+			Assert.True(dial.isSend);
+			StandIn.Frame(40);
+			dial.Init();
+		}
+	}
+
 	// J20
 	[Fact]
 	public void UsingAnItemOnAnObjectOrAnNpcRunsItsItemEvent()
@@ -497,6 +541,20 @@ public class EventTests
 		Assert.True(io.recentOccuredEventByRayFlag);
 		StandIn.Frame(30);
 		Assert.False(io.recentOccuredEventByRayFlag);
+	}
+
+	// J21: the ray fan finds the party members in its rays; its side rays do not reach past a wall beside it
+	[Fact]
+	public void TheRayFanStopsAtAWallBesideIt()
+	{
+		Enter(() =>
+		{
+			Host.Box(Host.Obj("Wall", null, "VisualBlock")).transform.position = new Vector3(2, 2, 0);
+			Host.Obj("Eye").transform.position = new Vector3(1, 2, 0);
+		});
+		var eye = GameObject.Find("Eye").AddComponent<RayChecker>();
+		eye.Set(5, 4, Vector2.down, false);
+		Assert.Equal(new[] { "Barabin", "Main cha!" }, eye.Check().Select(p => p.name));
 	}
 
 	// J21: the hint over an "FO" shows while the current player stands next to it facing it, not during events
