@@ -269,6 +269,23 @@ public class CharacterTests
 		Assert.Same(party[0].gameObject, CameraManager.instance.GetCamTarget());
 	}
 
+	// J11: a door with no linked door (the way back to the previous scene) fades back in, closes and gives control back
+	[Fact]
+	public void ADoorWithoutALinkedDoorClosesAndGivesControlBack()
+	{
+		var party = Game();
+		var door = Door(V(-2, 0), Vector2.right);
+		var fade = Camera.main.GetComponentInChildren<Animator>();
+		fade.StandInTakeTrigger("Fade In");
+		Hold(12, "Horizontal=-1");
+		Hold(3, "Horizontal=-1");
+		Hold(60, "Horizontal=-1");
+		StandIn.Frame(200);
+		Assert.False(GameManager.instance.GetCRTLBlockFlag());
+		Assert.False(door.isOpen || door.isPushing);
+		Assert.True(fade.StandInTakeTrigger("Fade In"));
+	}
+
 	// J35: an NPC walks its patrol points round and round, leaves them to follow a player two tiles behind, and
 	// goes back to them when let go
 	[Fact]

@@ -82,7 +82,8 @@ public class DoorObject : FieldObject
         CameraManager.instance.FadeOut();
         yield return new WaitForSeconds(charEnterTime);
 
-        PlayControllManager.instance.SetMyGroupPositionForDoor(currentPlayer, enterDoor.transform.position, -enterDoor.directOfDoor);
+        if (enterDoor)
+            PlayControllManager.instance.SetMyGroupPositionForDoor(currentPlayer, enterDoor.transform.position, -enterDoor.directOfDoor);
 
         yield return new WaitForFixedUpdate();
         if (enterDoor)
@@ -104,7 +105,7 @@ public class DoorObject : FieldObject
             }
         }
 
-        if(enterDoor.myCameraPos)
+        if(enterDoor && enterDoor.myCameraPos)
         {
             CameraManager.instance.SetCamTarget(enterDoor.myCameraPos.gameObject);
             CameraManager.instance.targetPos = enterDoor.myCameraPos.position;
@@ -118,7 +119,8 @@ public class DoorObject : FieldObject
 
 
         //각 캐릭터 이동
-        yield return currentPlayer.gtdCor = StartCoroutine(currentPlayer.GoToDestination(enterDoor.transform.position + (Vector3)enterDoor.directOfDoor * PlayControllManager.instance.GetMyGroup(currentPlayer).Count, true));
+        if (enterDoor)
+            yield return currentPlayer.gtdCor = StartCoroutine(currentPlayer.GoToDestination(enterDoor.transform.position + (Vector3)enterDoor.directOfDoor * PlayControllManager.instance.GetMyGroup(currentPlayer).Count, true));
 
         CameraManager.instance.FadeIn();
         yield return new WaitForSeconds(charEnterTime);
@@ -168,7 +170,7 @@ public class DoorObject : FieldObject
                 enterDoor.CloseDoor();
             }
         }
-        else//문이 닫히기 이전에 강제로 진입한 경우.
+        else if (enterDoor)//문이 닫히기 이전에 강제로 진입한 경우.
         {
             enterDoor.isOpen = false;
             enterDoor.lastIntoPlayer = null;
