@@ -697,9 +697,12 @@ public class FieldTests
 	}
 
 	// J33: flying Baramil enters an outside vent and comes out in the shaft (dark, light dimmed, own mixer);
-	// walking back to the inside vent takes him out flying again and the shaft is put away
-	[Fact]
-	public void BaramilGoesThroughTheVentsAndTheShaft()
+	// walking back to the inside vent takes him out flying again and the shaft is put away, also while another
+	// member stays in the shaft
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void BaramilGoesThroughTheVentsAndTheShaft(bool anotherStays)
 	{
 		VentilationShaft shaft = null;
 		Light2D light = null;
@@ -730,10 +733,11 @@ public class FieldTests
 		Assert.True(shaft.BlackTilemap.activeSelf);
 		Assert.Equal(0.5f, light.intensity);
 
+		if (anotherStays) shaft.AddPlayer((PlayerCharacter)GameManager.instance.CharacterCache["Barabin"]);
 		b.TurnToDirection(Vector3.up);
 		Press("A Button", 120);
 		Assert.Equal(new Vector3(2, -3, 0), b.transform.position);
-		Assert.True(b.isFlight);
+		Assert.True(b.isFlight && b.mySpriteRenderer.enabled);
 		Assert.False(shaft.BlackTilemap.activeSelf);
 		Assert.Equal(1.2f, light.intensity);
 	}

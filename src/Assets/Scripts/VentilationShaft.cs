@@ -86,7 +86,7 @@ public class VentilationShaft : MonoBehaviour
             target.mySpriteRenderer.enabled = true;
             GameObject.Find("Global Light 2D").GetComponent<Light2D>().intensity = 0.5f;
 
-            while ((target == PlayControllManager.instance.currentPlayer) && playersInVent.Count > 0)
+            while ((target == PlayControllManager.instance.currentPlayer) && playersInVent.Contains(target))
             {
                 yield return null;
             }
@@ -95,7 +95,7 @@ public class VentilationShaft : MonoBehaviour
             VisualBlockage.SetActive(false);
             BlackTilemap.SetActive(false);
 
-            target.mySpriteRenderer.enabled = false;
+            target.mySpriteRenderer.enabled = !playersInVent.Contains(target);
 
             SoundManager.instance.ResetMusicMixer();
             GameObject.Find("Global Light 2D").GetComponent<Light2D>().intensity = 1.2f;
