@@ -569,14 +569,18 @@ public class FieldTests
 		o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(o, value);
 	}
 
-	// J31: the stone gate holds the elevator until broken; empty it rises, loaded it sinks, the counterweight opposite
+	// J31: the stone gate holds the elevator until broken; empty it rises, loaded it sinks, the counterweight opposite;
+	// the floor block on its upper stop (behind that floor's sound tile) gives way while it is up
 	[Fact]
 	public void TheWeightElevatorWaitsForTheStoneThenRisesEmptyAndSinksLoaded()
 	{
 		AdanElevatorObject elevator = null;
 		AdanElevatorWeight weight = null;
+		Collider block = null;
 		var egg = Enter(new[] { "EggHead" }, () =>
 		{
+			Put("Sound", "SoundTile", "Untagged", -2, 0, true, -1);
+			block = Put("Floor block", "Block", "Untagged", -2, 0, false, -1).GetComponent<Collider>();
 			var stone = Put("Stone", "Default", "BREAKABLE", 1, 0);
 			elevator = Host.Obj("Elevator").AddComponent<AdanElevatorObject>();
 			elevator.transform.position = new Vector3(-2, -1, 0);
@@ -596,6 +600,7 @@ public class FieldTests
 		StandIn.Frame(30);
 		Assert.Equal(new Vector3(-2, 0, -1), elevator.transform.position);
 		Assert.Equal(new Vector3(-5, -1, 0), weight.transform.position);
+		Assert.False(block.enabled);
 
 		egg.transform.position = new Vector3(-1, 0, -1);
 		Hold("Horizontal", -1, 10);
@@ -605,6 +610,7 @@ public class FieldTests
 		Assert.Equal(new Vector3(-2, -1, 0), egg.transform.position);
 		Assert.Equal(new Vector3(-5, 0, -1), weight.transform.position);
 		Assert.False(egg.stopFlag || GameManager.instance.GetCRTLBlockFlag());
+		Assert.True(block.enabled);
 	}
 
 	// J31: a mine-rail tower is pushed along its rail carrying the box on top; a rail exception opens a side

@@ -71,13 +71,13 @@ public class AdanElevatorObject : MonoBehaviour
         RaycastHit tmp;
         if(incomingDirect_UP_2f == true)
         {
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up * 2,Vector3.forward,out tmp,LayerMask.NameToLayer("Block"));
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up * 2,Vector3.forward,out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
             if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
                 upFloorCollider.Add(tmp.collider);
             }
 
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up * 2,Vector3.forward,out tmp,LayerMask.NameToLayer("Block"));
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up * 2,Vector3.forward,out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
             if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
                 upFloorCollider.Add(tmp.collider);
@@ -85,14 +85,14 @@ public class AdanElevatorObject : MonoBehaviour
         }
         if(incomingDirect_DOWN_2f == true)
         {
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up ,Vector3.forward, out tmp,LayerMask.NameToLayer("Block"));
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up ,Vector3.forward, out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
 
             if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
                 upFloorCollider.Add(tmp.collider);
             }
 
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up ,Vector3.forward, out tmp,LayerMask.NameToLayer("Block"));
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up ,Vector3.forward, out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
             if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
                 upFloorCollider.Add(tmp.collider);
@@ -101,13 +101,13 @@ public class AdanElevatorObject : MonoBehaviour
         }
         if(incomingDirect_LEFT_2f == true)
         {
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up, Vector3.forward, out tmp,LayerMask.NameToLayer("Block"));
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up, Vector3.forward, out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
             if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
                 upFloorCollider.Add(tmp.collider);
             }
 
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up + Vector3.up, Vector3.forward, out tmp,LayerMask.NameToLayer("Block"));
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up + Vector3.up, Vector3.forward, out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
             if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
                 upFloorCollider.Add(tmp.collider);
@@ -115,13 +115,13 @@ public class AdanElevatorObject : MonoBehaviour
         }
         if(incomingDirect_RIGHT_2f == true)
         {
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up, Vector3.forward, out tmp,LayerMask.NameToLayer("Block"));
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up, Vector3.forward, out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
             if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
                 upFloorCollider.Add(tmp.collider);
             }
 
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up + Vector3.up, Vector3.forward, out tmp,LayerMask.NameToLayer("Block"));
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up + Vector3.up, Vector3.forward, out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
             if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
                 upFloorCollider.Add(tmp.collider);
