@@ -121,6 +121,7 @@ public class CCTVObject : MonoBehaviour
                     if (distToTarget <= ViewDistance + 0.1f) // 비엇지스 시선범위에 들어온 캐릭터 체크
                     {
                         RaycastHit[] hit = Physics.RaycastAll(SightTR.position, direction, distToTarget, ObstacleMask);
+                        System.Array.Sort(hit, (a, b) => a.distance.CompareTo(b.distance));
 
                         if (hit.Length >= 1 && hit[0].collider.tag == "Player")
                         {
