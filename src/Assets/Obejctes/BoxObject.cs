@@ -140,6 +140,7 @@ public class BoxObject : FieldObject
     /// <returns></returns>
     public override IEnumerator MoveCoroutine(CharacterObject _char, Vector3 direct, float speed)
     {
+        Vector3 prevMoveDirect = lastMoveDirect;
         lastMoveDirect = direct;
         isPushing = true;
         if(GoUpStairVec != Vector3.zero)
@@ -171,7 +172,7 @@ public class BoxObject : FieldObject
         {
             if(direct.z == 0 && isNextinclined)
             {
-                if(lastMoveDirect.x == direct.x || lastMoveDirect.y == direct.y)
+                if(prevMoveDirect.x == direct.x || prevMoveDirect.y == direct.y)
                 {
                     yield return new WaitForSeconds(0.1805531f);
                     isNextinclined = false;
@@ -523,7 +524,7 @@ public class BoxObject : FieldObject
                     foreach (var check in movePosition)
                     {
                         Physics.Linecast(check + Vector3.forward, check, out RaycastHit hit, moveLm);
-                        if (hit.collider == null || (hit.collider && player == hit.collider.gameObject))
+                        if (hit.collider == null || (hit.collider && player == hit.collider.GetComponentInParent<CharacterObject>()))
                         {
                             Debug.Log("Move Cha " + check);
                             StartCoroutine(player.GoToDestination(check));

@@ -65,7 +65,7 @@ public class LaserObject : MonoBehaviour
                 if (player)
                 {
                     if (!isCheckedUpper && player.isFlight)
-                        return;
+                        continue;
 
                     if (laserSet[i].startTR.position.x == laserSet[i].endTR.position.x)
                     {

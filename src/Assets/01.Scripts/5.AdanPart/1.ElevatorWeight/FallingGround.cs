@@ -44,6 +44,7 @@ public class FallingGround : MonoBehaviour
         }
         if (!GameManager.instance.GetCRTLBlockFlag())
         {
+            System.Array.Clear(hits, 0, hits.Length);
             Physics.BoxCastNonAlloc(transform.position, size / 2, Vector3.forward, hits, transform.rotation, 0, layerMask);
         }
         colliders.Clear();

@@ -23,6 +23,8 @@ public class StairObject : FieldObject
                 return Vector3.left;
             case MoveDirect.right:
                 return Vector3.right;
+            case MoveDirect.up:
+                return Vector3.up;
             case MoveDirect.down:
                 return Vector3.down;
         }

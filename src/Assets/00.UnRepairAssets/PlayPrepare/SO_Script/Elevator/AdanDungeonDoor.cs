@@ -19,7 +19,10 @@ public class AdanDungeonDoor : FieldObject
         while(true)
         {
             if(isOpen)
+            {
+                ani.SetBool("Open",true);
                 break;
+            }
             else
             {
                 yield return new WaitForFixedUpdate();

@@ -216,7 +216,7 @@ public class AdanElevatorObject : MonoBehaviour
                 
                 ObjInElva.Clear();
 
-                for(int i = 0 ; i < hits.Length ; i++)
+                for(int i = 0 ; i < hitCount ; i++)
                 {
                     if(hits[i].collider != null && hits[i].transform.position.z == transform.position.z && (Vector2.Distance(transform.position + center, hits[i].collider.gameObject.transform.position)) <= size.x/2)
                     {
