@@ -330,6 +330,25 @@ public class EnemyTests
 		Assert.Equal(life - 1, PlayControllManager.instance.GetLife());
 	}
 
+	// J38 fault: a route tile held by a standing NPC made the seeker retry it without looking at its flags, so it
+	// stood there deaf to a loud noise beside it
+	[Fact]
+	public void ASeekerBlockedOnItsRouteStillChecksANoise()
+	{
+		EnemyCharacter seeker = null;
+		Enter(() =>
+		{
+			seeker = Seeker(-6, -5, V(-6, -6), V(-2, -6));
+			Npc("Statue", -6, -6);
+			for (int x = -10; x < 6; x++) Put("Screen", "VisualBlock", "Untagged", x, -2);
+		});
+		SoundManager.instance.soundDictionary.Add("Clang", new SoundInfo { audioClip = new AudioClip("Clang", 1), soundSize = 9 });
+		StandIn.Frame(30);
+		SoundManager.instance.PlaySound("Clang", V(-8, -5), true);
+		Until(() => seeker.transform.position == V(-8, -5));
+		Assert.Equal("DOUBT", seeker.aTraceType);
+	}
+
 	// J38 fault: the tiles the seeker searches round a noise were never tested for walls (the noise's own tile was
 	// tested each time), so in a narrow corridor it walked into a wall tile and stuck there, never ending the game
 	[Fact]

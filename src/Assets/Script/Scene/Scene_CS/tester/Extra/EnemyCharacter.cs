@@ -318,13 +318,13 @@ public class EnemyCharacter : CharacterObject
 
                             myAnimator.SetBool("Walk", false);
                             index--;
-                            continue;
+                            break;
                         }
                     case MoveError.BLOCK:
                         {
                             myAnimator.SetBool("Walk", false);
                             index--;
-                            continue;
+                            break;
                         }
                     case MoveError.DEFFENTHEIGHT:
                         {
