@@ -186,6 +186,29 @@ public class EnemyTests
 		Assert.True(main.transform.position.y < -1 && main.transform.position.y > cook.transform.position.y, main.transform.position + " " + cook.transform.position);
 	}
 
+	// J35 fault: a following NPC meeting a height difference looked for a stair to its patrol point (none here: the
+	// follow died of a bad index) instead of to its target, and took none from the stair's foot, where it stood itself
+	[Fact]
+	public void AFollowingNpcTakesTheStairAfterItsTarget()
+	{
+		NonPlayerCharacter cook = null;
+		var main = Enter(() =>
+		{
+			cook = Npc("Cook", 0, -1);
+			Put("Wall", "Block", "Untagged", -1, -1);
+			var stair = Put("Stair", "Stair", "STAIR", -1, 0).AddComponent<StairObject>();
+			stair.direct = MoveDirect.right;
+			stair.moveLm = LayerMask.GetMask("Default", "Block", "PlayerBlock");
+			Host.Obj("StairInfo").AddComponent<StairInfo>();
+		});
+		cook.SetFollowTarget(main.gameObject);
+		StandIn.Frame(10);
+		Hold("Horizontal", -1, 300);
+		StandIn.Frame(60);
+		Assert.Equal(-1, main.transform.position.z);
+		Assert.Equal(-1, cook.transform.position.z);
+	}
+
 	// J36: boxed in, the Lerserser runs its puzzle event; with one way out it slides along it to the last free
 	// tile; in a crossing corridor it slides to the player's right
 	[Fact]

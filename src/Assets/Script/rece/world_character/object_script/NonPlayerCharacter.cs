@@ -214,12 +214,12 @@ public class NonPlayerCharacter : CharacterObject
                             continue;
                         }
                         RaycastHit rcHt = Stair.CheckCollider(Stair.transform.position, Stair.GetDirect(), Stair.moveLm);
-                        if (rcHt.collider != null)
+                        if (rcHt.collider != null && rcHt.collider.GetComponentInParent<CharacterObject>() != this)
                         {
                             Debug.Log(Stair.name + " // " + rcHt.collider.gameObject.name);
                             continue;
                         }
-                        List<Vector3> path = FindShortestPath(Stair.transform.position + Stair.GetMoveDirect(), PatrolPos[_patrolIndex]);
+                        List<Vector3> path = FindShortestPath(Stair.transform.position + Stair.GetMoveDirect(), followTarget.transform.position);
                         if (path != null)
                         {
                             distCompare.Add(Stair, path.Count);
@@ -234,8 +234,8 @@ public class NonPlayerCharacter : CharacterObject
                             distCompare.Remove(Stair);
                             continue;
                         }
-                        Debug.Log("계단에서 못감 " + Stair + (Stair.transform.position + Stair.GetMoveDirect()) + PatrolPos[_patrolIndex]);
-                        if (Stair.transform.position + Stair.GetMoveDirect() == PatrolPos[_patrolIndex])
+                        Debug.Log("계단에서 못감 " + Stair + (Stair.transform.position + Stair.GetMoveDirect()) + followTarget.transform.position);
+                        if (Stair.transform.position + Stair.GetMoveDirect() == followTarget.transform.position)
                         {
                             path = FindShortestPath(base.transform.position, Stair.transform.position);
                             if (path != null)
@@ -253,11 +253,10 @@ public class NonPlayerCharacter : CharacterObject
                             minValue = Pair.Value;
                         }
                     }
-                    if ((bool)minValueStairs && !PatrolPos.Contains(minValueStairs.transform.position))
+                    if ((bool)minValueStairs)
                     {
                         Debug.Log("결정된 계단 : " + minValueStairs);
-                        PatrolPos.Insert(_patrolIndex, minValueStairs.transform.position);
-                        _patrolIndex--;
+                        yield return gtdCor = StartCoroutine(GoToDestination(minValueStairs.transform.position));
                     }
                     break;
                 }
@@ -279,7 +278,7 @@ public class NonPlayerCharacter : CharacterObject
             if (PatrolPos[_patrolIndex] != base.transform.position)
             {
                 yield return gtdCor = StartCoroutine(GoToDestination(PatrolPos[_patrolIndex]));
-                switch (mvResult)
+            switch (mvResult)
                 {
                 case MoveError.SUCCESS:
                     CantMovePos.Clear();
@@ -303,7 +302,7 @@ public class NonPlayerCharacter : CharacterObject
                                 continue;
                             }
                             RaycastHit rcHt = Stair.CheckCollider(Stair.transform.position, Stair.GetDirect(), Stair.moveLm);
-                            if (rcHt.collider != null)
+                            if (rcHt.collider != null && rcHt.collider.GetComponentInParent<CharacterObject>() != this)
                             {
                                 Debug.Log(Stair.name + " // " + rcHt.collider.gameObject.name);
                                 continue;
