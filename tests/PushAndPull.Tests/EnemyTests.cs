@@ -58,6 +58,20 @@ public class EnemyTests
 		Assert.True(Vector3.Distance(guard.transform.position, main.transform.position) < 3);
 	}
 
+	// J30 fault: while an event holds the game (the factory lever's way), a guard turning to walk on waits half a
+	// second first; the wait time was misparsed into the half second after the start
+	[Fact]
+	public void AGuardWaitsAfterTurningWhileAnEventRuns()
+	{
+		EnemyTestCharacter guard = null;
+		Enter(() => guard = Guard(-6, -2), Patrol);
+		GameManager.instance.EVTCallerCodeList.Add(1);
+		Until(() => guard.transform.position == V(-8, -2));
+		StandIn.Frame(20);
+		Assert.Equal(V(-8, -2), guard.transform.position);
+		Until(() => guard.transform.position.x > -8);
+	}
+
 	// J30: the sensor's view (switched on by its animation) is a fan of rays clipped by walls; Main stepping next
 	// to the sensor lights it and wakes the sleeping guard, who sounds the siren
 	[Fact]
@@ -141,6 +155,19 @@ public class EnemyTests
 		guard.transform.position = V(-13, 0);
 		StandIn.Frame(5);
 		Assert.False(icon.activeSelf);
+	}
+
+	// J30 fault: a guard sent after a player beyond its path's reach dropped the target in a call that ignored
+	// null, so it kept chasing for ever
+	[Fact]
+	public void AGuardTooFarFromItsTargetEndsTheChase()
+	{
+		EnemyTestCharacter guard = null;
+		var main = Enter(() => { guard = Guard(-40, 0); guard.isSleep = true; });
+		guard.Trace(main.gameObject);
+		StandIn.Frame(30);
+		Assert.Null(guard.GetFollowTarget());
+		Assert.True(guard.myAnimator.GetBool("ActFreezing2"));
 	}
 
 	static NonPlayerCharacter Npc(string name, float x, float y)

@@ -15,7 +15,7 @@ public class EnemyTestCharacter : NonPlayerCharacter
         if (new Vector3(myAnimator.GetFloat("DirX"), myAnimator.GetFloat("DirY")) != direct && followTarget == null)
         {
             TurnToDirection(direct);
-            var waitTime = Time.time + GameManager.instance.EVTCallerCodeList.Count != 0 ? turnWaitTime : 0;
+            var waitTime = Time.time + (GameManager.instance.EVTCallerCodeList.Count != 0 ? turnWaitTime : 0);
             yield return new WaitWhile(() => followTarget == null && Time.time <= waitTime);
             if(followTarget != null)
             {
@@ -115,6 +115,11 @@ public class EnemyTestCharacter : NonPlayerCharacter
                 StartCoroutine(FindPlayer());
             }
         }
+        else
+        {
+            followTarget = null;
+            playerTarget = null;
+        }
     }
 
     public override IEnumerator FollowSpeedCor()
@@ -161,7 +166,7 @@ public class EnemyTestCharacter : NonPlayerCharacter
             {
                 break;
             }
-            playerTarget = followTarget.gameObject.GetComponentInParent<PlayerCharacter>();
+            playerTarget = followTarget ? followTarget.gameObject.GetComponentInParent<PlayerCharacter>() : null;
             if (playerTarget)
             {
                 playerTarget.stopFlag = true;
