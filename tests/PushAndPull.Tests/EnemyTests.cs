@@ -213,6 +213,26 @@ public class EnemyTests
 		Assert.True(main.transform.position.y < -1 && main.transform.position.y > cook.transform.position.y, main.transform.position + " " + cook.transform.position);
 	}
 
+	// J35 fault: an NPC switched off and on while following lost its follow for good (patrol started instead, and a
+	// new follow request saw the dead one still running)
+	[Fact]
+	public void AnNpcSwitchedOffAndOnKeepsFollowing()
+	{
+		NonPlayerCharacter cook = null;
+		var main = Enter(() =>
+		{
+			cook = Npc("Cook", 1, -1);
+			cook.PatrolPos.Add(V(1, -4));
+		});
+		cook.SetFollowTarget(main.gameObject);
+		StandIn.Frame(10);
+		cook.gameObject.SetActive(false);
+		cook.gameObject.SetActive(true);
+		cook.SetFollowTarget(main.gameObject);
+		Hold("Horizontal", -1, 120);
+		Assert.True(cook.transform.position.x < 0, "cook at " + cook.transform.position);
+	}
+
 	// J35 fault: a following NPC meeting a height difference looked for a stair to its patrol point (none here: the
 	// follow died of a bad index) instead of to its target, and took none from the stair's foot, where it stood itself
 	[Fact]

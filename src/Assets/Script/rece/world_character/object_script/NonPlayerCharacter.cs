@@ -83,7 +83,12 @@ public class NonPlayerCharacter : CharacterObject
             StopCoroutine(patrolCor);
             patrolCor = null;
         }
-        if (PatrolPos.Count > 0 && patrolCor == null)
+        if (followCor != null)
+        {
+            followCor = null;
+            SetFollowTarget(followTarget);
+        }
+        if (PatrolPos.Count > 0 && patrolCor == null && followCor == null)
         {
             patrolCor = StartCoroutine(PatrolCoroutine());
         }
