@@ -127,6 +127,31 @@ public class EnemyTests
 		Assert.True(guard.transform.position.y > -3);
 	}
 
+	// J30 fault: a sensor light that found a member stayed lit for good once the party walked on out of its area
+	[Fact]
+	public void ASensorLightGoesOutWhenThePartyWalksOn()
+	{
+		DarimoonSensorLight sensor = null;
+		Enter(() =>
+		{
+			var g = Host.Obj("Sensor");
+			g.AddComponent<MeshFilter>();
+			g.AddComponent<MeshRenderer>();
+			g.AddComponent<FieldOfView>();
+			var s = Host.Obj("Light", g.transform, "SensorLight");
+			s.transform.position = V(-3, 0);
+			s.AddComponent<Animator>();
+			Host.Box(s, true);
+			s.AddComponent<Rigidbody>();
+			sensor = s.AddComponent<DarimoonSensorLight>();
+		});
+		StandIn.SetAxis("Horizontal", -1);
+		Until(() => sensor.myAni.GetBool("Light"));
+		Hold("Horizontal", -1, 150);
+		StandIn.Frame(90);
+		Assert.False(sensor.myAni.GetBool("Light"));
+	}
+
 	// J30: a member left outside Main's group, near the screen's edge with a guard in plain view, gets the warning
 	// icon on its party frame; a wall between, or a guard far off on the other side of x = 0, takes it away
 	[Fact]

@@ -54,6 +54,12 @@ public class DarimoonSensorLight : MonoBehaviour
         }
     }
 
+    private void OnTriggerExit(Collider other)
+    {
+        if (other.tag == "Player" && other.gameObject.layer == LayerMask.NameToLayer("PlayerBlock"))
+            isFind = false;
+    }
+
     public void TurnOnView() { myView.enabled = true; }
     public void TurnOffView() { myView.enabled = false; }
 
