@@ -195,6 +195,18 @@ public class EnemyTests
 		Assert.True(guard.myAnimator.GetBool("ActFreezing2"));
 	}
 
+	// J30 fault: a warning object never started watching the camera, so it never knew it was in view
+	[Fact]
+	public void AWarningObjectKnowsWhenItIsInView()
+	{
+		WarningEvent warning = null;
+		Enter(() => warning = Host.Obj("Warning").AddComponent<WarningEvent>());
+		Assert.True(warning.isInsideCam);
+		warning.transform.position = V(40, 0);
+		StandIn.Frame(2);
+		Assert.False(warning.isInsideCam);
+	}
+
 	static NonPlayerCharacter Npc(string name, float x, float y)
 	{
 		var npc = Host.Character<NonPlayerCharacter>(name);

@@ -6,6 +6,11 @@ public class WarningEvent : MonoBehaviour
 		private Vector2 _posByCam;
 		public bool isInsideCam;
 
+		private void OnEnable()
+		{
+			StartCoroutine(CheckInCamera());
+		}
+
 		//Check warning near in Camera or not
 		private IEnumerator CheckInCamera()
 		{
