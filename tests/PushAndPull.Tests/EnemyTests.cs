@@ -72,6 +72,18 @@ public class EnemyTests
 		Until(() => guard.transform.position.x > -8);
 	}
 
+	// J30 fault: another guard in a guard's view (its ray-hit child on PlayerBlock, as a member's) left the sight
+	// no ray to cast, and it threw before it came to Main, who went unseen
+	[Fact]
+	public void AGuardSeesThePlayerPastAnotherGuard()
+	{
+		EnemyTestCharacter guard = null;
+		Enter(() => { guard = Guard(-3, 0); guard.isSleep = true; Guard(-2, -1).isSleep = true; });
+		guard.TurnToDirection(Vector3.right);
+		StandIn.Frame(5);
+		Assert.NotNull(guard.GetFollowTarget());
+	}
+
 	// J30: the sensor's view (switched on by its animation) is a fan of rays clipped by walls; Main stepping next
 	// to the sensor lights it and wakes the sleeping guard, who sounds the siren
 	[Fact]

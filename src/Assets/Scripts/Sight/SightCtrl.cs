@@ -182,7 +182,7 @@ public class SightCtrl : MonoBehaviour //시야 스크립트
         Vector3 direction = target.position - _transform.position; //target과 Npc 사이의 방향 벡터(target과 Npc 사이의 거리)
         float distToTarget = Vector3.Distance(_transform.position, target.position); //타겟과 Npc 사이의 거리 (피타고라스 ?)
 
-        RaycastHit[] hits = null;
+        RaycastHit[] hits = new RaycastHit[0];
         PlayerCharacter character = target.GetComponentInParent<PlayerCharacter>();
 
         if (character && !character.isFlight)
@@ -192,6 +192,7 @@ public class SightCtrl : MonoBehaviour //시야 스크립트
         {
             hits = Physics.RaycastAll(_transform.position, direction, distToTarget, CheckFlightPlayerMask);
         }
+        System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance)); // 가까운 순서로
 
         if (hits.Length >= 1 && hits[0].collider.tag == "Player") //레이캐스트가 성공했을 때, 만약 레이캐스트의 첫번째 선의 tag가 Player면
         {
