@@ -14,13 +14,13 @@ public class DarimoonWarningChecker : MonoBehaviour
     IEnumerator Start()
     {
         //* 가드 시야 레이어 마스크 설정
-        gaurdBlockLayerMask += (1 << LayerMask.NameToLayer("Block"));
-        gaurdBlockLayerMask += (1 << LayerMask.NameToLayer("SafeZone"));
-        gaurdBlockLayerMask += (1 << LayerMask.NameToLayer("PlayerInaccessibleBlock"));
+        gaurdBlockLayerMask |= (1 << LayerMask.NameToLayer("Block"));
+        gaurdBlockLayerMask |= (1 << LayerMask.NameToLayer("SafeZone"));
+        gaurdBlockLayerMask |= (1 << LayerMask.NameToLayer("PlayerInaccessibleBlock"));
 
         //* cctv 시야 레이어 마스크 설정
-        cctvBlockLayerMask += (1 << LayerMask.NameToLayer("Block"));
-        cctvBlockLayerMask += (1 << LayerMask.NameToLayer("PlayerInaccessibleBlock"));
+        cctvBlockLayerMask |= (1 << LayerMask.NameToLayer("Block"));
+        cctvBlockLayerMask |= (1 << LayerMask.NameToLayer("PlayerInaccessibleBlock"));
 
         enemies = FindObjectsOfType<EnemyTestCharacter>();
         cctvs = FindObjectsOfType<CCTVObject>();

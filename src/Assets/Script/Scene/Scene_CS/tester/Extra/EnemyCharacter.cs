@@ -59,15 +59,15 @@ public class EnemyCharacter : CharacterObject
     {
         yield return StartCoroutine(base.Start());
 
-        lmFindPlayer += (1 << LayerMask.NameToLayer("VisualBlock"));
-        lmFindPlayer += (1 << LayerMask.NameToLayer("PlayerBlock"));
-        lmPlayer += (1 << LayerMask.NameToLayer("PlayerBlock"));
-        lmPlayerInGrass += (1 << LayerMask.NameToLayer("PlayerBlock"));
-        lmPlayerInGrass += (1 << LayerMask.NameToLayer("HiddenPlayerBlock"));
-        lmBlock += (1 << LayerMask.NameToLayer("Block"));
-        lmBlock += (1 << LayerMask.NameToLayer("VisualBlock"));
-        lmBlock += (1 << LayerMask.NameToLayer("NPCInaccessibleBlock"));
-        lmBlock += (1 << LayerMask.NameToLayer("EnemyInaccessibleBlock"));
+        lmFindPlayer |= (1 << LayerMask.NameToLayer("VisualBlock"));
+        lmFindPlayer |= (1 << LayerMask.NameToLayer("PlayerBlock"));
+        lmPlayer |= (1 << LayerMask.NameToLayer("PlayerBlock"));
+        lmPlayerInGrass |= (1 << LayerMask.NameToLayer("PlayerBlock"));
+        lmPlayerInGrass |= (1 << LayerMask.NameToLayer("HiddenPlayerBlock"));
+        lmBlock |= (1 << LayerMask.NameToLayer("Block"));
+        lmBlock |= (1 << LayerMask.NameToLayer("VisualBlock"));
+        lmBlock |= (1 << LayerMask.NameToLayer("NPCInaccessibleBlock"));
+        lmBlock |= (1 << LayerMask.NameToLayer("EnemyInaccessibleBlock"));
 
         if (EnemyManager.instance)
         {
