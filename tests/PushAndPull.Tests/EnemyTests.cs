@@ -58,6 +58,32 @@ public class EnemyTests
 		Assert.True(Vector3.Distance(guard.transform.position, main.transform.position) < 3);
 	}
 
+	// J30 fault: while an event holds the game (the factory lever's way), a guard turning to walk on waits half a
+	// second first; the wait time was misparsed into the half second after the start
+	[Fact]
+	public void AGuardWaitsAfterTurningWhileAnEventRuns()
+	{
+		EnemyTestCharacter guard = null;
+		Enter(() => guard = Guard(-6, -2), Patrol);
+		GameManager.instance.EVTCallerCodeList.Add(1);
+		Until(() => guard.transform.position == V(-8, -2));
+		StandIn.Frame(20);
+		Assert.Equal(V(-8, -2), guard.transform.position);
+		Until(() => guard.transform.position.x > -8);
+	}
+
+	// J30 fault: another guard in a guard's view (its ray-hit child on PlayerBlock, as a member's) left the sight
+	// no ray to cast, and it threw before it came to Main, who went unseen
+	[Fact]
+	public void AGuardSeesThePlayerPastAnotherGuard()
+	{
+		EnemyTestCharacter guard = null;
+		Enter(() => { guard = Guard(-3, 0); guard.isSleep = true; Guard(-2, -1).isSleep = true; });
+		guard.TurnToDirection(Vector3.right);
+		StandIn.Frame(5);
+		Assert.NotNull(guard.GetFollowTarget());
+	}
+
 	// J30: the sensor's view (switched on by its animation) is a fan of rays clipped by walls; Main stepping next
 	// to the sensor lights it and wakes the sleeping guard, who sounds the siren
 	[Fact]
@@ -113,6 +139,31 @@ public class EnemyTests
 		Assert.True(guard.transform.position.y > -3);
 	}
 
+	// J30 fault: a sensor light that found a member stayed lit for good once the party walked on out of its area
+	[Fact]
+	public void ASensorLightGoesOutWhenThePartyWalksOn()
+	{
+		DarimoonSensorLight sensor = null;
+		Enter(() =>
+		{
+			var g = Host.Obj("Sensor");
+			g.AddComponent<MeshFilter>();
+			g.AddComponent<MeshRenderer>();
+			g.AddComponent<FieldOfView>();
+			var s = Host.Obj("Light", g.transform, "SensorLight");
+			s.transform.position = V(-3, 0);
+			s.AddComponent<Animator>();
+			Host.Box(s, true);
+			s.AddComponent<Rigidbody>();
+			sensor = s.AddComponent<DarimoonSensorLight>();
+		});
+		StandIn.SetAxis("Horizontal", -1);
+		Until(() => sensor.myAni.GetBool("Light"));
+		Hold("Horizontal", -1, 150);
+		StandIn.Frame(90);
+		Assert.False(sensor.myAni.GetBool("Light"));
+	}
+
 	// J30: a member left outside Main's group, near the screen's edge with a guard in plain view, gets the warning
 	// icon on its party frame; a wall between, or a guard far off on the other side of x = 0, takes it away
 	[Fact]
@@ -141,6 +192,31 @@ public class EnemyTests
 		guard.transform.position = V(-13, 0);
 		StandIn.Frame(5);
 		Assert.False(icon.activeSelf);
+	}
+
+	// J30 fault: a guard sent after a player beyond its path's reach dropped the target in a call that ignored
+	// null, so it kept chasing for ever
+	[Fact]
+	public void AGuardTooFarFromItsTargetEndsTheChase()
+	{
+		EnemyTestCharacter guard = null;
+		var main = Enter(() => { guard = Guard(-40, 0); guard.isSleep = true; });
+		guard.Trace(main.gameObject);
+		StandIn.Frame(30);
+		Assert.Null(guard.GetFollowTarget());
+		Assert.True(guard.myAnimator.GetBool("ActFreezing2"));
+	}
+
+	// J30 fault: a warning object never started watching the camera, so it never knew it was in view
+	[Fact]
+	public void AWarningObjectKnowsWhenItIsInView()
+	{
+		WarningEvent warning = null;
+		Enter(() => warning = Host.Obj("Warning").AddComponent<WarningEvent>());
+		Assert.True(warning.isInsideCam);
+		warning.transform.position = V(40, 0);
+		StandIn.Frame(2);
+		Assert.False(warning.isInsideCam);
 	}
 
 	static NonPlayerCharacter Npc(string name, float x, float y)
@@ -184,6 +260,49 @@ public class EnemyTests
 		Hold("Vertical", -1, 150);
 		Assert.True(cook.transform.position.y < -2, "cook at " + cook.transform.position);
 		Assert.True(main.transform.position.y < -1 && main.transform.position.y > cook.transform.position.y, main.transform.position + " " + cook.transform.position);
+	}
+
+	// J35 fault: an NPC switched off and on while following lost its follow for good (patrol started instead, and a
+	// new follow request saw the dead one still running)
+	[Fact]
+	public void AnNpcSwitchedOffAndOnKeepsFollowing()
+	{
+		NonPlayerCharacter cook = null;
+		var main = Enter(() =>
+		{
+			cook = Npc("Cook", 1, -1);
+			cook.PatrolPos.Add(V(1, -4));
+		});
+		cook.SetFollowTarget(main.gameObject);
+		StandIn.Frame(10);
+		cook.gameObject.SetActive(false);
+		cook.gameObject.SetActive(true);
+		cook.SetFollowTarget(main.gameObject);
+		Hold("Horizontal", -1, 120);
+		Assert.True(cook.transform.position.x < 0, "cook at " + cook.transform.position);
+	}
+
+	// J35 fault: a following NPC meeting a height difference looked for a stair to its patrol point (none here: the
+	// follow died of a bad index) instead of to its target, and took none from the stair's foot, where it stood itself
+	[Fact]
+	public void AFollowingNpcTakesTheStairAfterItsTarget()
+	{
+		NonPlayerCharacter cook = null;
+		var main = Enter(() =>
+		{
+			cook = Npc("Cook", 0, -1);
+			Put("Wall", "Block", "Untagged", -1, -1);
+			var stair = Put("Stair", "Stair", "STAIR", -1, 0).AddComponent<StairObject>();
+			stair.direct = MoveDirect.right;
+			stair.moveLm = LayerMask.GetMask("Default", "Block", "PlayerBlock");
+			Host.Obj("StairInfo").AddComponent<StairInfo>();
+		});
+		cook.SetFollowTarget(main.gameObject);
+		StandIn.Frame(10);
+		Hold("Horizontal", -1, 300);
+		StandIn.Frame(60);
+		Assert.Equal(-1, main.transform.position.z);
+		Assert.Equal(-1, cook.transform.position.z);
 	}
 
 	// J36: boxed in, the Lerserser runs its puzzle event; with one way out it slides along it to the last free
@@ -328,6 +447,25 @@ public class EnemyTests
 		Assert.True(main.myAnimator.GetBool("Surprise") && GameManager.instance.GetCRTLBlockFlag());
 		StandIn.Frame(60);
 		Assert.Equal(life - 1, PlayControllManager.instance.GetLife());
+	}
+
+	// J38 fault: a route tile held by a standing NPC made the seeker retry it without looking at its flags, so it
+	// stood there deaf to a loud noise beside it
+	[Fact]
+	public void ASeekerBlockedOnItsRouteStillChecksANoise()
+	{
+		EnemyCharacter seeker = null;
+		Enter(() =>
+		{
+			seeker = Seeker(-6, -5, V(-6, -6), V(-2, -6));
+			Npc("Statue", -6, -6);
+			for (int x = -10; x < 6; x++) Put("Screen", "VisualBlock", "Untagged", x, -2);
+		});
+		SoundManager.instance.soundDictionary.Add("Clang", new SoundInfo { audioClip = new AudioClip("Clang", 1), soundSize = 9 });
+		StandIn.Frame(30);
+		SoundManager.instance.PlaySound("Clang", V(-8, -5), true);
+		Until(() => seeker.transform.position == V(-8, -5));
+		Assert.Equal("DOUBT", seeker.aTraceType);
 	}
 
 	// J38 fault: the tiles the seeker searches round a noise were never tested for walls (the noise's own tile was
