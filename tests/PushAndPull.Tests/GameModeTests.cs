@@ -309,7 +309,8 @@ public class GameModeTests
 	}
 
 	// J42: once Mayo stands at the shooter's place the gallery starts: a pattern's targets slide, A Button shoots,
-	// a hit scores on the board, and after the round the board, bullets and targets are reset
+	// a hit scores on the board, and after the round the board, bullets and targets are reset; the manager stays
+	// the one instance when it is switched off and on, and a second manager goes
 	[Fact]
 	public void TheShootingGalleryScoresAHitAndResetsAfterTheRound()
 	{
@@ -368,6 +369,13 @@ public class GameModeTests
 		Assert.Equal("0", gm.ScoreBoard[1].sprite.name);
 		Assert.True(target.enabled);
 		Assert.Contains("Obtained Score : 10", log.ToString());
+
+		gm.gameObject.SetActive(false);
+		gm.gameObject.SetActive(true);
+		var second = Host.Obj("ShootingGame2").AddComponent<ShootMiniGameManager>();
+		StandIn.Frame(1);
+		Assert.True(gm && !second);
+		Assert.Same(gm, ShootMiniGameManager.instance);
 	}
 
 	static FishingMagnet Fishing(out FishingGM gm)

@@ -74,6 +74,7 @@ public class SadaryGame : FieldObject
         isFinished = false;
         yield return new WaitUntil(delegate () { return isFinished; });
         CanvasObj.SetActive(false);
+        Time.timeScale = 1;
     }
 
     public void Link(String ft)

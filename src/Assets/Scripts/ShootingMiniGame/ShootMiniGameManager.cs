@@ -44,9 +44,10 @@ public class ShootMiniGameManager : MonoBehaviour
     public static ShootMiniGameManager instance;
     void OnEnable()
     {
-        if (instance)
+        if (instance && instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
         instance = this;
     }
