@@ -16,7 +16,7 @@ public class CharacterObject : MonoBehaviour
     private RuntimeAnimatorController originAnimator;
     private Collider[] myColliders;
     private PlayerWalkSoundManager walkSoundManager;
-    public SoundInfo walkSound;
+    [System.NonSerialized] public SoundInfo walkSound;
     private int walkStepCount;
 
     [Header("레이어")]

@@ -149,9 +149,8 @@ public class GameModeTests
 		Assert.Equal(new Vector3(-2, 0, 0), barabin.transform.position);
 	}
 
-	// J39: stepping on a laser button starts the rhythm stage; each bomb goes off on the beats Easy Save holds for it
-	[Fact]
-	public void ALaserButtonStartsTheRhythmStageAndBombsGoOffOnTheirSavedBeats()
+	// 120 bpm over 10 s of music; bomb A goes off on beats 1 and 3, B on beat 2; the player steps on the button
+	static RhythmGame Rhythm(out Animator bombA, out Animator bombB)
 	{
 		RhythmGame game = null;
 		Animator a = null, b = null;
@@ -172,6 +171,16 @@ public class GameModeTests
 		StandIn.SetAxis("Horizontal", -1);
 		Until(() => game.GetStageStared());
 		StandIn.ReleaseAll();
+		bombA = a;
+		bombB = b;
+		return game;
+	}
+
+	// J39: stepping on a laser button starts the rhythm stage; each bomb goes off on the beats Easy Save holds for it
+	[Fact]
+	public void ALaserButtonStartsTheRhythmStageAndBombsGoOffOnTheirSavedBeats()
+	{
+		var game = Rhythm(out var a, out var b);
 		Assert.Equal(new[] { 1, 3 }, game.BombBeats[0].timing);
 		Assert.Equal(new[] { 2 }, game.BombBeats[1].timing);
 		Assert.Equal(20, game.beatCount);
@@ -180,6 +189,22 @@ public class GameModeTests
 		StandIn.Frame(30);
 		Assert.True(Took(b, "Bomb") && !Took(a, "Bomb"));
 		StandIn.Frame(30);
+		Assert.True(Took(a, "Bomb") && !Took(b, "Bomb"));
+	}
+
+	// J39: a frame longer than a beat skips the beats it spans and the next ones still come; when the music (a
+	// whole number of beats) starts over, so do the beats
+	[Fact]
+	public void TheBeatsGoOnAfterALongFrameAndWhenTheMusicStartsOver()
+	{
+		Rhythm(out var a, out var b);
+		Time.timeScale = 72;
+		StandIn.Frame(1);
+		Time.timeScale = 1;
+		Assert.True(Took(b, "Bomb") && !Took(a, "Bomb"));
+		StandIn.Frame(20);
+		Assert.True(Took(a, "Bomb"));
+		StandIn.Frame(540);
 		Assert.True(Took(a, "Bomb") && !Took(b, "Bomb"));
 	}
 

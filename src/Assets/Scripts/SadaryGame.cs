@@ -184,7 +184,7 @@ public class SadaryGame : FieldObject
             }
             else
             {
-                if (node.index + 1 < Line.Count)
+                if (node.index + 1 < (node.line == 1 ? Line1 : node.line == 2 ? Line2 : Line3).Count)
                 {
                     switch (node.line)
                     {

@@ -95,6 +95,7 @@ public class RhythmGame : MonoBehaviour
             foreach (var item in list)
             {
                 item.timing.Sort();
+                BaetFuncEvent -= item.CheckBeat; // 불러온 것은 타이밍만 옮긴다
             }
             foreach (var item in list)
             {
@@ -143,8 +144,11 @@ public class RhythmGame : MonoBehaviour
     {
         if(isWait) return;
         if(isStartStage) {
+            if(audioSource.time < t *beatTime) t = -1; // 곡이 처음으로 되감겼다
             if(audioSource.isPlaying)
             if(audioSource.time >= (t+1) *beatTime) {
+                // 한 박자보다 긴 프레임이면 지나간 박자는 건너뛴다 (곡 끝의 남은 박자에서는 되감길 때까지 기다린다)
+                if((int)(audioSource.time / beatTime) < beatCount) t = Mathf.Max(t, (int)(audioSource.time / beatTime) - 1);
                 if(audioSource.time - (t+1) *beatTime < beatTime) {
                     t++;
                     if(Time.fixedTime != 0) {
@@ -156,5 +160,9 @@ public class RhythmGame : MonoBehaviour
                 }
             }
         }
+    }
+
+    void OnDestroy() {
+        foreach (var bomb in BombBeats) BaetFuncEvent -= bomb.CheckBeat;
     }
 }

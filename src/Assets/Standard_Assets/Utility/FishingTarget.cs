@@ -22,6 +22,11 @@ public class FishingTarget : MonoBehaviour
     public float closeMaxTime;
     public float closeMinTime;
 
+    private void OnEnable()
+    {
+        if (pointEffector) StartCoroutine(RandomOpen());
+    }
+
     private void OnDisable()
     {
         StopAllCoroutines();
