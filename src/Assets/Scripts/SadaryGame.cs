@@ -74,6 +74,7 @@ public class SadaryGame : FieldObject
         isFinished = false;
         yield return new WaitUntil(delegate () { return isFinished; });
         CanvasObj.SetActive(false);
+        Time.timeScale = 1;
     }
 
     public void Link(String ft)
@@ -183,7 +184,7 @@ public class SadaryGame : FieldObject
             }
             else
             {
-                if (node.index + 1 < Line.Count)
+                if (node.index + 1 < (node.line == 1 ? Line1 : node.line == 2 ? Line2 : Line3).Count)
                 {
                     switch (node.line)
                     {
