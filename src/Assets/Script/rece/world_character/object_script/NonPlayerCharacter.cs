@@ -283,7 +283,7 @@ public class NonPlayerCharacter : CharacterObject
             if (PatrolPos[_patrolIndex] != base.transform.position)
             {
                 yield return gtdCor = StartCoroutine(GoToDestination(PatrolPos[_patrolIndex]));
-            switch (mvResult)
+                switch (mvResult)
                 {
                 case MoveError.SUCCESS:
                     CantMovePos.Clear();
