@@ -38,6 +38,14 @@ public class EventTests
 		return p;
 	}
 
+	// the worker's balloon, once it shows a whole page and its next button
+	static DialogueBallon WorkerPage()
+	{
+		DialogueBallon b = null;
+		Until(() => (b = GameObject.Find("Worker").GetComponentInChildren<DialogueBallon>()) && b.isTalk && b.currentBallonObj.nextButton.gameObject.activeSelf);
+		return b;
+	}
+
 	static NonPlayerCharacter Npc(string name, float x, float y)
 	{
 		var npc = Host.Character<NonPlayerCharacter>(name);
@@ -150,8 +158,7 @@ public class EventTests
 	{
 		AtWorker("{'list':{'hi':{'isCrtlBlock':true,'interactionData':['TALK_Worker_NORMAL_0.1_Hello@BREAK@Bye_WAIT','RESULT_done']}},'eventResult':{'done':{'ResultCompleteEvent':['talked']}}}");
 		Press("A Button");
-		DialogueBallon b = null;
-		Until(() => (b = GameObject.Find("Worker").GetComponentInChildren<DialogueBallon>()) && b.isTalk && b.currentBallonObj.nextButton.gameObject.activeSelf);
+		var b = WorkerPage();
 		Assert.Equal("작업자", b.currentBallonObj.NameText.text);
 		Assert.Equal("Hello<color=#00000000></color>", b.currentBallonObj.DialogueText.text);
 		Assert.True(GM.GetCRTLBlockFlag());
@@ -176,8 +183,7 @@ public class EventTests
 		GM.ThinkDialogueBallonPrefab = Host.Balloon<DialogueBallon>("Think");
 		GM.ShoutDialogueBallonPrefab = Host.Balloon<DialogueBallon>("Shout");
 		Press("A Button");
-		DialogueBallon b = null;
-		Until(() => (b = GameObject.Find("Worker").GetComponentInChildren<DialogueBallon>()) && b.isTalk && b.currentBallonObj.nextButton.gameObject.activeSelf);
+		var b = WorkerPage();
 		Assert.StartsWith("Think", b.name);
 		Press("A Button");
 		Until(() => (b = GameObject.Find("Worker").GetComponentInChildren<DialogueBallon>()) && b.name.StartsWith("Shout"));
@@ -191,8 +197,7 @@ public class EventTests
 	{
 		AtWorker("{'list':{'hi':{'interactionData':['TALK_Worker_NORMAL_0.1_<color=red>A</color> bc_WAIT']}}}");
 		Press("A Button");
-		DialogueBallon b = null;
-		Until(() => (b = GameObject.Find("Worker").GetComponentInChildren<DialogueBallon>()) && b.isTalk && b.currentBallonObj.nextButton.gameObject.activeSelf);
+		var b = WorkerPage();
 		Assert.Equal("<color=red>A</color> bc<color=#00000000></color>", b.currentBallonObj.DialogueText.text);
 	}
 
