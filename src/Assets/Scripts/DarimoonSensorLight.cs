@@ -31,7 +31,7 @@ public class DarimoonSensorLight : MonoBehaviour
         {
             PlayerCharacter player = other.gameObject.GetComponentInParent<PlayerCharacter>();
 
-            float dis = Vector2.Distance(transform.position, other.transform.position);
+            float dis = Vector3.Distance(transform.position, other.transform.position);
             if (dis <= distance)
             {
                 if (!isFind && !isHit)

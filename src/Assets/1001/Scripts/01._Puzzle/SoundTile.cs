@@ -169,14 +169,16 @@ public class SoundTile : MonoBehaviour
 
     public void Exit(GameObject obj, Vector3 moveDirect)
     {
-        if(exitSound.name != "")
-        {
-            if (exitSound.sound == null || (exitSound.sound != null && !exitSound.sound.IsPlaying))
-            {
-                if ((moveDirect.x > 0f && !rightSameSound)
+        bool isExit = (moveDirect.x > 0f && !rightSameSound)
                      || (moveDirect.x < 0f && !leftSameSound)
                      || (moveDirect.y > 0f && !upSameSound)
-                     || (moveDirect.y < 0f && !downSameSound))
+                     || (moveDirect.y < 0f && !downSameSound);
+        TileSound tileSound = isExit ? exitSound : passSound;
+        if(tileSound.name != "")
+        {
+            if (tileSound.sound == null || (tileSound.sound != null && !tileSound.sound.IsPlaying))
+            {
+                if (isExit)
                 {
                     //떼어질 때
                     if (obj.GetComponent<CharacterObject>())
