@@ -180,7 +180,7 @@ public class GameManager : MonoBehaviour
 
         foreach (CanvasScaler canvasScaler in canvasScaler)
         {
-            canvasScaler.scaleFactor = (float)canvasScaler.GetComponent<RectTransform>().rect.width / 1920;
+            canvasScaler.scaleFactor = canvasScaler.GetComponent<RectTransform>().rect.width / 1920;
         }
     }
 
@@ -208,35 +208,35 @@ public class GameManager : MonoBehaviour
 
             Debug.Log("Read " + jsonData.Length);
 
-            foreach (TextAsset eventData in jsonData)
+            foreach (TextAsset eventFile in jsonData)
             {
-                EventList value = JsonFileSystem.LoadJsonFile<EventList>(eventData);
+                EventList eventList = JsonFileSystem.LoadJsonFile<EventList>(eventFile);
 
-                if (CharacterCache.ContainsKey(eventData.name))
+                if (CharacterCache.ContainsKey(eventFile.name))
                 {
-                    InteractionObject interactionObject = CharacterCache[eventData.name].GetComponent<InteractionObject>();
+                    InteractionObject interactionObject = CharacterCache[eventFile.name].GetComponent<InteractionObject>();
 
                     if (interactionObject)
                     {
-                        interactionObject.SetInteraction(value);
+                        interactionObject.SetInteraction(eventList);
 
                         yield return null;
                     }
                 }
-                else if (DisableObj.ContainsKey(eventData.name))
+                else if (DisableObj.ContainsKey(eventFile.name))
                 {
-                    InteractionObject interactionObject = DisableObj[eventData.name].GetComponent<InteractionObject>();
+                    InteractionObject interactionObject = DisableObj[eventFile.name].GetComponent<InteractionObject>();
 
                     if (interactionObject)
                     {
-                        interactionObject.SetInteraction(value);
+                        interactionObject.SetInteraction(eventList);
 
                         yield return null;
                     }
                 }
                 else
                 {
-                    GameObject target = GameObject.Find(eventData.name);
+                    GameObject target = GameObject.Find(eventFile.name);
 
                     if (target)
                     {
@@ -245,7 +245,7 @@ public class GameManager : MonoBehaviour
                         if (interactionObject)
                         {
                             Debug.Log("interaction set " + interactionObject.gameObject.name);
-                            interactionObject.SetInteraction(value);
+                            interactionObject.SetInteraction(eventList);
 
                             yield return null;
                         }
@@ -279,7 +279,7 @@ public class GameManager : MonoBehaviour
     {
         List<string> forDelete = new List<string>();
         bool manualBreak = false;
-        bool alreadySadCameraFunc = true;
+        bool resetCameraAtEnd = true;
         bool isCameraMove = false;
 
         if (interactionObject == null)
@@ -342,44 +342,44 @@ public class GameManager : MonoBehaviour
 
                         UI_TalkTR = currTalkChar.GetComponentInChildren<Canvas>().transform;
 
-                        GameObject tmp = null;
+                        GameObject talkBallon = null;
 
                         if (forSplitInteractionFunc[0] == "TALK")
                         {
                             if (forSplitInteractionFunc[2] == "THINK")
                             {
-                                tmp = Instantiate(ThinkDialogueBallonPrefab, UI_TalkTR);
+                                talkBallon = Instantiate(ThinkDialogueBallonPrefab, UI_TalkTR);
                             }
                             else if (forSplitInteractionFunc[2] == "SHOUT")
                             {
-                                tmp = Instantiate(ShoutDialogueBallonPrefab, UI_TalkTR);
+                                talkBallon = Instantiate(ShoutDialogueBallonPrefab, UI_TalkTR);
                             }
                             else if (forSplitInteractionFunc[2] == "CALL")
                             {
-                                tmp = Instantiate(TeleDialogueBallonPrefab, UI_TalkTR);
+                                talkBallon = Instantiate(TeleDialogueBallonPrefab, UI_TalkTR);
                             }
                             else
                             {
-                                tmp = Instantiate(DialogueBallonPrefab, UI_TalkTR);
+                                talkBallon = Instantiate(DialogueBallonPrefab, UI_TalkTR);
                             }
                         }
                         else
                         {
                             if (forSplitInteractionFunc[2] == "THINK")
                             {
-                                tmp = Instantiate(ThinkLongDialogueBallonPrefab, UI_TalkTR);
+                                talkBallon = Instantiate(ThinkLongDialogueBallonPrefab, UI_TalkTR);
                             }
                             else if (forSplitInteractionFunc[2] == "SHOUT")
                             {
-                                tmp = Instantiate(ShoutLongDialogueBallonPrefab, UI_TalkTR);
+                                talkBallon = Instantiate(ShoutLongDialogueBallonPrefab, UI_TalkTR);
                             }
                             else if (forSplitInteractionFunc[2] == "CALL")
                             {
-                                tmp = Instantiate(TeleLongDialogueBallonPrefab, UI_TalkTR);
+                                talkBallon = Instantiate(TeleLongDialogueBallonPrefab, UI_TalkTR);
                             }
                             else
                             {
-                                tmp = Instantiate(LongDialogueBallonPrefab, UI_TalkTR);
+                                talkBallon = Instantiate(LongDialogueBallonPrefab, UI_TalkTR);
                             }
                         }
 
@@ -440,25 +440,25 @@ public class GameManager : MonoBehaviour
                         {
                             if (forSplitInteractionFunc[0] == "TALK")
                             {
-                                yield return StartCoroutine(tmp.GetComponent<DialogueBallon>().Talk(forSplitInteractionFunc[4], currTalkChar, true, 0, myDir, float.Parse(forSplitInteractionFunc[3])));
+                                yield return StartCoroutine(talkBallon.GetComponent<DialogueBallon>().Talk(forSplitInteractionFunc[4], currTalkChar, true, 0, myDir, float.Parse(forSplitInteractionFunc[3])));
                             }
                             else
                             {
-                                yield return StartCoroutine(tmp.GetComponent<DialogueBallon>().Talk(forSplitInteractionFunc[4], currTalkChar, true, 0, myDir, float.Parse(forSplitInteractionFunc[3])));
+                                yield return StartCoroutine(talkBallon.GetComponent<DialogueBallon>().Talk(forSplitInteractionFunc[4], currTalkChar, true, 0, myDir, float.Parse(forSplitInteractionFunc[3])));
                             }
-                            Destroy(tmp);
+                            Destroy(talkBallon);
                         }
                         else
                         {
                             if (forSplitInteractionFunc[0] == "TALK")
                             {
-                                StartCoroutine(tmp.GetComponent<DialogueBallon>().Talk(forSplitInteractionFunc[4], currTalkChar, false, (forSplitInteractionFunc.Length == 6) ? float.Parse(forSplitInteractionFunc[5]) : 1, myDir, float.Parse(forSplitInteractionFunc[3])));
+                                StartCoroutine(talkBallon.GetComponent<DialogueBallon>().Talk(forSplitInteractionFunc[4], currTalkChar, false, (forSplitInteractionFunc.Length == 6) ? float.Parse(forSplitInteractionFunc[5]) : 1, myDir, float.Parse(forSplitInteractionFunc[3])));
                             }
                             else
                             {
-                                yield return StartCoroutine(tmp.GetComponent<DialogueBallon>().Talk(forSplitInteractionFunc[4], currTalkChar, false, (forSplitInteractionFunc.Length == 6) ? float.Parse(forSplitInteractionFunc[5]) : 1, myDir, float.Parse(forSplitInteractionFunc[3])));
+                                yield return StartCoroutine(talkBallon.GetComponent<DialogueBallon>().Talk(forSplitInteractionFunc[4], currTalkChar, false, (forSplitInteractionFunc.Length == 6) ? float.Parse(forSplitInteractionFunc[5]) : 1, myDir, float.Parse(forSplitInteractionFunc[3])));
                             }
-                            Destroy(tmp, (((forSplitInteractionFunc.Length == 6) ? float.Parse(forSplitInteractionFunc[5]) : 1) + 0.25f));
+                            Destroy(talkBallon, (((forSplitInteractionFunc.Length == 6) ? float.Parse(forSplitInteractionFunc[5]) : 1) + 0.25f));
                         }
 
                         currTalkTr = null;
@@ -497,13 +497,13 @@ public class GameManager : MonoBehaviour
 
                                 if (plr.moveCor != null)
                                 {
-                                    StopCoroutine((moveChar as PlayerCharacter).moveCor);
+                                    StopCoroutine(plr.moveCor);
                                     plr.moveCor = null;
                                 }
 
                                 if (plr.followCor != null)
                                 {
-                                    StopCoroutine((moveChar as PlayerCharacter).followCor);
+                                    StopCoroutine(plr.followCor);
                                     plr.followCor = null;
                                 }
                             }
@@ -909,7 +909,7 @@ public class GameManager : MonoBehaviour
                         {
                             case "UNRESET":
                                 {
-                                    alreadySadCameraFunc = false;
+                                    resetCameraAtEnd = false;
                                     break;
                                 }
                             case "MOVE":
@@ -1113,35 +1113,35 @@ public class GameManager : MonoBehaviour
                 case "CHOICE":
                 case "LONGCHOICE":
                     {
-                        Transform rayTr = null;
-                        GameObject rayChar = null;
+                        Transform speakerTr = null;
+                        GameObject speakerChar = null;
 
                         if (forSplitInteractionFunc[1] == "CurrPlayer!")
                         {
-                            rayTr = talkChar.transform;
-                            rayChar = talkChar.gameObject;
+                            speakerTr = talkChar.transform;
+                            speakerChar = talkChar.gameObject;
                         }
                         else if (forSplitInteractionFunc[1] != "No" && CharacterCache.ContainsKey(forSplitInteractionFunc[1]))
                         {
-                            rayTr = CharacterCache[forSplitInteractionFunc[1]].transform;
-                            rayChar = CharacterCache[forSplitInteractionFunc[1]].gameObject;
+                            speakerTr = CharacterCache[forSplitInteractionFunc[1]].transform;
+                            speakerChar = CharacterCache[forSplitInteractionFunc[1]].gameObject;
                         }
                         else
                         {
-                            rayChar = GameObject.Find(forSplitInteractionFunc[1]);
-                            if (rayChar == null)
+                            speakerChar = GameObject.Find(forSplitInteractionFunc[1]);
+                            if (speakerChar == null)
                             {
-                                rayChar = itrObj;
+                                speakerChar = itrObj;
                             }
-                            rayTr = rayChar.transform;
+                            speakerTr = speakerChar.transform;
                         }
 
-                        if (rayTr == null)
+                        if (speakerTr == null)
                         {
                             break; //상호작용 텍스트를 가져다 사용할 수 없으면 즉시 종료함.
                         }
 
-                        UI_TalkTR = rayChar.GetComponentInChildren<Canvas>().transform;
+                        UI_TalkTR = speakerChar.GetComponentInChildren<Canvas>().transform;
 
                         SelectionBallon ballonObj = Instantiate(
                                 (forSplitInteractionFunc[0] == "CHOICE" ?
@@ -1150,9 +1150,9 @@ public class GameManager : MonoBehaviour
 
                         BalloonPosType myDir;
 
-                        if (rayTr.position.y < itrObj.transform.position.y)
+                        if (speakerTr.position.y < itrObj.transform.position.y)
                         {
-                            if (rayTr.position.x >= itrObj.transform.position.x)
+                            if (speakerTr.position.x >= itrObj.transform.position.x)
                             {
                                 myDir = BalloonPosType.rightdown;
                             }
@@ -1163,7 +1163,7 @@ public class GameManager : MonoBehaviour
                         }
                         else
                         {
-                            if (rayTr.position.x >= itrObj.transform.position.x)
+                            if (speakerTr.position.x >= itrObj.transform.position.x)
                             {
                                 myDir = BalloonPosType.rightup;
                             }
@@ -1185,7 +1185,7 @@ public class GameManager : MonoBehaviour
                             }
                         }
 
-                        yield return StartCoroutine(ballonObj.Select(forTalkCount, rayChar, myDir));
+                        yield return StartCoroutine(ballonObj.Select(forTalkCount, speakerChar, myDir));
 
                         ballonObj.currentBallonObj.NameText.text = forSplitInteractionFunc[2];
                         ballonObj.currentBallonObj.DialogueText.text = forTalkScrap;
@@ -1210,7 +1210,7 @@ public class GameManager : MonoBehaviour
                                 {
                                     ballonObj.currentBallonObj.selectionButton[currButnNum++].gameObject.SetActive(false);
                                     ballonObj.currentBallonObj.selectionButton[currButnNum].gameObject.SetActive(true);
-                                    SoundManager.instance.PlayVoiceSound(rayChar.name, rayTr.position);
+                                    SoundManager.instance.PlayVoiceSound(speakerChar.name, speakerTr.position);
                                 }
                                 yield return new WaitForSeconds(GameManager.instance.ChoiceIntervalTime);
                             }
@@ -1220,7 +1220,7 @@ public class GameManager : MonoBehaviour
                                 {
                                     ballonObj.currentBallonObj.selectionButton[currButnNum--].gameObject.SetActive(false);
                                     ballonObj.currentBallonObj.selectionButton[currButnNum].gameObject.SetActive(true);
-                                    SoundManager.instance.PlayVoiceSound(rayChar.name, rayTr.position);
+                                    SoundManager.instance.PlayVoiceSound(speakerChar.name, speakerTr.position);
                                 }
                                 yield return new WaitForSeconds(GameManager.instance.ChoiceIntervalTime);
                             }
@@ -1367,7 +1367,7 @@ public class GameManager : MonoBehaviour
                         Dial currDial = TelephoneObject.GetComponent<Dial>();
 
                         string currCaller = "";
-                        bool flag = true;
+                        bool noCallerMatched = true;
 
                         List<string> dialOptions = new List<string>();
 
@@ -1416,12 +1416,12 @@ public class GameManager : MonoBehaviour
                                     if (itr[forDialJump].Contains("BRANCH_" + currCaller))
                                     {
                                         i = forDialJump;
-                                        flag = false;
+                                        noCallerMatched = false;
                                         break;
                                     }
                                 }
 
-                                if (flag) //동일한 케이스가 없다면
+                                if (noCallerMatched) //동일한 케이스가 없다면
                                 {
                                     foreach (string forDefault in forSplitInteractionFunc)
                                     {
@@ -1565,7 +1565,7 @@ public class GameManager : MonoBehaviour
             InProgressEventsNoCrtlBlock.Remove(evnetName);
         }
 
-        if(isCameraMove && alreadySadCameraFunc)
+        if(isCameraMove && resetCameraAtEnd)
         {
             CameraManager.instance.CameraReset();
         }
@@ -1674,17 +1674,17 @@ public class GameManager : MonoBehaviour
 
     public IEnumerator LoadSceneCor(string sceneName, bool isAdditive)
     {
-        bool forCheckSave = false;
+        bool isAlreadyLoaded = false;
         foreach (Scene itr in SceneManager.GetAllScenes())
         {
             if (itr.name == sceneName)
             {
-                forCheckSave = true;
+                isAlreadyLoaded = true;
                 break;
             }
         }
 
-        if (!forCheckSave)
+        if (!isAlreadyLoaded)
         {
             Debug.Log("Load Scene " + sceneName);
             if (isAdditive)
