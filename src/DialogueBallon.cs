@@ -85,7 +85,7 @@ public class DialogueBallon : MonoBehaviour
         isTalk = true;
 
         Transform ballonPos = null;
-        var timeRewind = new WaitForSeconds(speed / speedTempo);
+        var letterDelay = new WaitForSeconds(speed / speedTempo);
 
         string effectType = "";
         if (GameManager.instance.CharacterCache.ContainsKey(targetObj.name))
@@ -210,8 +210,7 @@ public class DialogueBallon : MonoBehaviour
             else {
                 if (letters[i][0] == '\n')
                 {
-                    string temp = letters[i].Remove(0, 1);
-                    letters[i] = temp;
+                    letters[i] = letters[i].Remove(0, 1);
                 }
 
                 int tagstart = letters[i].IndexOf("<", 0);
@@ -324,7 +323,7 @@ public class DialogueBallon : MonoBehaviour
                         
 
                     if (!GameManager.instance.GetDVLMode())
-                        yield return timeRewind;
+                        yield return letterDelay;
 
 
                 }

@@ -21,8 +21,7 @@ public class InteractionObject : MonoBehaviour
 
 	private void Start()
 	{
-		var tag = this.tag;
-		if (tag == "FO")
+		if (this.tag == "FO")
 		{
 			if (AddInfomer)
 			{
@@ -136,7 +135,7 @@ public class InteractionObject : MonoBehaviour
 			EventData ed = null;
 			for (int i = satisfiedEvents.Count - 1; i >= 0; i--)
 			{
-				var b = false;
+				var isMatch = false;
 				ed = satisfiedEvents.Index(i, out key);
 				if (ed.currentGroupLength == 0 && (ed.currentPlayer == null || ed.currentPlayer == ""))
 				{
@@ -144,8 +143,8 @@ public class InteractionObject : MonoBehaviour
 				}
 				if (ed.currentPlayer != null && ed.currentPlayer != "")
 				{
-					b = ed.currentPlayer != null && talkChar && ed.currentPlayer == talkChar.name;
-					if (!b)
+					isMatch = ed.currentPlayer != null && talkChar && ed.currentPlayer == talkChar.name;
+					if (!isMatch)
 					{
 						key = "";
 						continue;
@@ -153,11 +152,11 @@ public class InteractionObject : MonoBehaviour
 				}
 				if (ed.currentGroupLength != 0)
 				{
-					b = talkChar is PlayerCharacter && !(PlayControllManager.instance.GetMyGroup(talkChar as PlayerCharacter).Count < ed.currentGroupLength);
+					isMatch = talkChar is PlayerCharacter && !(PlayControllManager.instance.GetMyGroup(talkChar as PlayerCharacter).Count < ed.currentGroupLength);
 				}
 
 
-				if (b)
+				if (isMatch)
 				{
 					break;
 				}

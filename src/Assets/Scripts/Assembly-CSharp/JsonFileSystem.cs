@@ -50,8 +50,7 @@ public class JsonFileSystem : MonoBehaviour
         if (jsonData == null)
             return default(T);
 
-        T data = JsonConvert.DeserializeObject<T>(jsonData);
-        return data;
+        return JsonConvert.DeserializeObject<T>(jsonData);
     }
 
     public static void SaveJsonFile(string _createPath, string fileName, string jsonData)
