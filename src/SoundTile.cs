@@ -31,12 +31,12 @@ public class SoundTile : MonoBehaviour
         Debug.DrawLine(transform.position, transform.position + Vector3.left, Color.blue, 1f);
         if (hit.collider)
         {
-            var tmp = hit.collider.GetComponent<SoundTile>();
-            if (tmp
-                && tmp.enterSound.name == enterSound.name
-                && tmp.exitSound.name == exitSound.name
-                && tmp.arrivalSound.name == arrivalSound.name
-                && tmp.passSound.name == passSound.name)
+            var neighbour = hit.collider.GetComponent<SoundTile>();
+            if (neighbour
+                && neighbour.enterSound.name == enterSound.name
+                && neighbour.exitSound.name == exitSound.name
+                && neighbour.arrivalSound.name == arrivalSound.name
+                && neighbour.passSound.name == passSound.name)
             {
                 leftSameSound = true;
             }
@@ -46,12 +46,12 @@ public class SoundTile : MonoBehaviour
         Debug.DrawLine(transform.position, transform.position + Vector3.right, Color.blue, 1f);
         if (hit.collider)
         {
-            var tmp = hit.collider.GetComponent<SoundTile>();
-            if (tmp
-                && tmp.enterSound.name == enterSound.name
-                && tmp.exitSound.name == exitSound.name
-                && tmp.arrivalSound.name == arrivalSound.name
-                && tmp.passSound.name == passSound.name)
+            var neighbour = hit.collider.GetComponent<SoundTile>();
+            if (neighbour
+                && neighbour.enterSound.name == enterSound.name
+                && neighbour.exitSound.name == exitSound.name
+                && neighbour.arrivalSound.name == arrivalSound.name
+                && neighbour.passSound.name == passSound.name)
             {
                 rightSameSound = true;
             }
@@ -61,12 +61,12 @@ public class SoundTile : MonoBehaviour
         Debug.DrawLine(transform.position, transform.position + Vector3.up, Color.blue, 1f);
         if (hit.collider)
         {
-            var tmp = hit.collider.GetComponent<SoundTile>();
-            if (tmp
-                && tmp.enterSound.name == enterSound.name
-                && tmp.exitSound.name == exitSound.name
-                && tmp.arrivalSound.name == arrivalSound.name
-                && tmp.passSound.name == passSound.name)
+            var neighbour = hit.collider.GetComponent<SoundTile>();
+            if (neighbour
+                && neighbour.enterSound.name == enterSound.name
+                && neighbour.exitSound.name == exitSound.name
+                && neighbour.arrivalSound.name == arrivalSound.name
+                && neighbour.passSound.name == passSound.name)
             {
                 upSameSound = true;
             }
@@ -76,12 +76,12 @@ public class SoundTile : MonoBehaviour
         Debug.DrawLine(transform.position, transform.position + Vector3.down, Color.blue, 1f);
         if (hit.collider)
         {
-            var tmp = hit.collider.GetComponent<SoundTile>();
-            if (tmp
-                && tmp.enterSound.name == enterSound.name
-                && tmp.exitSound.name == exitSound.name
-                && tmp.arrivalSound.name == arrivalSound.name
-                && tmp.passSound.name == passSound.name)
+            var neighbour = hit.collider.GetComponent<SoundTile>();
+            if (neighbour
+                && neighbour.enterSound.name == enterSound.name
+                && neighbour.exitSound.name == exitSound.name
+                && neighbour.arrivalSound.name == arrivalSound.name
+                && neighbour.passSound.name == passSound.name)
             {
                 downSameSound = true;
             }

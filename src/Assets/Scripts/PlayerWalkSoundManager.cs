@@ -18,16 +18,16 @@ public class PlayerWalkSoundManager : MonoBehaviour
 
         Vector3Int tilePos = new Vector3Int(Mathf.RoundToInt(pos.x), Mathf.RoundToInt(pos.y), Mathf.RoundToInt(pos.z));
 
-        int shortInt = int.MaxValue - 1;
+        int bestPriority = int.MaxValue - 1;
 
         foreach (SoundTileInfo info in soundTiles)
         {
-            int index = info.CheckSoundTile(tilePos);
-            if(index >= 0)
+            int priority = info.CheckSoundTile(tilePos);
+            if(priority >= 0)
             {
-                if (index < shortInt)
+                if (priority < bestPriority)
                 {
-                    shortInt = index;
+                    bestPriority = priority;
                     targetInfo = info;
                 }
             }
