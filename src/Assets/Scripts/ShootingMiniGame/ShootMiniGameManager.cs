@@ -91,26 +91,26 @@ public class ShootMiniGameManager : MonoBehaviour
         while (true)
         {
             isPlayingShootingGame = true;
-            int a = 0;
+            int patternIndex = 0;
 
             yield return new WaitForSeconds(3f);
             for (int i = 0; i < easyPatternCnt; ++i)
             {
-                a = Random.Range(0, easyPatterns.Count);
+                patternIndex = Random.Range(0, easyPatterns.Count);
                
-                if (easyPatterns[a].isUsed)
+                if (easyPatterns[patternIndex].isUsed)
                 {
                     i -= 1;
                 }
                 else
                 {
-                    Debug.Log($"Pattern {a} !!!!");
-                    easyPatterns[a].isUsed = true;
+                    Debug.Log($"Pattern {patternIndex} !!!!");
+                    easyPatterns[patternIndex].isUsed = true;
                     if (Random.Range(0, 2) == 0)
                     {
-                        easyPatterns[a].patterObj.transform.position = new Vector3(-1f, 1f, 1f);
+                        easyPatterns[patternIndex].patterObj.transform.position = new Vector3(-1f, 1f, 1f);
                     }
-                    foreach (var _t in easyPatterns[a].patterObj.GetComponentsInChildren<ShootMiniGame_Target>())
+                    foreach (var _t in easyPatterns[patternIndex].patterObj.GetComponentsInChildren<ShootMiniGame_Target>())
                     {
                         if (_t.score > 0)
                         {
@@ -118,22 +118,22 @@ public class ShootMiniGameManager : MonoBehaviour
                         }
                         _t.Move();
                     }
-                    yield return new WaitForSeconds(easyPatterns[a].delayTime);
+                    yield return new WaitForSeconds(easyPatterns[patternIndex].delayTime);
                 }
             }
 
             for (int i = 0; i < middlePatternCnt; ++i)
             {
-                a = Random.Range(0, middlePatterns.Count);
-                if (middlePatterns[a].isUsed)
+                patternIndex = Random.Range(0, middlePatterns.Count);
+                if (middlePatterns[patternIndex].isUsed)
                 {
                     i -= 1;
                 }
                 else
                 {
-                    Debug.Log($"Pattern {a} !!!!");
-                    middlePatterns[a].isUsed = true;
-                    foreach (var _t in middlePatterns[a].patterObj.GetComponentsInChildren<ShootMiniGame_Target>())
+                    Debug.Log($"Pattern {patternIndex} !!!!");
+                    middlePatterns[patternIndex].isUsed = true;
+                    foreach (var _t in middlePatterns[patternIndex].patterObj.GetComponentsInChildren<ShootMiniGame_Target>())
                     {
                         if (_t.score > 0)
                         {
@@ -141,21 +141,21 @@ public class ShootMiniGameManager : MonoBehaviour
                         }
                         _t.Move();
                     }
-                    yield return new WaitForSeconds(middlePatterns[a].delayTime);
+                    yield return new WaitForSeconds(middlePatterns[patternIndex].delayTime);
                 }
             }
             for (int i = 0; i < hardPatternCnt; ++i)
             {
-                a = Random.Range(0, hardPatterns.Count);
-                if (hardPatterns[a].isUsed)
+                patternIndex = Random.Range(0, hardPatterns.Count);
+                if (hardPatterns[patternIndex].isUsed)
                 {
                     i -= 1;
                 }
                 else
                 {
-                    Debug.Log($"Pattern {a} !!!!");
-                    hardPatterns[a].isUsed = true;
-                    foreach (var _t in hardPatterns[a].patterObj.GetComponentsInChildren<ShootMiniGame_Target>())
+                    Debug.Log($"Pattern {patternIndex} !!!!");
+                    hardPatterns[patternIndex].isUsed = true;
+                    foreach (var _t in hardPatterns[patternIndex].patterObj.GetComponentsInChildren<ShootMiniGame_Target>())
                     {
                         if (_t.score > 0)
                         {
@@ -163,7 +163,7 @@ public class ShootMiniGameManager : MonoBehaviour
                         }
                         _t.Move();
                     }
-                    yield return new WaitForSeconds(hardPatterns[a].delayTime);
+                    yield return new WaitForSeconds(hardPatterns[patternIndex].delayTime);
                 }
             }
 

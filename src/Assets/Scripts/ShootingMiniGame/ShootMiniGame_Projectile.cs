@@ -47,14 +47,14 @@ public class ShootMiniGame_Projectile : MayoBullet
             mySpr.sortingLayerName = "Default";
             mySpr.maskInteraction = SpriteMaskInteraction.VisibleInsideMask;
             transform.parent = collision.transform;
-            transform.transform.position = new Vector3(transform.position.x, collision.transform.position.y, -1f);
+            transform.position = new Vector3(transform.position.x, collision.transform.position.y, -1f);
 
-            float d = Vector2.Distance(collision.transform.position, transform.position);
+            float distance = Vector2.Distance(collision.transform.position, transform.position);
 
-            Debug.Log("DD!!!! : " + d);
+            Debug.Log("DD!!!! : " + distance);
 
             ShootMiniGame_Target target = collision.GetComponent<ShootMiniGame_Target>();
-            if (d < 0.1f)
+            if (distance < 0.1f)
             {
                 ShootMiniGameManager.instance.AddScore(target.score + target.bonusScore);
             }

@@ -26,12 +26,12 @@ public class ShootMiniGame_Target : MonoBehaviour
 
     private void Reset()
     {
-        ShootMiniGameManager m = FindObjectOfType<ShootMiniGameManager>();
-        if (transform.position.y == m.p1.transform.position.y)
+        ShootMiniGameManager manager = FindObjectOfType<ShootMiniGameManager>();
+        if (transform.position.y == manager.p1.transform.position.y)
         {
             score = 10;
             bonusScore = 5;
-            if(transform.position.x < m.rightTR.transform.position.x)
+            if(transform.position.x < manager.rightTR.transform.position.x)
             {
                 speed = .05f;
                 return;
@@ -42,11 +42,11 @@ public class ShootMiniGame_Target : MonoBehaviour
                 return;
             }
         }
-        if (transform.position.y == m.p2.transform.position.y)
+        if (transform.position.y == manager.p2.transform.position.y)
         {
             score = 20;
             bonusScore = 10;
-            if (transform.position.x < m.rightTR.transform.position.x)
+            if (transform.position.x < manager.rightTR.transform.position.x)
             {
                 speed = .05f;
                 return;
@@ -57,11 +57,11 @@ public class ShootMiniGame_Target : MonoBehaviour
                 return;
             }
         }
-        if (transform.position.y == m.p3.transform.position.y)
+        if (transform.position.y == manager.p3.transform.position.y)
         {
             score = 30;
             bonusScore = 15;
-            if (transform.position.x < m.rightTR.transform.position.x)
+            if (transform.position.x < manager.rightTR.transform.position.x)
             {
                 speed = .07f;
                 return;
@@ -72,11 +72,11 @@ public class ShootMiniGame_Target : MonoBehaviour
                 return;
             }
         }
-        if (transform.position.y == m.p4.transform.position.y)
+        if (transform.position.y == manager.p4.transform.position.y)
         {
             score = 40;
             bonusScore = 20;
-            if (transform.position.x < m.rightTR.transform.position.x)
+            if (transform.position.x < manager.rightTR.transform.position.x)
             {
                 speed = .07f;
                 return;
