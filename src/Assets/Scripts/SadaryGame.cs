@@ -77,46 +77,46 @@ public class SadaryGame : FieldObject
         Time.timeScale = 1;
     }
 
-    public void Link(String ft)
+    public void Link(String link)
     {
         // Line_index, Line_Index
-        string[] t = ft.Split('/');
-        if(t.Length == 2)
+        string[] ends = link.Split('/');
+        if(ends.Length == 2)
         {
-            t[0] = t[0].Replace("(", "");
-            t[0] = t[0].Replace(")", "");
-            string[] first = t[0].Split(',');
+            ends[0] = ends[0].Replace("(", "");
+            ends[0] = ends[0].Replace(")", "");
+            string[] first = ends[0].Split(',');
             
-            t[1] = t[1].Replace("(", "");
-            t[1] = t[1].Replace(")", "");
-            string[] last = t[1].Split(',');
+            ends[1] = ends[1].Replace("(", "");
+            ends[1] = ends[1].Replace(")", "");
+            string[] last = ends[1].Split(',');
 
             if (first.Length == 2 && last.Length == 2)
             {
-                List<SadaryNode> firstLine = null;
-                List<SadaryNode> secondLine = null;
+                List<SadaryNode> lineBefore = null;
+                List<SadaryNode> lineAfter = null;
                 List<SadaryNode> curLine = null;
                 List<SadaryNode> nextLine = null;
 
                 switch (first[0])
                 {
                     case "1":
-                        firstLine = null;
+                        lineBefore = null;
                         curLine = Line1;
                         break;
                     case "2":
-                        firstLine = Line1;
+                        lineBefore = Line1;
                         curLine = Line2;
                         break;
                 }
                 switch (last[0])
                 {
                     case "2":
-                        secondLine = Line3;
+                        lineAfter = Line3;
                         nextLine = Line2;
                         break;
                     case "3":
-                        secondLine = null;
+                        lineAfter = null;
                         nextLine = Line3;
                         break;
                 }
@@ -139,15 +139,15 @@ public class SadaryGame : FieldObject
                         curLine[first_index].linkedNode = nextLine[second_index];
                         nextLine[second_index].linkedNode = curLine[first_index];
 
-                        if (firstLine != null && firstLine[first_index].linkedNode == curLine[first_index])
+                        if (lineBefore != null && lineBefore[first_index].linkedNode == curLine[first_index])
                         {
-                            firstLine[first_index].linkedNode = 
-                                first_index + 1 < firstLine.Count ? firstLine[first_index+1] : null;
+                            lineBefore[first_index].linkedNode = 
+                                first_index + 1 < lineBefore.Count ? lineBefore[first_index+1] : null;
                         }
-                        if (secondLine != null && secondLine[second_index].linkedNode == nextLine[second_index])
+                        if (lineAfter != null && lineAfter[second_index].linkedNode == nextLine[second_index])
                         {
-                            secondLine[second_index].linkedNode = 
-                                second_index + 1 < secondLine.Count ? secondLine[second_index + 1] : null;
+                            lineAfter[second_index].linkedNode = 
+                                second_index + 1 < lineAfter.Count ? lineAfter[second_index + 1] : null;
                         }
                     }
                     CheckSadary();
@@ -169,13 +169,13 @@ public class SadaryGame : FieldObject
     }
     public void CheckSadary(List<SadaryNode> Line)
     {
-        string ft = "";
+        string path = "";
         SadaryNode node = Line[0];
 
         List<SadaryNode> visited = new List<SadaryNode>();
         while (node.linkedNode != null)
         {
-            ft += node.line + "," + node.index + " - ";
+            path += node.line + "," + node.index + " - ";
             visited.Add(node);
 
             if (!visited.Contains(node.linkedNode))
@@ -203,8 +203,8 @@ public class SadaryGame : FieldObject
                     break;
             }
         }
-        ft += node.line + "," + node.index;
+        path += node.line + "," + node.index;
 
-        Debug.Log("Line 1 : " + ft);
+        Debug.Log("Line 1 : " + path);
     }
 }
