@@ -32,10 +32,10 @@ public class AdanElevatorObject : MonoBehaviour
     public int minFloor = 0;
 
     [SerializeField] private int moveCnt = 11;
-    private float moveDistance = (float)0.090908;
+    private float moveDistance = 0.090908f;
 
     public Animator animator;
-    public float frameSpeed = (float)0.0138887;
+    public float frameSpeed = 0.0138887f;
     private float evArrivalWaitTime = 0.5f;
 
     private LayerMask layerMask;
@@ -68,80 +68,80 @@ public class AdanElevatorObject : MonoBehaviour
         layerMask = layerMask + (1 << LayerMask.NameToLayer("PlayerBlock"));
         layerMask = layerMask + (1 << LayerMask.NameToLayer("Default"));
 
-        RaycastHit tmp;
+        RaycastHit hit;
         if(incomingDirect_UP_2f == true)
         {
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up * 2,Vector3.forward,out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
-            if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up * 2,Vector3.forward,out hit,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
+            if(hit.collider && hit.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
-                upFloorCollider.Add(tmp.collider);
+                upFloorCollider.Add(hit.collider);
             }
 
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up * 2,Vector3.forward,out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
-            if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up * 2,Vector3.forward,out hit,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
+            if(hit.collider && hit.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
-                upFloorCollider.Add(tmp.collider);
+                upFloorCollider.Add(hit.collider);
             }
         }
         if(incomingDirect_DOWN_2f == true)
         {
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up ,Vector3.forward, out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up ,Vector3.forward, out hit,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
 
-            if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
+            if(hit.collider && hit.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
-                upFloorCollider.Add(tmp.collider);
+                upFloorCollider.Add(hit.collider);
             }
 
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up ,Vector3.forward, out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
-            if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up ,Vector3.forward, out hit,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
+            if(hit.collider && hit.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
-                upFloorCollider.Add(tmp.collider);
+                upFloorCollider.Add(hit.collider);
             }
             
         }
         if(incomingDirect_LEFT_2f == true)
         {
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up, Vector3.forward, out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
-            if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up, Vector3.forward, out hit,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
+            if(hit.collider && hit.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
-                upFloorCollider.Add(tmp.collider);
+                upFloorCollider.Add(hit.collider);
             }
 
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up + Vector3.up, Vector3.forward, out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
-            if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.up + Vector3.up, Vector3.forward, out hit,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
+            if(hit.collider && hit.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
-                upFloorCollider.Add(tmp.collider);
+                upFloorCollider.Add(hit.collider);
             }
         }
         if(incomingDirect_RIGHT_2f == true)
         {
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up, Vector3.forward, out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
-            if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up, Vector3.forward, out hit,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
+            if(hit.collider && hit.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
-                upFloorCollider.Add(tmp.collider);
+                upFloorCollider.Add(hit.collider);
             }
 
-            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up + Vector3.up, Vector3.forward, out tmp,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
-            if(tmp.collider && tmp.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
+            Physics.Raycast(transform.position + Vector3.back * 2 + Vector3.right + Vector3.up + Vector3.up, Vector3.forward, out hit,Mathf.Infinity,1 << LayerMask.NameToLayer("Block"));
+            if(hit.collider && hit.collider.gameObject.layer == LayerMask.NameToLayer("Block"))
             {
-                upFloorCollider.Add(tmp.collider);
+                upFloorCollider.Add(hit.collider);
             }
         }
         box_up = gameObject.AddComponent<BoxCollider>();
         box_up.size = new Vector3(size.x,0.1f,1);
-        box_up.center = new Vector3(0,(float)size.y/2  - 0.1f, 0) + center;     
+        box_up.center = new Vector3(0,size.y/2  - 0.1f, 0) + center;     
 
         box_down = gameObject.AddComponent<BoxCollider>();
         box_down.size = new Vector3(size.x,0.1f,1);
-        box_down.center = new Vector3(0,-(float)size.y/2 + 0.1f, 0) + center;      
+        box_down.center = new Vector3(0,-size.y/2 + 0.1f, 0) + center;      
 
         box_left = gameObject.AddComponent<BoxCollider>();
         box_left.size = new Vector3(0.1f,size.y,1);
-        box_left.center = new Vector3(-(float)size.x/2 + 0.1f,0, 0) + center;     
+        box_left.center = new Vector3(-size.x/2 + 0.1f,0, 0) + center;     
 
         box_rigth = gameObject.AddComponent<BoxCollider>();  
         box_rigth.size = new Vector3(0.1f,size.y,1);
-        box_rigth.center = new Vector3((float)size.x/2 - 0.1f,0, 0) + center;     
+        box_rigth.center = new Vector3(size.x/2 - 0.1f,0, 0) + center;     
 
         // Floor 도착시 진입 방향도 컨트롤
         // 도착시에 의도치않게 밀려나가는것 방지 && 진입하는 순간에 밀려나가는것 방지
@@ -383,12 +383,12 @@ public class AdanElevatorObject : MonoBehaviour
         
         for(int i =  0 ; i <ObjInElva.Count; i++)
         {
-            PlayerCharacter tmp = ObjInElva[i].gameObject.GetComponentInParent<PlayerCharacter>();
-            if(tmp)
+            PlayerCharacter player = ObjInElva[i].gameObject.GetComponentInParent<PlayerCharacter>();
+            if(player)
             {
-                breakAwayPlayers.Add(tmp);
-                tmp.Init(false);
-                tmp.stopFlag = true;
+                breakAwayPlayers.Add(player);
+                player.Init(false);
+                player.stopFlag = true;
             }
         }
 
@@ -442,10 +442,10 @@ public class AdanElevatorObject : MonoBehaviour
         {
             foreach(GameObject hole in holesObj)
             {
-                Collider tmp = hole.GetComponentInChildren<Collider>();
-                if(tmp)
+                Collider collider = hole.GetComponentInChildren<Collider>();
+                if(collider)
                 {
-                    tmp.enabled = false;
+                    collider.enabled = false;
                 }
             }
         }
@@ -564,10 +564,10 @@ public class AdanElevatorObject : MonoBehaviour
         if(isRise)
         foreach(GameObject hole in holesObj)
         {
-            Collider tmp = hole.GetComponentInChildren<Collider>();
-            if(tmp)
+            Collider collider = hole.GetComponentInChildren<Collider>();
+            if(collider)
             {
-                tmp.enabled = true;
+                collider.enabled = true;
             }
         }
         isMoving = false;
