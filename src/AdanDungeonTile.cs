@@ -27,16 +27,16 @@ public class AdanDungeonTile : MonoBehaviour
             enabled = false;
             return;
         }
-        RaycastHit tmp;
+        RaycastHit hit;
 
-        Physics.Linecast(transform.position + Vector3.forward,transform.position,out tmp ,layerMask);
+        Physics.Linecast(transform.position + Vector3.forward,transform.position,out hit ,layerMask);
         Debug.DrawLine(transform.position + Vector3.forward,transform.position,Color.cyan,1);
 
-        if(tmp.collider) 
+        if(hit.collider) 
         {
-            if(tmp.collider.tag == "Player" || tmp.collider.tag == "FO")
+            if(hit.collider.tag == "Player" || hit.collider.tag == "FO")
             {
-                if(tmp.collider.transform.position == transform.position)
+                if(hit.collider.transform.position == transform.position)
                 {
                     if(!isPress)
                     {
