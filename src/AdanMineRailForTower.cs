@@ -25,10 +25,10 @@ public class AdanMineRailForTower : MonoBehaviour
 
     public List<Collider> CloseBlock(AdanMineRailTower adanMineRailTower)
     {
-        foreach (var VARIABLE in blocks)
+        foreach (var block in blocks)
         {
-            Debug.Log(VARIABLE);
-            VARIABLE.enabled = false;
+            Debug.Log(block);
+            block.enabled = false;
         }
 
         if(isOutLeft)adanMineRailTower.leftBlock.enabled = false;

@@ -83,9 +83,9 @@ public class AdanMineRailTower : FieldObject
     IEnumerator TurnOffCollider()
     {
         yield return new WaitForFixedUpdate();
-        foreach (var VARIABLE in prevCollider)
+        foreach (var collider in prevCollider)
         {
-            var prevBlock = VARIABLE.GetComponentInChildren<Collider>();
+            var prevBlock = collider.GetComponentInChildren<Collider>();
             if (prevBlock)
             {
                 prevBlock.enabled = false;
@@ -119,9 +119,9 @@ public class AdanMineRailTower : FieldObject
                                 upBlock.enabled = true;
                                 downBlock.enabled = true;
 
-                                foreach (var VARIABLE in prevCollider)
+                                foreach (var collider in prevCollider)
                                 {
-                                    VARIABLE.enabled = true;
+                                    collider.enabled = true;
                                 }
                                 prevCollider = adanMineRailForTower.CloseBlock(this);
 

@@ -21,12 +21,12 @@ public class AdanRailExecption : MonoBehaviour
     public virtual void Exception(AdanMineRailTower _tower)
     {
         bool isContain = false;
-        foreach (var VARIABLE in mineRailExecptions)
+        foreach (var exception in mineRailExecptions)
         {
-            if (tower1.transform.position == VARIABLE.tr1.position
-                                  && tower2.transform.position == VARIABLE.tr2.position)
+            if (tower1.transform.position == exception.tr1.position
+                                  && tower2.transform.position == exception.tr2.position)
             {
-                switch (VARIABLE.tower1Box)
+                switch (exception.tower1Box)
                 {
                     case Direction.left:
                         prevCollider.Add(tower1.leftBlock);
@@ -45,7 +45,7 @@ public class AdanRailExecption : MonoBehaviour
                         tower1.downBlock.enabled = false;
                         break;
                 }
-                switch (VARIABLE.tower2Box)
+                switch (exception.tower2Box)
                 {
                     case Direction.left:
                         prevCollider.Add(tower2.leftBlock);
@@ -70,16 +70,16 @@ public class AdanRailExecption : MonoBehaviour
         }
         if(isContain==false)
         {
-            foreach (var VARIABLE in prevCollider)
+            foreach (var collider in prevCollider)
             {
 
-                if (_tower == tower1 && VARIABLE.transform.parent == tower2.transform)
+                if (_tower == tower1 && collider.transform.parent == tower2.transform)
                 {
-                    VARIABLE.enabled = true;
+                    collider.enabled = true;
                 }
-                if (_tower == tower2 && VARIABLE.transform.parent == tower1.transform)
+                if (_tower == tower2 && collider.transform.parent == tower1.transform)
                 {
-                    VARIABLE.enabled = true;
+                    collider.enabled = true;
                 }
             }
             prevCollider.Clear();
