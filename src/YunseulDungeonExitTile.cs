@@ -26,7 +26,7 @@ public class YunseulDungeonExitTile : MonoBehaviour
     private void FixedUpdate()
     {
         hits = new RaycastHit[4];
-        var hit = Physics.BoxCastNonAlloc(transform.position, size/2, Vector3.forward, hits, transform.rotation, 0, 1<< LayerMask.NameToLayer("PlayerBlock"));
+        Physics.BoxCastNonAlloc(transform.position, size/2, Vector3.forward, hits, transform.rotation, 0, 1<< LayerMask.NameToLayer("PlayerBlock"));
         hitCount = 0;
         foreach (var item in hits)
         {
@@ -39,7 +39,7 @@ public class YunseulDungeonExitTile : MonoBehaviour
         if (sizeExtra != Vector3.zero)
         {
             hits = new RaycastHit[4];
-            hit = Physics.BoxCastNonAlloc(transform.position + extraPos, sizeExtra / 2, Vector3.forward, hits, transform.rotation, 0, 1 << LayerMask.NameToLayer("PlayerBlock"));
+            Physics.BoxCastNonAlloc(transform.position + extraPos, sizeExtra / 2, Vector3.forward, hits, transform.rotation, 0, 1 << LayerMask.NameToLayer("PlayerBlock"));
             
             foreach (var item in hits)
             {
@@ -64,7 +64,7 @@ public class YunseulDungeonExitTile : MonoBehaviour
                 if (!isLastPuzzle)
                 {
                     PlayControllManager.instance.AlignmentMergMaintainCurrentPlayer();
-                    GameManager.instance.isDungeon = false; ;
+                    GameManager.instance.isDungeon = false;
                 }
                 else
                 {
