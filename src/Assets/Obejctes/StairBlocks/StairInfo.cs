@@ -38,9 +38,9 @@ public class StairInfo : MonoBehaviour
             routeInfo.Enqueue(new KeyValuePair<Vector3, Vector3>(startPos, startPos));
             while (routeInfo.Count > 0)
             {
-                KeyValuePair<Vector3, Vector3> _temp = routeInfo.Dequeue();
-                Vector3 now = _temp.Key;
-                Vector3 prev = _temp.Value;
+                KeyValuePair<Vector3, Vector3> route = routeInfo.Dequeue();
+                Vector3 now = route.Key;
+                Vector3 prev = route.Value;
                 for (int _dir = 0; _dir < 4; _dir++)
                 {
                     nextP = now + (Vector3)dir[_dir];
@@ -52,8 +52,8 @@ public class StairInfo : MonoBehaviour
                         && (map[nr, nc] > (map[cr, cc] + 1)))
                     {
                         //기물 옆에 가지 못하도록 해당 방향으로 linecast함.
-                        RaycastHit _rday = CheckColliderForFindPath(now, dir[_dir], _mask);
-                        if (_rday.collider == null)
+                        RaycastHit blockHit = CheckColliderForFindPath(now, dir[_dir], _mask);
+                        if (blockHit.collider == null)
                         {
                             map[nr, nc] = map[cr, cc] + 1;
                             routeInfo.Enqueue(new KeyValuePair<Vector3, Vector3>(nextP, now));
