@@ -5,9 +5,9 @@ public class RespawnTile : MonoBehaviour
     private void OnTriggerEnter(Collider other)
     {
         if(other.tag == "Player" && other.gameObject.layer == LayerMask.NameToLayer("PlayerBlock")) {
-            PlayerCharacter temp = other.gameObject.GetComponentInParent<PlayerCharacter>();
-            if(temp) {
-                temp.SetRespawnTR(this.transform);
+            PlayerCharacter player = other.gameObject.GetComponentInParent<PlayerCharacter>();
+            if(player) {
+                player.SetRespawnTR(this.transform);
             }
         }
     }
