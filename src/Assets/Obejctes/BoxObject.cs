@@ -337,7 +337,7 @@ public class BoxObject : FieldObject
                     isOnIce = false;
                     isIntoWater = true;
                     Debug.Log("on the CrackIceTile " + WaterHit.collider.gameObject.name);
-                    (water).Fall(gameObject, direct);
+                    water.Fall(gameObject, direct);
                 }
             }
             else
