@@ -9,15 +9,15 @@ public class BarabinCharacter : PlayerCharacter
     protected override IEnumerator SpecialAbility1()
     {
         RaycastHit hit = CheckCollider(base.transform.position + Vector3.forward, Vector3.back, 1 << LayerMask.NameToLayer("DigableTile"));
-        if ((bool)hit.collider)
+        if (hit.collider)
         {
             BarabinTunnel digAbleObj = hit.collider.GetComponent<BarabinTunnel>();
-            if ((bool)digAbleObj)
+            if (digAbleObj)
             {
                 yield return StartCoroutine(digAbleObj.Dig(this));
             }
             HidenItemTile itemHidden = hit.collider.GetComponent<HidenItemTile>();
-            if ((bool)itemHidden)
+            if (itemHidden)
             {
                 myAnimator.SetTrigger("Act1");
                 yield return new WaitForSeconds(1f);
@@ -26,7 +26,7 @@ public class BarabinCharacter : PlayerCharacter
                 itemHidden.Dig();
             }
             InteractionObject digEvent = hit.collider.GetComponent<InteractionObject>();
-            if ((bool)digEvent)
+            if (digEvent)
             {
                 myAnimator.SetTrigger("Act1");
                 yield return new WaitForSeconds(1f);

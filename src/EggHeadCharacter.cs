@@ -10,13 +10,13 @@ public class EggHeadCharacter : PlayerCharacter
     {
         Vector2 direct = new Vector2(myAnimator.GetFloat("DirX"), myAnimator.GetFloat("DirY"));
         RaycastHit hit = CheckCollider(base.transform.position, direct, 1 << LayerMask.NameToLayer("Default"));
-        if ((bool)hit.collider && hit.collider.tag == "BREAKABLE")
+        if (hit.collider && hit.collider.tag == "BREAKABLE")
         {
             myAnimator.SetTrigger("Act1");
             yield return new WaitForSeconds(0.5f);
             hit.collider.enabled = false;
             Animator breakAnimator = hit.collider.GetComponentInChildren<Animator>();
-            if ((bool)breakAnimator)
+            if (breakAnimator)
             {
                 breakAnimator.SetTrigger("Break");
             }

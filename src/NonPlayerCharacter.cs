@@ -115,7 +115,7 @@ public class NonPlayerCharacter : CharacterObject
             StopCoroutine(patrolCor);
             patrolCor = null;
         }
-        if ((bool)followTarget)
+        if (followTarget)
         {
             playerTarget = followTarget.GetComponentInParent<CharacterObject>();
         }
@@ -138,7 +138,7 @@ public class NonPlayerCharacter : CharacterObject
 
     public virtual void AttempUseItem(MainCharacter player)
     {
-        if ((bool)interaction)
+        if (interaction)
         {
             StartCoroutine(interaction.EventOccurByItem(player.item.id, player));
         }
@@ -146,7 +146,7 @@ public class NonPlayerCharacter : CharacterObject
 
     public virtual void AttempTalk(PlayerCharacter player)
     {
-        if ((bool)interaction)
+        if (interaction)
         {
             StartCoroutine(interaction.EventOccur(isByRay: false, player));
         }
@@ -159,7 +159,7 @@ public class NonPlayerCharacter : CharacterObject
             yield break;
         }
         CharacterObject followChar = followTarget.gameObject.GetComponent<CharacterObject>();
-        while ((bool)followTarget)
+        while (followTarget)
         {
             applyRunFlag = followChar.applyRunFlag;
             if (Vector2.Distance(followTarget.transform.position, base.transform.position) > 2.5f)
@@ -179,15 +179,15 @@ public class NonPlayerCharacter : CharacterObject
         Debug.Log(followTarget);
         playerTarget = followTarget.gameObject.GetComponent<PlayerCharacter>();
         StartCoroutine(FollowSpeedCor());
-        while ((bool)playerTarget)
+        while (playerTarget)
         {
             yield return new WaitUntil(() => newPathFlag);
             if (PushByPlayer)
             {
                 PushByPlayer = false;
-                yield return gtdCor = StartCoroutine(GoToDestination(base.transform.position + (Vector3)RandomDirectVector()[0]));
+                yield return gtdCor = StartCoroutine(GoToDestination(base.transform.position + RandomDirectVector()[0]));
             }
-            else if ((bool)playerTarget && playerTarget.prevPath.Count >= 2)
+            else if (playerTarget && playerTarget.prevPath.Count >= 2)
             {
                 yield return gtdCor = StartCoroutine(GoToDestination((playerTarget.prevPath.Count >= 2) ? playerTarget.prevPath[1] : followTarget.transform.position));
             }
@@ -258,7 +258,7 @@ public class NonPlayerCharacter : CharacterObject
                             minValue = Pair.Value;
                         }
                     }
-                    if ((bool)minValueStairs)
+                    if (minValueStairs)
                     {
                         Debug.Log("결정된 계단 : " + minValueStairs);
                         yield return gtdCor = StartCoroutine(GoToDestination(minValueStairs.transform.position));
@@ -346,7 +346,7 @@ public class NonPlayerCharacter : CharacterObject
                                 minValue = Pair.Value;
                             }
                         }
-                        if ((bool)minValueStairs && !PatrolPos.Contains(minValueStairs.transform.position))
+                        if (minValueStairs && !PatrolPos.Contains(minValueStairs.transform.position))
                         {
                             Debug.Log("결정된 계단 : " + minValueStairs);
                             PatrolPos.Insert(_patrolIndex, minValueStairs.transform.position);
