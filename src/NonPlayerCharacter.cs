@@ -211,7 +211,7 @@ public class NonPlayerCharacter : CharacterObject
                     StairObject[] AllStairs = UnityEngine.Object.FindObjectsOfType<StairObject>();
                     StairObject minValueStairs = null;
                     Dictionary<StairObject, int> distCompare = new Dictionary<StairObject, int>();
-                    float minValue = 2.1474836E+09f;
+                    float minValue = int.MaxValue;
                     foreach (StairObject Stair in AllStairs)
                     {
                         if (base.transform.position.z != Stair.transform.position.z)
@@ -299,7 +299,7 @@ public class NonPlayerCharacter : CharacterObject
                         StairObject[] AllStairs = UnityEngine.Object.FindObjectsOfType<StairObject>();
                         StairObject minValueStairs = null;
                         Dictionary<StairObject, int> distCompare = new Dictionary<StairObject, int>();
-                        float minValue = 2.1474836E+09f;
+                        float minValue = int.MaxValue;
                         foreach (StairObject Stair in AllStairs)
                         {
                             if (base.transform.position.z != Stair.transform.position.z)

@@ -200,7 +200,7 @@ public class EnemyTestCharacter : NonPlayerCharacter
                     StairObject[] stairObjects = GameObject.FindObjectsOfType<StairObject>();
                     StairObject stair = null;
                     Dictionary<StairObject, int> movePaths = new Dictionary<StairObject, int>();
-                    float MaxMove = int.MaxValue;
+                    float minMove = int.MaxValue;
                     foreach (StairObject s in stairObjects)
                     {
                         if (transform.position.z == s.transform.position.z)
@@ -245,12 +245,12 @@ public class EnemyTestCharacter : NonPlayerCharacter
                         }
                     }
 
-                    foreach (KeyValuePair<StairObject, int> count in movePaths)
+                    foreach (KeyValuePair<StairObject, int> pair in movePaths)
                     {
-                        if (count.Value < MaxMove)
+                        if (pair.Value < minMove)
                         {
-                            stair = count.Key;
-                            MaxMove = count.Value;
+                            stair = pair.Key;
+                            minMove = pair.Value;
                         }
                     }
 
