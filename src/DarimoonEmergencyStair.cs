@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class DarimoonEmergencyStair : MonoBehaviour
 {
-    int i;
+    int arrivedCount;
 
     public int goal = 3;
     public string nextSceneName;
@@ -21,10 +21,10 @@ public class DarimoonEmergencyStair : MonoBehaviour
                     if (!playerOrder.Contains(player.name))
                     {
                         playerOrder.Add(player.name);
-                        i++;
+                        arrivedCount++;
                     }
                     Destroy(player.gameObject);
-                    if (goal == i)
+                    if (goal == arrivedCount)
                     {
                         PlayControllManager.instance.formATeam = playerOrder.ToArray();
                         GameManager.instance.EnterScene(nextSceneName, false);

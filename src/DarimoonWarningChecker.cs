@@ -50,8 +50,8 @@ public class DarimoonWarningChecker : MonoBehaviour
             {
                 foreach (var item in cctvs)
                 {
-                    float bb = Vector3.Distance(item.targetTR.position, myPlayer.transform.position);
-                    if (bb <= item.ViewDistance + 0.1f && bb > item.limitViewDistance)
+                    float distance = Vector3.Distance(item.targetTR.position, myPlayer.transform.position);
+                    if (distance <= item.ViewDistance + 0.1f && distance > item.limitViewDistance)
                     {
                         isWarning = checkWaringObject(item.targetTR, false);
                         if (isWarning)

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class DarimoonWindowObject : FieldObject
 {
-    int i;
+    int passedCount;
     public string nextSceneName;
     public List<string> playerOrder;
     public float indoTime;
@@ -43,9 +43,9 @@ public class DarimoonWindowObject : FieldObject
             yield return new WaitForSeconds(maTime);
             GameManager.instance.CRTLBlockCallerCodeList.Remove(GetHashCode());
         }
-        i++;
+        passedCount++;
 
-        if (i == 3)
+        if (passedCount == 3)
         {
             GameManager.instance.CRTLBlockCallerCodeList.Add(GetHashCode());
             yield return new WaitForSeconds(1f);

@@ -45,11 +45,11 @@ public class SightCtrl : MonoBehaviour //시야 스크립트
             return;
         }
 
-        var obj = myNpc.GetFollowTarget();
+        var followTarget = myNpc.GetFollowTarget();
 
-        if (obj)
+        if (followTarget)
         {
-            Vector3 moveDir = obj.transform.position - transform.position;
+            Vector3 moveDir = followTarget.transform.position - transform.position;
 
             float rotationZ = Mathf.Atan2(moveDir.y, moveDir.x) * Mathf.Rad2Deg;
             if (rotationZ < 0)
