@@ -167,7 +167,7 @@ public class EnemyCharacter : CharacterObject
 
                 if (hit.collider != null && hit.collider.tag == "Player")
                 {
-                    if (CheckDirectionOfDirection(player.transform.position))
+                    if (IsInFacingDirection(player.transform.position))
                     {
                         int length = FindShortestPathCount(transform.position, player.transform.position);
                         if (length < LengthToGoalPlayer)
@@ -206,14 +206,14 @@ public class EnemyCharacter : CharacterObject
                 }
                 else if (TargetPlayer == goalPlayer)
                 {
-                    Vector3 tmpArg = new Vector3(
+                    Vector3 playerTile = new Vector3(
                         Mathf.FloorToInt(TargetPlayer.transform.position.x),
                         Mathf.FloorToInt(TargetPlayer.transform.position.y),
                         Mathf.FloorToInt(TargetPlayer.transform.position.z));
-                    if (tmpArg != LastGoalPlayerPos)
+                    if (playerTile != LastGoalPlayerPos)
                     {
                         TargetPlayer = goalPlayer;
-                        LastGoalPlayerPos = tmpArg;
+                        LastGoalPlayerPos = playerTile;
                         Debug.Log("같은 플에이어가 움직인 경우");
                         newPathFlag = true;
                         newTargetPlayerFlag = true;
@@ -236,7 +236,7 @@ public class EnemyCharacter : CharacterObject
                 Debug.Log($"Hit man {hit.collider.name}/ {hit.collider.gameObject.layer }");
                 if (hit.collider.tag == "Player")
                 {
-                    if ((Vector3.Distance(hit.collider.gameObject.transform.position, transform.position) < 2) && CheckDirectionOfDirection(hit.collider.transform.position))
+                    if ((Vector3.Distance(hit.collider.gameObject.transform.position, transform.position) < 2) && IsInFacingDirection(hit.collider.transform.position))
                     {
                         Debug.Log("Catch");
                         isCatching = true;
@@ -271,7 +271,7 @@ public class EnemyCharacter : CharacterObject
 
     }
 
-    bool CheckDirectionOfDirection(Vector3 targetPos)
+    bool IsInFacingDirection(Vector3 targetPos)
     {
         Vector2 dir = new Vector2(myAnimator.GetFloat("DirX"), myAnimator.GetFloat("DirY"));
         if ((dir == Vector2.left && targetPos.x <= transform.position.x)
@@ -462,9 +462,9 @@ public class EnemyCharacter : CharacterObject
                             {
                                 Debug.Log("Trace Again " + lastTraceIndex);
 
-                                List<Vector3> tmp = new List<Vector3>();
-                                tmp.Insert(0, lastTraceMovePos);
-                                TraceMoveCor = StartCoroutine(EnemyMoveCoroutine(tmp, 0, "GOBACKTRACE"));
+                                List<Vector3> backRoute = new List<Vector3>();
+                                backRoute.Insert(0, lastTraceMovePos);
+                                TraceMoveCor = StartCoroutine(EnemyMoveCoroutine(backRoute, 0, "GOBACKTRACE"));
                             }
                         }
                     }
@@ -484,9 +484,9 @@ public class EnemyCharacter : CharacterObject
                 {
                     Debug.Log("Trace Again " + lastTraceIndex);
 
-                    List<Vector3> tmp = new List<Vector3>();
-                    tmp.Insert(0, lastTraceMovePos);
-                    TraceMoveCor = StartCoroutine(EnemyMoveCoroutine(tmp, 0, "GOBACKTRACE"));
+                    List<Vector3> backRoute = new List<Vector3>();
+                    backRoute.Insert(0, lastTraceMovePos);
+                    TraceMoveCor = StartCoroutine(EnemyMoveCoroutine(backRoute, 0, "GOBACKTRACE"));
                 }
                 else if (TraceType == "TRACE" && isPatroling)
                 {
@@ -521,10 +521,10 @@ public class EnemyCharacter : CharacterObject
     void DoubtNoise()
     {
         goToNoise.Clear();
-        Vector3 finalArg = new Vector3(Mathf.RoundToInt(SoundPos.x), Mathf.RoundToInt(SoundPos.y), Mathf.RoundToInt(SoundPos.z));
-        goToNoise.Add(finalArg);
-        goToNoise.Add(finalArg);
-        goToNoise.AddRange(RandPos(finalArg, doubtRandNumber));
+        Vector3 noiseTile = new Vector3(Mathf.RoundToInt(SoundPos.x), Mathf.RoundToInt(SoundPos.y), Mathf.RoundToInt(SoundPos.z));
+        goToNoise.Add(noiseTile);
+        goToNoise.Add(noiseTile);
+        goToNoise.AddRange(RandPos(noiseTile, doubtRandNumber));
         isTracing = false;
         isDoubting = true;
         TraceMoveCor = StartCoroutine(EnemyMoveCoroutine(goToNoise, 0, "DOUBT"));
