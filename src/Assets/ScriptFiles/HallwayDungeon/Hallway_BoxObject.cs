@@ -12,7 +12,7 @@ public class Hallway_BoxObject : BoxObject
     protected override void Start()
     {
         base.Start();
-        StartCoroutine(CNT());
+        StartCoroutine(DecreaseAttemptCnt());
         NPC = FindObjectOfType<HallwayNpc>();
     }
     public override bool AttemptTalk(CharacterObject character)
@@ -53,7 +53,7 @@ public class Hallway_BoxObject : BoxObject
     {
         ani.SetInteger("AttemptCnt", attemptCnt);
     }
-    IEnumerator CNT()
+    IEnumerator DecreaseAttemptCnt()
     {
         while (true)
         {

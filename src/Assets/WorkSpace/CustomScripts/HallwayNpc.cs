@@ -16,7 +16,7 @@ public class HallwayNpc : NonPlayerCharacter
 
     public LayerMask checkBox;
     public Transform startSprintTR;
-    float Length = 9999;
+    float closestDistance = 9999;
 
     public float turnWait;
     public float waitTime = 1.25f;
@@ -103,11 +103,11 @@ public class HallwayNpc : NonPlayerCharacter
 
     protected override IEnumerator WhenStartOfMoveCor(Vector3 direct)
     {
-        float temp = Vector2.Distance(playerTarget.gameObject.transform.position, transform.position);
+        float distance = Vector2.Distance(playerTarget.gameObject.transform.position, transform.position);
 
-        if (temp < Length)
+        if (distance < closestDistance)
         {
-            Length = temp;
+            closestDistance = distance;
             stopMoveFlagWhenStart = true;
             newPathFlag = true;
         }
