@@ -24,9 +24,9 @@ public class MayoCharacter : PlayerCharacter
     // pos1의 pos2에 대한 각도(-)
     float getAngle(Vector2 from, Vector2 to)
     {
-        float returns = Mathf.Atan2(to.y - from.y, to.x - from.x) * 180 / Mathf.PI;
+        float angle = Mathf.Atan2(to.y - from.y, to.x - from.x) * 180 / Mathf.PI;
 
-        return returns >= 0 ? returns : returns + 360;
+        return angle >= 0 ? angle : angle + 360;
     }
 
     protected override IEnumerator SpecialAbility1()
@@ -70,20 +70,20 @@ public class MayoCharacter : PlayerCharacter
 
         while (true)
         {
-            Vector3 aimPosIs = new Vector2(myAnimator.GetFloat("DirX"), myAnimator.GetFloat("DirY"));
-            RaycastHit hit = CheckCollider(transform.position, aimPosIs, 1 << LayerMask.NameToLayer("Block"));
+            Vector3 facingDirect = new Vector2(myAnimator.GetFloat("DirX"), myAnimator.GetFloat("DirY"));
+            RaycastHit hit = CheckCollider(transform.position, facingDirect, 1 << LayerMask.NameToLayer("Block"));
 
             if (hit.collider)
             {
                 if (!turnDirectionBool)
                 {
                     turnDirectionBool = true;
-                    TurnToDirection(-aimPosIs);
+                    TurnToDirection(-facingDirect);
                 }
                 else
                 {
                     turnDirectionBool = false;
-                    TurnToDirection(new Vector3(aimPosIs.y, aimPosIs.x));
+                    TurnToDirection(new Vector3(facingDirect.y, facingDirect.x));
                 }
             }
             else
@@ -305,45 +305,43 @@ public class MayoCharacter : PlayerCharacter
 
                 GameObject newBullet = Instantiate(MayoBullet, transform.position, transform.rotation);
 
-                Vector3 mayoBulletDistance = Aim.transform.position;
+                Vector3 bulletDestination = Aim.transform.position;
                 // mayoPositionDic 참조로 미요 투척물 조정
                 if (hit2.collider && MayoPositionDic.ContainsKey(hit2.collider.gameObject.name))
                 {
-                    var hit = hit2.collider;
-
-                    mayoBulletDistance = mayoBulletDistance + (Vector3)MayoPositionDic[hit.gameObject.name];
+                    bulletDestination = bulletDestination + (Vector3)MayoPositionDic[hit2.collider.gameObject.name];
                 }
 
-                while (Vector2.Distance(newBullet.transform.position, mayoBulletDistance) > .1f)
+                while (Vector2.Distance(newBullet.transform.position, bulletDestination) > .1f)
                 {
-                    newBullet.transform.position = Vector2.Lerp(newBullet.transform.position, mayoBulletDistance, .5f);
+                    newBullet.transform.position = Vector2.Lerp(newBullet.transform.position, bulletDestination, .5f);
 
                     yield return new WaitForFixedUpdate();
                 }
 
-                newBullet.transform.position = mayoBulletDistance;
+                newBullet.transform.position = bulletDestination;
 
                 SpriteRenderer sr = newBullet.GetComponent<SpriteRenderer>();
 
                 bool isHitCCTV = false;
                 
-                CCTVObject enemy = null;
-                DarimoonSensorLight enemy2 = null;
+                CCTVObject cctv = null;
+                DarimoonSensorLight sensorLight = null;
 
                 if (prevHitCollider)
                 {
-                    enemy = prevHitCollider.gameObject.GetComponentInParent<CCTVObject>();
+                    cctv = prevHitCollider.gameObject.GetComponentInParent<CCTVObject>();
 
-                    if (enemy)
+                    if (cctv)
                     {
                         isHitCCTV = true;
                     }
 
                     if (!isHitCCTV)
                     {
-                        enemy2 = prevHitCollider.gameObject.GetComponentInParent<DarimoonSensorLight>();
+                        sensorLight = prevHitCollider.gameObject.GetComponentInParent<DarimoonSensorLight>();
 
-                        if (enemy2)
+                        if (sensorLight)
                         {
                             isHitCCTV = true;
                         }
@@ -369,14 +367,14 @@ public class MayoCharacter : PlayerCharacter
 
                         yield return new WaitForSeconds(0f);
 
-                        if (enemy)
+                        if (cctv)
                         {
-                            enemy.hitMayo();
+                            cctv.hitMayo();
                         }
-                        else if (enemy2)
+                        else if (sensorLight)
                         {
                             isHitCCTV = true;
-                            enemy2.hitMayo();
+                            sensorLight.hitMayo();
                         }
                     }
                 }
