@@ -202,11 +202,11 @@ public class PlayControllManager : MonoBehaviour
 
         playerDatas.Add(new List<PlayerSaveData>());
 
-        GameObject Start = GameObject.Find("StartTR");
-        if (Start)
+        GameObject startObj = GameObject.Find("StartTR");
+        if (startObj)
         {
-            Debug.Log("Find Start TR " + Start);
-            StartTR = Start.transform;
+            Debug.Log("Find Start TR " + startObj);
+            StartTR = startObj.transform;
         }
         else
             Debug.Log(" Not Find Start TR ");
@@ -440,9 +440,9 @@ public class PlayControllManager : MonoBehaviour
 
     public void ClearAllGroups()
     {
-        foreach(List<PlayerCharacter> playerg in groups)
+        foreach(List<PlayerCharacter> group in groups)
         {
-            playerg.Clear();
+            group.Clear();
         }
     }
     public void Change()
@@ -453,9 +453,9 @@ public class PlayControllManager : MonoBehaviour
     public void MergeAll()
     {
         List<PlayerCharacter> grouped = new List<PlayerCharacter>();
-        foreach (List<PlayerCharacter> group1 in groups)
+        foreach (List<PlayerCharacter> group in groups)
         {
-            grouped.AddRange(group1);
+            grouped.AddRange(group);
         }
 
         groups.RemoveRange(0, groups.Count);
@@ -675,40 +675,40 @@ public class PlayControllManager : MonoBehaviour
         }
 
         int groupNumber = 0;
-        int findNaberIndex = -1;
-        int findTargetIndex = -1;
+        int playerGroupIndex = -1;
+        int targetGroupIndex = -1;
 
         foreach (List<PlayerCharacter> group in groups)
         {
             if (group.Contains(player))
             {
-                findNaberIndex = groupNumber;
+                playerGroupIndex = groupNumber;
             }
             if (group.Contains(target))
             {
-                findTargetIndex = groupNumber;
+                targetGroupIndex = groupNumber;
             }
             groupNumber++;
         }
 
-        if (findNaberIndex != -1 && findTargetIndex != -1)
+        if (playerGroupIndex != -1 && targetGroupIndex != -1)
         {
-            if (findNaberIndex != findTargetIndex)
+            if (playerGroupIndex != targetGroupIndex)
             {
-                groups[findNaberIndex].Add(target);
+                groups[playerGroupIndex].Add(target);
 
                 // Remove Targets
-                groups[findTargetIndex].Remove(target);
+                groups[targetGroupIndex].Remove(target);
 
-                if (groups[findTargetIndex].Count == 0)
+                if (groups[targetGroupIndex].Count == 0)
                 {
-                    groups.RemoveAt(findTargetIndex);
+                    groups.RemoveAt(targetGroupIndex);
                 }
             }
         }
-        else if(findTargetIndex == -1 && target.MyPlayerNumber == 0)
+        else if(targetGroupIndex == -1 && target.MyPlayerNumber == 0)
         {
-            groups[findNaberIndex].Add(target);
+            groups[playerGroupIndex].Add(target);
             target.MyPlayerNumber = ++LastNewPlayerNumber;
             pf[target.MyPlayerNumber -1].gameObject.SetActive(true);
         }
@@ -723,37 +723,37 @@ public class PlayControllManager : MonoBehaviour
         }
 
         int groupNumber = 0;
-        int findNaberIndex = -1;
-        int findTargetIndex = -1;
+        int playerGroupIndex = -1;
+        int targetGroupIndex = -1;
 
         foreach (List<PlayerCharacter> group in groups)
         {
             if (group.Contains(player))
             {
-                findNaberIndex = groupNumber;
+                playerGroupIndex = groupNumber;
             }
             if (group.Contains(target))
             {
-                findTargetIndex = groupNumber;
+                targetGroupIndex = groupNumber;
             }
             groupNumber++;
         }
 
-        if (findNaberIndex != -1 && findTargetIndex != -1)
+        if (playerGroupIndex != -1 && targetGroupIndex != -1)
         {
-            if (findNaberIndex != findTargetIndex)
+            if (playerGroupIndex != targetGroupIndex)
             {
                 // same team
-                groups[findNaberIndex].Add(target);
+                groups[playerGroupIndex].Add(target);
 
                 // Remove Targets
-                groups[findTargetIndex].Remove(target);
+                groups[targetGroupIndex].Remove(target);
 
                 // Merge Two Group
-                groups[findNaberIndex].AddRange(groups[findTargetIndex]);
+                groups[playerGroupIndex].AddRange(groups[targetGroupIndex]);
 
                 // Remove Group
-                groups.RemoveAt(findTargetIndex);
+                groups.RemoveAt(targetGroupIndex);
             }
         }
 
@@ -795,18 +795,18 @@ public class PlayControllManager : MonoBehaviour
 
     public void SelectPlayer(int number)
     {
-        int countNumberr = 0; 
-        int bfcountNumber = 0;
+        int countThroughGroup = 0; 
+        int countBeforeGroup = 0;
 
         foreach (List<PlayerCharacter> group in groups)
         {
-            countNumberr += group.Count;
+            countThroughGroup += group.Count;
 
-            if(countNumberr >= number)
+            if(countThroughGroup >= number)
             {
                 if (group.Count > 0)
                 {
-                    PlayerCharacter player = group[number - bfcountNumber - 1];
+                    PlayerCharacter player = group[number - countBeforeGroup - 1];
 
                     // Sort (First = Current Player)
                     // origin list is [] = { 1, 2, 3, 4}
@@ -815,7 +815,7 @@ public class PlayControllManager : MonoBehaviour
                     // Not Sort [2][3][1][4] 
                     if (group.Count > 1)
                     {
-                        int insertIndex = number - bfcountNumber - 1;
+                        int insertIndex = number - countBeforeGroup - 1;
                         PlayerCharacter temp = group[0];
                         group[0] = player;
                         group[insertIndex] = temp;
@@ -835,7 +835,7 @@ public class PlayControllManager : MonoBehaviour
                     return;
                 }
             }
-            bfcountNumber = countNumberr;
+            countBeforeGroup = countThroughGroup;
         }
         buttonDownNextPlayer = false;
     }
@@ -974,9 +974,9 @@ public class PlayControllManager : MonoBehaviour
     public List<PlayerCharacter> GetAllPlayer()
     {
         List<PlayerCharacter> grouped = new List<PlayerCharacter>();
-        foreach (List<PlayerCharacter> group1 in groups)
+        foreach (List<PlayerCharacter> group in groups)
         {
-            grouped.AddRange(group1);
+            grouped.AddRange(group);
         }
         return grouped;
     }
