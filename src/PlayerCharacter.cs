@@ -1000,16 +1000,16 @@ public class PlayerCharacter : CharacterObject
             yield break;
 
         PlayerCharacter next = PlayControllManager.instance.NextPlayer(this);
-        Vector3 v = Vector3.zero;
+        Vector3 targetPos = Vector3.zero;
         int i = 0;
         if (next && !next.isOnIce)
         {
             if (i < prevPath.Count)
             {
-                v = prevPath[i++];
+                targetPos = prevPath[i++];
             }
 
-            float distance = Vector2.Distance(v, next.transform.position);
+            float distance = Vector2.Distance(targetPos, next.transform.position);
             if (distance >= 2f && distance < 3.5f)
             {
                 next.applyRunFlag = true;
@@ -1028,7 +1028,7 @@ public class PlayerCharacter : CharacterObject
                 if (!next.isWalk)
                     next.applySuperRunFlag = this.applySuperRunFlag;
             }
-            next.SetNextPos(v, this);
+            next.SetNextPos(targetPos, this);
         }
     }
 
@@ -1103,8 +1103,8 @@ public class PlayerCharacter : CharacterObject
                                         yield return null;
                                         StairObject[] stairs = FindObjectsOfType<StairObject>();
                                         StairObject goodStair = null;
-                                        var colStairs = new Dictionary<StairObject, int>();
-                                        float shortestDir = int.MaxValue;
+                                        var stairScores = new Dictionary<StairObject, int>();
+                                        float lowestScore = int.MaxValue;
                                         foreach (StairObject st in stairs)
                                         {
                                             var col = st.GetComponent<BoxCollider>();
@@ -1116,34 +1116,34 @@ public class PlayerCharacter : CharacterObject
                                                     Vector3 reCalcPos = new Vector3((int)followPath[i].x, (int)followPath[i].y, followPath[i].z);
                                                     if (st.info.ContainsKey(reCalcPos))
                                                     {
-                                                        colStairs.Add(st, st.info[reCalcPos]);
+                                                        stairScores.Add(st, st.info[reCalcPos]);
                                                         CantMovePos.Clear();
                                                         List<Vector3> path = FindShortestPath(this.transform.position, stairPos, LengthLongestPath);
                                                         if (path != null)
                                                         {
-                                                            colStairs[st] += path.Count;
+                                                            stairScores[st] += path.Count;
                                                         }
                                                         else
                                                         {
                                                             if(Vector2.Distance(this.transform.position, stairPos) <= 2)
                                                             {
-                                                                colStairs[st] += 1;
+                                                                stairScores[st] += 1;
                                                             }
                                                             else
                                                             {
-                                                                colStairs.Remove(st);
+                                                                stairScores.Remove(st);
                                                             }
                                                         }
                                                     }
                                                 }
                                             }
                                         }
-                                        foreach (var col in colStairs)
+                                        foreach (var stairScore in stairScores)
                                         {
-                                            if (col.Value < shortestDir)
+                                            if (stairScore.Value < lowestScore)
                                             {
-                                                goodStair = col.Key;
-                                                shortestDir = col.Value;
+                                                goodStair = stairScore.Key;
+                                                lowestScore = stairScore.Value;
                                             }
                                         }
                                         if (goodStair != null && !followPath.Contains(goodStair.transform.position + goodStair.GetComponent<BoxCollider>().center))
@@ -1389,7 +1389,7 @@ public class PlayerCharacter : CharacterObject
                         if (Mathf.Abs(Mathf.Round(baseCollider.center.x)) >= 1 || Mathf.Abs(Mathf.Round(baseCollider.center.y)) >= 1)
                         {
                             Vector3 toDirect = GetCurretDirect() * Mathf.Ceil((float)goalWalkCnt / 24 - (float)currentWalkCount / 24 - 1);
-                            StartCoroutine(p.PushedCoroutine((isPused ? 1 : 0) != 0, toDirect));
+                            StartCoroutine(p.PushedCoroutine(isPused, toDirect));
                         }
                         currentWalkCount += 24;
                         pushedPlayer = p;
