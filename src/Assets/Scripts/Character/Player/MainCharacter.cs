@@ -49,11 +49,11 @@ public class MainCharacter : PlayerCharacter
                 }
                 break;
             case "중요아이템1":
-                CharacterObject obj = GameManager.instance.CharacterCache["Goma Voice"];
-                if (obj)
+                CharacterObject character = GameManager.instance.CharacterCache["Goma Voice"];
+                if (character)
                 {
-                    NonPlayerCharacter go = obj as NonPlayerCharacter;
-                    go.AttempTalk(this);
+                    NonPlayerCharacter npc = character as NonPlayerCharacter;
+                    npc.AttempTalk(this);
                 }
                 break;
             default:
