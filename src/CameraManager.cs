@@ -118,8 +118,8 @@ public class CameraManager : MonoBehaviour
             else
             {
                 Vector3 pos = transform.position;
-                Vector3 check = Camera.main.WorldToViewportPoint(targetObj.transform.position);
-                if (check.x <= 0f || check.x >= 1f || check.y <= 0f || check.y >= 1f)
+                Vector3 viewportPos = Camera.main.WorldToViewportPoint(targetObj.transform.position);
+                if (viewportPos.x <= 0f || viewportPos.x >= 1f || viewportPos.y <= 0f || viewportPos.y >= 1f)
                     transform.position = (pos + targetObj.transform.position) / 2;
             }
 
@@ -190,11 +190,11 @@ public class CameraManager : MonoBehaviour
         movePos.Set(pos.x, pos.y, -10);
         movePos += camDistance;
 
-        Vector3 check = Camera.main.WorldToViewportPoint(movePos);
+        Vector3 viewportPos = Camera.main.WorldToViewportPoint(movePos);
         move =  (movePos - transform.position);
         Vector3.Max(move, -Vector3.one);
         Vector3.Min(move, Vector3.one);
-        if (check.x <= -0.1f || check.x >= 1.1f || check.y <= -0.1f || check.y >= 1.1f)
+        if (viewportPos.x <= -0.1f || viewportPos.x >= 1.1f || viewportPos.y <= -0.1f || viewportPos.y >= 1.1f)
         {
             transform.position = Vector2.Lerp(movePos, transform.position, 0.5f);
         }
@@ -207,9 +207,9 @@ public class CameraManager : MonoBehaviour
     public float mm;
     private void LateUpdate()
     {
-        float ppus = 1 / (float)pixelPerUnit;
+        float pixelSize = 1 / (float)pixelPerUnit;
         Vector3 v = transform.position;
-        transform.position = new Vector3(v.x - (v.x % ppus), v.y - (v.y % ppus), -10);
+        transform.position = new Vector3(v.x - (v.x % pixelSize), v.y - (v.y % pixelSize), -10);
     }
 
     public void ShakeCam(float power, int frame, float Interval)
