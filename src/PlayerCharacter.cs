@@ -841,7 +841,7 @@ public class PlayerCharacter : CharacterObject
                                 else if (coll != null && coll.tag == "Player")
                                 {
                                     CharacterObject playerObj = GameManager.instance.CharacterCache[coll.name];
-                                    if (playerObj && PlayControllManager.instance.GetMyGroupLeader((playerObj as PlayerCharacter)) == this)
+                                    if (playerObj && PlayControllManager.instance.GetMyGroupLeader(playerObj as PlayerCharacter) == this)
                                     {
                                         if (!playerObj.isWalk && playerObj.gtdCor == null)
                                         {
@@ -945,7 +945,7 @@ public class PlayerCharacter : CharacterObject
                             else if (hit.collider && hit.collider.tag == "Player")
                             {
                                 CharacterObject otherPlayerObj = GameManager.instance.CharacterCache[hit.collider.name];
-                                if (otherPlayerObj && PlayControllManager.instance.GetMyGroupLeader((otherPlayerObj as PlayerCharacter)) == this)
+                                if (otherPlayerObj && PlayControllManager.instance.GetMyGroupLeader(otherPlayerObj as PlayerCharacter) == this)
                                 {
                                     Debug.Log("Other Overlaped Player ");
                                     if (otherPlayerObj.gtdCor == null)

@@ -1025,7 +1025,7 @@ public class PlayControllManager : MonoBehaviour
 
         yield return StartCoroutine(GameManager.instance.GameOver());
 
-        Life = (CurrMaxLife) / 2;
+        Life = CurrMaxLife / 2;
         isInvincibility = false;
     }
 
